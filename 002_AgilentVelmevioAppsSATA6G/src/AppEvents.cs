@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using TestStepLib;
-using TestStepLib.Evaluation;
 using TestStepLib.Objects;
-using TestStepLib.Utility;
 using AgtAppUtilClass;
 using ZenriVio.Framework;
 using System.EnterpriseServices.Internal;

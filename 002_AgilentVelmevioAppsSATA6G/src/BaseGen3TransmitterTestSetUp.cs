@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using TestStepLib.Steps;
 using TestStepLib;
 using AgtAppUtilClass;
-using Agilent.CommandCenter.Automation;
-using Agilent.CommandCenter.Scope;
 using System.Xml;
 using System.Xml.Serialization;
 namespace Agilent.Velmevio.Apps.SATA6G

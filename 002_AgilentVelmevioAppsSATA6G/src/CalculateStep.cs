@@ -1,13 +1,9 @@
 using System;
 using System.Xml.Serialization;
 using TestStepLib.Steps;
-using TestStepLib.ClassExtenders;
 using System.Xml;
 using System.Windows.Forms;
-using DTAutomation.MsgComm;
 using ZenriVio.Framework;
-using ZenriVio.Framework.Platform;
-using ZenriVio.Framework.Handlers;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

@@ -6,16 +6,10 @@ using System.IO;
 using AgtAppUtilClass;
 using ZenriVio.Framework;
 using ZenriVio.Framework.ATFDefines;
-using Agilent.Validation.Framework.AppDev.TestStepLib;
-using Agilent.Validation.Framework.AppDev.TestStepLib.Enums;
-using Agilent.Validation.Framework.AppDev.TestStepLib.Eval;
-using Agilent.Validation.Framework.AppDev.TestStepLib.Exceptions;
-using Agilent.Validation.Framework.AppDev.TestStepLib.Steps;
-using Agilent.Validation.Framework.AppDev.TestStepLib.SiclDevices;
+using TestStepLib;
+using TestStepLib.Steps;
+using Steps = TestStepLib.Steps;
 using Agilent.Velmevio.Apps.SATA6G;
-using MathWorks.MATLAB.NET.Arrays;
-using MathWorks.MATLAB.NET.Utility;
-using SATA6Gmatlab;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

@@ -1,23 +1,9 @@
 using System;
-using Agilent.CommandCenter.Acquire;
-using Agilent.CommandCenter.Scope;
-using Agilent.CommandCenter.WaveformMemory;
-using Agilent.CommandCenter.Functions;
 using System.Xml.Serialization;
-using Agilent.CommandCenter.Automation.Internal;
-using Agilent.CommandCenter.Automation;
-using Agilent.CommandCenter.Options;
-using Agilent.CommandCenter.Setups;
 using Agilent;
-using Agilent.CommandCenter.FileSystem;
-using Agilent.AgtMM.Framework.Types;
 using TestStepLib.Steps;
 using TestStepLib;
 
-using Agilent.CommandCenter.AgtBaseApplication;
-using Agilent.CommandCenter.DataProcess;
-using Agilent.CommandCenter.ApplicationProcess;
-using Agilent.CommandCenter.AnalysisManagement;
 
 
 namespace Agilent.Velmevio.Apps.SATA6G

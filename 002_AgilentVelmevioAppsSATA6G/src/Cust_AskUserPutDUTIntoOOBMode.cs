@@ -1,10 +1,8 @@
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Infiniium;
 using AgtAppUtilClass;
 
 using TestStepLib;
-using TestStepLib.Evaluation;
 using TestStepLib.Steps;
 
 namespace Agilent.Velmevio.Apps.SATA6G

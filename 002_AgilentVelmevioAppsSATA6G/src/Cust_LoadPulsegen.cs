@@ -1,6 +1,6 @@
 using System;
 using TestStepLib;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using ZenriVio.Framework;
 
 namespace Agilent.Velmevio.Apps.SATA6G
@@ -14,8 +14,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
         {
             try
             {
-                TallalorAppUtilClass.Sicl pulseGenIO = ZenriVio.Framework.FW.IO.GetConnection("pulsegen");
-                TallalorAppUtilClass.Sicl ScopeIO = ZenriVio.Framework.FW.IO.Scope;
+                AgtAppUtilClass.Sicl pulseGenIO = ZenriVio.Framework.FW.IO.GetConnection("pulsegen");
+                AgtAppUtilClass.Sicl ScopeIO = ZenriVio.Framework.FW.IO.Scope;
 
                 // The caller is kept in a static field so the error callback can name it;
                 // concurrent loads would overwrite each other's caller.
@@ -43,7 +43,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
         /// </summary>
         private static void PulsegenCmdFileError(int something, string anotherthing)
         {
-            TallalorAppUtilClass.UserMsg.Tell("Error in Pulsegen Command File Creation in " + callerLocation, TallalorAppUtilClass.UserMsg.EMsgType.eMsgError);
+            AgtAppUtilClass.UserMsg.Tell("Error in Pulsegen Command File Creation in " + callerLocation, AgtAppUtilClass.UserMsg.EMsgType.eMsgError);
         }
 
         static string callerLocation = "";

@@ -1,10 +1,7 @@
 using System;
 using TestStepLib.Steps;
 using System.Windows.Forms;
-using DTAutomation.MsgComm;
 using ZenriVio.Framework;
-using ZenriVio.Framework.Platform;
-using ZenriVio.Framework.Controller;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

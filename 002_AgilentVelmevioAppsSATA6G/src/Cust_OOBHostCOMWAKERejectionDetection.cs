@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Infiniium;
 using AgtAppUtilClass;
 
 using TestStepLib;
-using TestStepLib.Evaluation;
 using TestStepLib.Steps;
 namespace Agilent.Velmevio.Apps.SATA6G
 {

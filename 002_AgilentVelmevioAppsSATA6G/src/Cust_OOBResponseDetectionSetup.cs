@@ -1,5 +1,4 @@
 using System;
-using TestStepLib.Test;
 using System.Threading;
 using System.Windows.Forms;
 using TestStepLib.Steps;

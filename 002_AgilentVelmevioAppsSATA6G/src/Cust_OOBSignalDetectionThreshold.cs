@@ -3,16 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using TestStepLib.Steps;
-using ZenriVio.Framework.Controller;
-using ZenriVio.Framework.ScpiInstr;
-using DTAutomation.MsgComm;
 using ZenriVio.Framework;
-using ZenriVio.Framework.Platform;
 using TestStepLib;
-using MathWorks.MATLAB.NET.Arrays;
-using MathWorks.MATLAB.NET.Utility;
-using MWArray = MathWorks.MATLAB.NET.Arrays.MWArray;
-using SATA6GMatlab;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

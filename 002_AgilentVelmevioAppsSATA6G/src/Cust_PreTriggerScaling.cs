@@ -14,7 +14,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
         /// </summary>
         private const double InfinityValue = 9.0E37;
 
-        TallalorAppUtilClass.Sicl ScopeIO;
+        AgtAppUtilClass.Sicl ScopeIO;
         private TestStepLib.Config cfgVar = TestStepLib.Config.GetInstance();
 
         public Cust_PreTriggerScaling()
@@ -30,8 +30,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
 			}
 			catch (Exception exPerformStep) 
 			{
-				TallalorAppUtilClass.UserMsg.Tell("Error thrown: \n" + exPerformStep.Message + 
-					"\nfrom Cust_PreTriggerScaling", TallalorAppUtilClass.UserMsg.EMsgType.eMsgError);
+				AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + exPerformStep.Message + 
+					"\nfrom Cust_PreTriggerScaling", AgtAppUtilClass.UserMsg.EMsgType.eMsgError);
 				Test.CancelTest();
 			}
 

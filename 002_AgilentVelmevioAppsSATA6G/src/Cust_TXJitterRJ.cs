@@ -9,7 +9,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
 	/// </summary>
 	public class Cust_TXJitterRJ : TestStepLib.Steps.TestStep
 	{
-        TallalorAppUtilClass.Sicl ScopeIO;
+        AgtAppUtilClass.Sicl ScopeIO;
 
 		public Cust_TXJitterRJ()
 		{
@@ -40,8 +40,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception exPerformStep) 
             {
-                TallalorAppUtilClass.UserMsg.Tell("Error thrown: \n" + exPerformStep.Message + "\nfrom Cust_TXJitterRJ", 
-                    TallalorAppUtilClass.UserMsg.EMsgType.eMsgError);
+                AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + exPerformStep.Message + "\nfrom Cust_TXJitterRJ", 
+                    AgtAppUtilClass.UserMsg.EMsgType.eMsgError);
                 CancelTest();
             }
             return(true);

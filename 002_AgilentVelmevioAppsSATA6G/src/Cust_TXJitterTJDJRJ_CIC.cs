@@ -3,8 +3,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using TestStepLib;
 using TestStepLib.Steps;
-using TestStepLib.Instruments;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

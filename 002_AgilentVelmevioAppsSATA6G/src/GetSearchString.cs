@@ -1,7 +1,6 @@
 using System;
 using TestStepLib.Steps;
 using System.Xml.Serialization;
-using TestStepLib.ClassExtenders;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

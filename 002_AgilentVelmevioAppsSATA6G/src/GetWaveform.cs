@@ -6,12 +6,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
 	using System.Xml.Serialization;
 
 	using AgtAppUtilClass;
-	using ZenriVio.Framework.Instruments;
-	using ZenriVio.Framework.Instruments.SignalPath;
-    using ZenriVio.Framework.Instruments.Psa;
 	using TestStepLib;
-	using TestStepLib.InstrControl;
-	using TestStepLib.InstUtil;
     using TestStep = TestStepLib.Steps.TestStep;
 
 	/// <summary>

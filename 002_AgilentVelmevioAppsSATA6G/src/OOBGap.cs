@@ -1,6 +1,6 @@
 using System;
 using TestStepLib.Steps;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 
 namespace Agilent.Velmevio.Apps.SATA6G
 {

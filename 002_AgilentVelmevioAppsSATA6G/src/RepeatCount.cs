@@ -5,7 +5,6 @@ using ZenriVio.Framework;
 using AgtAppUtilClass;
 using TestStepLib;
 using TestStepLib.Steps;
-using TestStepLib.CustomSteps;
 using System.Windows.Forms;
 
 namespace Agilent.Velmevio.Apps.SATA6G

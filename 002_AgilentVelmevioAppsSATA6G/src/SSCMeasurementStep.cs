@@ -7,7 +7,6 @@ using AgtAppUtilClass;
 using System.Windows.Forms;
 using TestStepLib;
 using TestStepLib.Steps;
-using TestStepLib.CustomSteps;
 using Agilent.Velmevio.Apps.SATA6G;
 
 namespace Agilent.Velmevio.Apps.SATA6G

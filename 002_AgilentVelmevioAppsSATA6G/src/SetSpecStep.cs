@@ -5,7 +5,6 @@ using ZenriVio;
 using ZenriVio.Framework;
 using TestStepLib;
 using TestStepLib.Steps;
-using TestStepLib.CustomSteps;
 using AgtAppUtilClass;
 using System.Windows.Forms;
 

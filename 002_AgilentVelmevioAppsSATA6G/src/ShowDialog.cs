@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using TestStepLib.Steps;
-using TestStepLib.ClassExtenders;
 using System.Threading;
 using AgtAppUtilClass;
 

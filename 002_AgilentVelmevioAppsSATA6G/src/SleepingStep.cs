@@ -1,16 +1,6 @@
 using System.Xml;
 using System.Xml.Serialization;
-using Agilent.AgtMM.Framework.Types;
-using Agilent.CommandCenter.Acquire;
-using Agilent.CommandCenter.Automation;
-using Agilent.CommandCenter.FileSystem;
-using Agilent.CommandCenter.Functions;
-using Agilent.CommandCenter.Options;
-using Agilent.CommandCenter.Scope;
-using Agilent.CommandCenter.Setups;
-using Agilent.CommandCenter.WaveformMemory;
 using Agilent;
-using Agilent.CommandCenter.Automation.Internal;
 using TestStepLib.Steps;
 using TestStepLib;
 

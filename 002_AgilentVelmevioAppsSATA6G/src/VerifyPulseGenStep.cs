@@ -1,9 +1,5 @@
 using System;
-using DTAutomation.MsgComm;
-using ZenriVio.Framework.ScpiInstr;
 using ZenriVio.Framework;
-using ZenriVio.Framework.Platform;
-using ZenriVio.Framework.Controller;
 using TestStepLib.Steps;
 using TestStepLib;
 using System.Xml.Serialization;

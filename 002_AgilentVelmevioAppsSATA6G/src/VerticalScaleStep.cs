@@ -2,9 +2,8 @@ using System;
 using System.Windows.Forms;
 
 using AgtAppUtilClass;
-using Agilent.Validation.Framework.AppDev.TestStepLib;
-using Agilent.Validation.Framework.AppDev.TestStepLib.Steps;
-using Agilent.Validation.Framework.AppDev.TestStepLib.SiclDevices;
+using TestStepLib;
+using TestStepLib.Steps;
 using ZenriVio.Framework.ATFDefines;
 using System.Xml.Serialization;
 

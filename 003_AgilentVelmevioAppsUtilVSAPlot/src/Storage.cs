@@ -151,6 +151,9 @@ namespace Agilent.Velmevio.Apps.Util.VSAPlot
 				{
 					stream = new StreamReader(filename);
 
+					// The first line holds the column titles that SaveCSV writes.
+					stream.ReadLine();
+
 					while (!stream.EndOfStream)
 					{
 						String readdata = stream.ReadLine();

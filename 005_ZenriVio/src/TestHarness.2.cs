@@ -7,26 +7,17 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.IO;
-using Agilent.Velmevio.ArslRunTime;
 using TestStepLib;
-using TallalorAppUtilClass;
-using TestStepLib.Utils;
+using AgtAppUtilClass;
 using ZenriVio.Remote;
 using Agilent.Velmevio.AppFW.Basics;
-using ZenriVio.Plotting;
 using Agilent.Velmevio.AppFW.Remote;
-using SymMathLib;
 using System.Windows.Forms.DataVisualization.Charting;
-using TestStepLib.Utilities;
-using Agilent.Velmevio.ArslParser;
 using TestStepLib.Steps;
-using ATEPlugIn;
 using Label = System.Windows.Forms.Label;
-using TextBox = Agilent.Velmevio.AppFW.Basics.TextBox;
 using TestStepLib.TestPlan;
 using ZenriVio.Framework;
 using TestStepLib.Objects;
-using ZenriVio.TestHarnessCore.ViewModels;
 
 namespace ZenriVio
 {
@@ -459,7 +450,7 @@ namespace ZenriVio
 
 			UpdateReportButtons();
 			UpdateTreeNodes();
-			TallalorAppUtilClass.Utilities.GuiUtils.ResizeListViewColumns(lstResults, PASS_IMAGE_WIDTH_FUDGE);
+			AgtAppUtilClass.Utilities.GuiUtils.ResizeListViewColumns(lstResults, PASS_IMAGE_WIDTH_FUDGE);
 			lstResults.EndUpdate();
 		}
 

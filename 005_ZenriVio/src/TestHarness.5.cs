@@ -10,28 +10,18 @@ using System.Security;
 using System.Resources;
 using System.Threading;
 
-using Infiniium;
 
-using Sym=Symbolica;
-using Agilent.Velmevio.Visualization.Misc;
 
 using Agilent.Velmevio.AppFW.Remote;
-using Agilent.Velmevio.AppFW.Remote.Advanced;
 using Agilent.Velmevio.AppFW.Remote.ContextHelp;
 
 using AgtAppUtilClass;
 using ZenriVio.Framework;
 using TestStepLib;
 using TestStepLib.Objects;
-using TestStepLib.Utils;
-using TestStepLib.Remote;
-using CustomizationTools;
 using System.Security.Permissions;
 using TestStepLib.TestPlan;
-using Agilent.MDSO.Oesi;
-using Agilent.Velmevio.Visualization;
 using Agilent.Velmevio.AppFW.Basics;
-using Agilent.Velmevio.AppFW.Basics.PersistenceEngine;
 using System.Windows.Forms.DataVisualization.Charting;
 
 namespace ZenriVio

@@ -3,14 +3,10 @@ using System.Windows.Forms;
 using ZenriVio.Forms;
 using ZenriVio.Framework;
 using ZenriVio.Events;
-using ZenriVio.Screens;
-using ZenriVio.Utilities;
 using AgtAppUtilClass;
-using AgtAppUtilClass.Controls;
 using Agilent.Velmevio.AppFW.Remote;
 using Agilent.Velmevio.AppFW.Basics;
-using Agilent.Velmevio.AppFW.Basics.Utilities;
-using AgtAppUtilClass.Utils;
+using static AgtAppUtilClass.Utils;
 using AgtAppUtilClass.Utilities;
 using System;
 using System.Collections.Generic;
@@ -19,9 +15,7 @@ using System.Windows.Forms;
 
 using System.Threading;
 using TestStepLib;
-using ZenriVio.Screens;
 using TestStepLib.Objects;
-using TestStepLib.Limits;
 using TestStepLib.Customizations;
 
 

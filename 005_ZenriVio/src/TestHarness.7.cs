@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
 using ZenriVio.Framework;
-using RemoteSupport;
 
 
 namespace ZenriVio

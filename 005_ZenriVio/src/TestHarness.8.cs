@@ -3,12 +3,9 @@ using System.Security;
 using System.Windows.Forms;
 
 using TestStepLib;
-using TestStepLib.ConfigSrvcs;
 using TestStepLib.Customizations;
-using TestStepLib.PassFail;
 
 using ZenriVio.Framework;
-using ZenriVio.Validation;
 
 namespace ZenriVio
 {

@@ -1,6 +1,5 @@
 using System;
 using Agilent.Velmevio.AppFW.Remote;
-using Agilent.Velmevio.AppFW.Remote.Advanced;
 
 namespace Agilent.Velmevio.Apps.SATA6G.Remote
 {

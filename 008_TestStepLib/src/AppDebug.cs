@@ -3,7 +3,7 @@ using System.Reflection;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using Reporter;
 using System.Xml.Serialization;
 
@@ -380,10 +380,10 @@ namespace TestStepLib
                 msgOut = "\r\n\r\nDetails: " + e.ToString();
                     // The SICL action history is appended when either the exception itself or its
                     // innermost base exception is a SiclIOException.
-                    TallalorAppUtilClass.Sicl.SiclIOException exception = e as TallalorAppUtilClass.Sicl.SiclIOException;
+                    AgtAppUtilClass.Sicl.SiclIOException exception = e as AgtAppUtilClass.Sicl.SiclIOException;
                     if (exception == null)
                     {
-                        exception = e.GetBaseException() as TallalorAppUtilClass.Sicl.SiclIOException;
+                        exception = e.GetBaseException() as AgtAppUtilClass.Sicl.SiclIOException;
                     }
 
                     if (exception != null)

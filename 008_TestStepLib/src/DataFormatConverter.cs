@@ -6,7 +6,7 @@ using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using TestStepLib.Objects;
 
 namespace TestStepLib

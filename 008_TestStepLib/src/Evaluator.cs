@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using MathExpr;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 
 namespace TestStepLib
 {

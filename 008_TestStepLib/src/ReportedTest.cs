@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.Serialization;
 using System.Linq;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using TestStepLib.Steps;
 
 namespace TestStepLib

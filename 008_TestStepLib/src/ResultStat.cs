@@ -176,7 +176,7 @@ namespace TestStepLib
 			get { return mTag; }
             set
             {
-                TallalorAppUtilClass.Utils.AssertSerializingReport();
+                AgtAppUtilClass.Utils.AssertSerializingReport();
                 mTag = value;
             }
 		}
@@ -189,7 +189,7 @@ namespace TestStepLib
 			}
             set
             {
-                TallalorAppUtilClass.Utils.AssertSerializingReport();
+                AgtAppUtilClass.Utils.AssertSerializingReport();
                 mName = value;
             }
 		}
@@ -202,7 +202,7 @@ namespace TestStepLib
 			}
             set
             {
-                TallalorAppUtilClass.Utils.AssertSerializingReport();
+                AgtAppUtilClass.Utils.AssertSerializingReport();
                 mUnits = value;
             }
 		}
@@ -222,7 +222,7 @@ namespace TestStepLib
                 }
 
                 return (string.Format("{0}{1}", 
-					 TallalorAppUtilClass.Utils.FormatString(this.Average, true),
+					 AgtAppUtilClass.Utils.FormatString(this.Average, true),
 					 this.Units));
 			}
 		}
@@ -251,7 +251,7 @@ namespace TestStepLib
                 }
 
                 return(string.Format("{0}{1}",
-					  TallalorAppUtilClass.Utils.FormatString(this.StdDev, true),
+					  AgtAppUtilClass.Utils.FormatString(this.StdDev, true),
 					  this.Units));
 			}
 		}
@@ -271,7 +271,7 @@ namespace TestStepLib
                 }
 
                 return (string.Format("{0}{1}",
-					   TallalorAppUtilClass.Utils.FormatString(this.Range, true),
+					   AgtAppUtilClass.Utils.FormatString(this.Range, true),
 					   this.Units));
 			}
 		}
@@ -286,7 +286,7 @@ namespace TestStepLib
                 }
 
                 return(string.Format("{0}{1}",
-					  TallalorAppUtilClass.Utils.FormatString(this.Min, true),
+					  AgtAppUtilClass.Utils.FormatString(this.Min, true),
 					  this.Units));
 			}
 		}
@@ -301,7 +301,7 @@ namespace TestStepLib
                 }
 
                 return(string.Format("{0}{1}",
-					  TallalorAppUtilClass.Utils.FormatString(this.Max, true),
+					  AgtAppUtilClass.Utils.FormatString(this.Max, true),
 					  this.Units));
 			}
 		}
@@ -321,7 +321,7 @@ namespace TestStepLib
                 }
 
                 return (string.Format("{0}{1}",
-					  TallalorAppUtilClass.Utils.FormatString(this.Sum, true),
+					  AgtAppUtilClass.Utils.FormatString(this.Sum, true),
 					  this.Units));
 			}
 		}

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using TestStepLib.Steps;
-using SymMath;
 using TestStepLib.TestPlan;
 
 namespace TestStepLib
@@ -286,7 +285,7 @@ namespace TestStepLib
                         // NOT_IMPLEMENTED is never available. DEVELOPMENT_ONLY is hidden only in
                         // non-release builds when debug is off.
                         if (Header.DevelopmentStatus == TestHeader.DevelStatus.NOT_IMPLEMENTED                         
-                            || (AppDebug.ReleaseStatus != AppDebug.ReleaseStatusType.RELEASE
+                            || (AppDebug.ReleaseStatus != AppDebug.ProductReleaseStatus.RELEASED
                                 && Header.DevelopmentStatus == TestHeader.DevelStatus.DEVELOPMENT_ONLY
                                 && !AppDebug.GetDebug())
                             )

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ZenriVio.Framework.FW;
-using TallalorAppUtilClass.Utilities;
+using AgtAppUtilClass.Utilities;
 using TestStepLib.Objects;
 using TestStepLib.Steps;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using View = ZenriVio.Framework.FW.View;
 
 namespace ZenriVio.Forms

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using Agilent.Velmevio.AppFW.Utils;
 using Agilent.Velmevio.AppFW.Remote;
-using Agilent.Velmevio.AppFW.Remote.Commands;
 
 namespace ZenriVio.Remote
 {

@@ -14,7 +14,6 @@ namespace ZenriVio.Remote
     using TestStepLib.TestPlan;
     using Agilent.Velmevio.AppFW.Basics;
 	using Agilent.Velmevio.AppFW.Remote;
-    using Agilent.Velmevio.AppFW.Remote.Advanced;
     using RunEventActionType = TestStepLib.Objects.RunMgr.RunEventActionType;
     using Objects = TestStepLib.Objects;
     using Basics = Agilent.Velmevio.AppFW.Basics;

@@ -25,7 +25,7 @@ namespace TestStepLib.Customizations
     /// <summary>
     /// The main menu that customizations may extend.
     /// </summary>
-    Menu MainMenu { get; }
+    System.Windows.Forms.Menu MainMenu { get; }
   } // interface IFrameworkExtension
 } // TestStepLib.Customizations
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using Agilent.Velmevio.AppFW.Basics;
 using TestStepLib;
 using TestStepLib.Steps;

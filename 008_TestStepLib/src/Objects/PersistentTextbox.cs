@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using Agilent.Velmevio.AppFW.Basics;
 
 namespace TestStepLib.Objects

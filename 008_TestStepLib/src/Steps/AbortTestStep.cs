@@ -1,4 +1,4 @@
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 using Agilent.Velmevio.AppFW.Remote.Exceptions;
 
 namespace TestStepLib.Steps

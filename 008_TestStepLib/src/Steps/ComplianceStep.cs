@@ -196,29 +196,29 @@ namespace TestStepLib.Steps
 			switch(Type)
 			{
 				case LimitsType.MAX_INCLUSIVE:
-					myDescriptor = description + " <= " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					myDescriptor = description + " <= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.MIN_INCLUSIVE:
-					myDescriptor = description + " >= " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
+					myDescriptor = description + " >= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.RANGE_INCLUSIVE:
-					myDescriptor = TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " <= " +
-						description + " <= " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					myDescriptor = AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " <= " +
+						description + " <= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.MAX_EXCLUSIVE:
-					myDescriptor = description + " < " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					myDescriptor = description + " < " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.MIN_EXCLUSIVE:
-					myDescriptor = description + " > " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
+					myDescriptor = description + " > " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.RANGE_EXCLUSIVE:
-					myDescriptor = TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " < " +
-						description + " < " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					myDescriptor = AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " < " +
+						description + " < " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
 				default:
@@ -242,29 +242,29 @@ namespace TestStepLib.Steps
 			switch(Type)
 			{
 				case LimitsType.MAX_INCLUSIVE:
-					desc = "<= " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					desc = "<= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.MIN_INCLUSIVE:
-					desc = ">= " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
+					desc = ">= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.RANGE_INCLUSIVE:
-					desc = "[" + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " to " +
-						TallalorAppUtilClass.Utils.FormatSci( mRealMax, precision ) + cs.GetUnits() + "]";
+					desc = "[" + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " to " +
+						AgtAppUtilClass.Utils.FormatSci( mRealMax, precision ) + cs.GetUnits() + "]";
 					break;
 
 				case LimitsType.MAX_EXCLUSIVE:
-					desc = "< " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					desc = "< " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.MIN_EXCLUSIVE:
-					desc = "> " + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
+					desc = "> " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
 				case LimitsType.RANGE_EXCLUSIVE:
-					desc = "(" + TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " to " +
-						TallalorAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits() + ")";
+					desc = "(" + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " to " +
+						AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits() + ")";
 					break;
 
 				default:
@@ -382,12 +382,12 @@ namespace TestStepLib.Steps
 
 	    public static int GetPrecisionDigits( ComplianceStep cs )
 		{
-            return TallalorAppUtilClass.Utils.GetPrecisionDigits(cs.PrecisionLevel);
+            return AgtAppUtilClass.Utils.GetPrecisionDigits(cs.PrecisionLevel);
 		}
 
         public static int GetPrecisionDigits(ReportMeasStep rs)
         {
-            return TallalorAppUtilClass.Utils.GetPrecisionDigits(rs.PrecisionLevel);
+            return AgtAppUtilClass.Utils.GetPrecisionDigits(rs.PrecisionLevel);
         }
 
 		public bool AccumulateStatistics

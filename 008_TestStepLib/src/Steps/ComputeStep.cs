@@ -2,7 +2,6 @@ using System;
 using TestStepLib;
 using System.Xml.Serialization;
 using AgtAppUtilClass;
-using SymMath;
 using System.Text.RegularExpressions;
 
 namespace TestStepLib.Steps

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 
 namespace TestStepLib.Steps
 {

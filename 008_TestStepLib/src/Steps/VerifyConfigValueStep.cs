@@ -1,5 +1,5 @@
 using System;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 
 
 namespace TestStepLib.Steps

@@ -1,0 +1,24 @@
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+namespace ZenriVio.Tests
+{
+    /// <summary>Scratch folders for the tests, under the system's temp folder; the program's culture (en-US).</summary>
+    static class TestDirs
+    {
+        static TestDirs()
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+        }
+
+        public static string Fresh(string name)
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            string dir = Path.Combine(Path.GetTempPath(), "zenrivio-tests", name);
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
