@@ -65,6 +65,9 @@ namespace Agilent.Velmevio.Apps.SATA6G
             InitiateSATAUDFOptions();
             mCheckScopeCapabilities();
             SetConfigureVariables();
+            // There is no GAC to install MWArray.dll into outside Windows.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return;
             Publish pub = new Publish();
             // The MWArray.dll location depends on the scope frame version, so the GAC install uses
             // the path that matches the frame.

@@ -174,9 +174,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             {
                 if (j > 0)
                     freqsString += ","; //to create one line list of freqs separated by commas
-                // Uses the index of the entry within freqs, not the FFT point index i, to look up
-                // the frequency.
-                measValue = FFTHoriztonalArray[freqs.IndexOf(i)];
+                measValue = FFTHoriztonalArray[i];
                 measValue = measValue * 1E-09;
                 roundFreq = String.Format("{0:0.00000G}", measValue);
                 freqsString += roundFreq;

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Agilent;
 using TestStepLib.Steps;
 using TestStepLib;
 

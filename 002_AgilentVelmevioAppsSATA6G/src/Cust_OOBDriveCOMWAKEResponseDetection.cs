@@ -167,7 +167,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                     // The previous and current trigger edges bound the pulse that the COMINIT and
                     // COMWAKE signals on this screen must fall inside.
                     DutTriggerPreviousEdge = DutTriggerCurrentEdge;
-                    DutTriggerCurrentEdge = System.Convert.ToDouble(ScopeIO.Query(":MEASure:TVOLt? 0," + triggerPolarity + "," + runningTriggerEdgeCounter + ",CHAN4"));
+                    DutTriggerCurrentEdge = System.Convert.ToDouble(ScopeIO.Query(":MEASure:TVOLt? 0," + triggerPolarity + runningTriggerEdgeCounter + ",CHAN4"));
                     triggerPulse[totalTriggerEdgeCounter] = new TriggerPulse(DutTriggerPreviousEdge, DutTriggerCurrentEdge, runningEdgeCounter, triggerPulseTimeTarget);
                     ScopeIO.Output(":MARKer:X2Y2source CHAN4");
                     ScopeIO.Output(":MARKER:Y1POSITION " + 0);

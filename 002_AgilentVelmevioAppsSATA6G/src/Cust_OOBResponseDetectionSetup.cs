@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using static TestStepLib.Test;
 using TestStepLib.Steps;
 using ZenriVio.Framework;
 namespace Agilent.Velmevio.Apps.SATA6G

@@ -23,9 +23,9 @@ namespace Agilent.Velmevio.Apps.SATA6G
         private double debugResponseStartVolt;
         private double debugRejectStartVolt;
         private Cust_OOBResponseDetectionSetup cust_OOBResponseDetectionSetup;
-        private Cust_OOBDriveHostCOMINITResponseDetection cust_OOBDriveHostCOMINITResponseDetection;
+        private Cust_OOBDriveCOMWAKEResponseDetection cust_OOBDriveHostCOMINITResponseDetection;
         private Cust_OOBDriveHostASRCOMINITRejectionDetection cust_OOBDriveHostASRCOMINITRejectionDetection;
-        private Cust_OOBHostASRCOMINITResponseDetection cust_OOBHostASRCOMINITResponseDetection;
+        private Cust_OOBHostASRCOMWAKEResponseDetection cust_OOBHostASRCOMINITResponseDetection;
         private Cust_OOBGapVThreshDetectionManualTest cust_OOBGapVThreshDetectionManualTest;
 
         [XmlAttribute]
@@ -235,14 +235,14 @@ namespace Agilent.Velmevio.Apps.SATA6G
                         {
                             // For hosts, the stimulus name passed in differs from the one used for
                             // the drive case.
-                            cust_OOBHostASRCOMINITResponseDetection = new Cust_OOBHostASRCOMINITResponseDetection("ALTERNATE");
+                            cust_OOBHostASRCOMINITResponseDetection = new Cust_OOBHostASRCOMWAKEResponseDetection("ALTERNATE");
                             cust_OOBHostASRCOMINITResponseDetection.SetObjRefs(Evaluator, Test);
                             cust_OOBHostASRCOMINITResponseDetection.ImplementPerformStep();
                             OOBResponseRejectStatus = cust_OOBHostASRCOMINITResponseDetection.OOBResponseStatus;
                         }
                         else
                         {
-                            cust_OOBDriveHostCOMINITResponseDetection = new Cust_OOBDriveHostCOMINITResponseDetection("COMWAKE");
+                            cust_OOBDriveHostCOMINITResponseDetection = new Cust_OOBDriveCOMWAKEResponseDetection("COMWAKE");
                             cust_OOBDriveHostCOMINITResponseDetection.SetObjRefs(Evaluator, Test);
                             cust_OOBDriveHostCOMINITResponseDetection.ImplementPerformStep();
                             OOBResponseRejectStatus = cust_OOBDriveHostCOMINITResponseDetection.OOBResponseStatus;
@@ -274,7 +274,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                 {
                     if (responseReject.ToUpper() == "RESPONSE")
                     {
-                        cust_OOBDriveHostCOMINITResponseDetection = new Cust_OOBDriveHostCOMINITResponseDetection("COMINIT");
+                        cust_OOBDriveHostCOMINITResponseDetection = new Cust_OOBDriveCOMWAKEResponseDetection("COMINIT");
                         cust_OOBDriveHostCOMINITResponseDetection.SetObjRefs(Evaluator, Test);
                         cust_OOBDriveHostCOMINITResponseDetection.ImplementPerformStep();
                         OOBResponseRejectStatus = cust_OOBDriveHostCOMINITResponseDetection.OOBResponseStatus;

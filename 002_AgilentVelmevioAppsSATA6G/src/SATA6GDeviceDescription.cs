@@ -1206,6 +1206,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
         /// </summary>
         private int[] mRemoveDeepMemoryTests(int[] tests)
         {
+            // A combination with no filter entry stays null for the caller's check.
+            if (tests == null) return null;
             ArrayList deepMemTests = new ArrayList(mDeepMemoryTests);
             ArrayList tmp = new ArrayList(tests);
             foreach (int num in tests) {

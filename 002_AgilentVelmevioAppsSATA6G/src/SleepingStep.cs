@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using Agilent;
 using TestStepLib.Steps;
 using TestStepLib;
 

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using AgtAppUtilClass;
 using TestStepLib;
 using TestStepLib.Steps;
+using ZenriVio.Framework;
 using ZenriVio.Framework.ATFDefines;
 using System.Xml.Serialization;
 

@@ -331,7 +331,7 @@ namespace ZenriVio
 				{
 					picImage.Dispose();
 				}
-                Settings settings = Settings.GetInstance();
+                TestStepLib.Settings settings = TestStepLib.Settings.GetInstance();
                 // Since mFilename is fully resolved in paths.ini file, it may not be relative to 
                 // the ProjectDir.  To handle this, call AgtAppUtilClass.Utils.GetFile() to return
                 // the file specified by mFilename if it exists, or try to find ProjectDir + mFilename

@@ -443,11 +443,11 @@ namespace ZenriVio
                 {
                     switch (t.State)
                     {
-                        case Test.TestState.PASSED:
+                        case Test.TestState.PASS:
                             onePartiallyComplete = true;
                             onePassed = true;
                             break;
-                        case Test.TestState.ERROR:
+                        case Test.TestState.FAIL:
                             onePartiallyComplete = true;
                             oneFailed = true;
                             break;

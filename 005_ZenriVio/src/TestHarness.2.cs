@@ -359,7 +359,7 @@ namespace ZenriVio
 				string[] FormattedResults = new string[] {reportedTest.TestDescription.TestName, reportedTest.TrialSummary.SummaryActualValue, Margin, reportedTest.TestDescription.ShortTestDescriptor};
 				if (!reportedTest.IsHidden)
 				{
-					int stateImageIndex = TestImages.GetTestStateImage( reportedTest.TrialSummary.Pass ? TestStepLib.Test.TestState.Pass : TestStepLib.Test.TestState.Fail );
+					int stateImageIndex = TestImages.GetTestStateImage( reportedTest.TrialSummary.Pass ? TestStepLib.Test.TestState.PASS : TestStepLib.Test.TestState.FAIL );
 					
 					ListViewItem item = new ListViewItem(FormattedResults, stateImageIndex);
 

@@ -796,7 +796,7 @@ namespace ZenriVio
                         password = password + i;
                 }
 
-                UnicodeEncoding ue = new UnicodeEncoding();
+                System.Text.UnicodeEncoding ue = new System.Text.UnicodeEncoding();
                 byte[] key = ue.GetBytes(password);
                 fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 RijndaelManaged rm = new RijndaelManaged();

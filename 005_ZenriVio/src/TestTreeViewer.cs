@@ -720,7 +720,7 @@ namespace ZenriVio
                 case Test.TestState.TESTING:
                     ts = TestImages.TestStates.TESTING;
                     break;
-                case Test.TestState.NOT_TESTED:
+                case Test.TestState.UNTESTED:
                     ts = TestImages.TestStates.NOT_TESTED;
                     break;
             }
@@ -839,7 +839,7 @@ namespace ZenriVio
                 if (t == null)
                     return false;                
 
-                HasAnyResults = (t.State != Test.TestState.NOT_TESTED);
+                HasAnyResults = (t.State != Test.TestState.UNTESTED);
             }
             else
             {

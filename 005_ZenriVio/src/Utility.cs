@@ -311,7 +311,7 @@ namespace ZenriVio {
 					rt.TestDescription.TestName,
 					rt.TestDescription.ShortTestDescriptor,
 					rt.TrialSummary.SummaryActualValue};
-				int nImageIndex = TestImages.GetTestStateImage(rt.TrialSummary.Pass ? Test.TestState.Record : Test.TestState.Fail);
+				int nImageIndex = TestImages.GetTestStateImage(rt.TrialSummary.Pass ? Test.TestState.PASS : Test.TestState.FAIL);
 				ListViewItem item = new ListViewItem(names, nImageIndex);
 				item.UseItemStyleForSubItems = true;
 				item.Checked = rt.TrialSummary.Pass;
@@ -332,7 +332,7 @@ namespace ZenriVio {
 									   rt.TestDescription.TestName,
 									   rt.TestDescription.ShortTestDescriptor,
 									   crt.ActualValue};
-				int nImageIndex = TestImages.GetTestStateImage(crt.Passed ? Test.TestState.Record : Test.TestState.Fail);
+				int nImageIndex = TestImages.GetTestStateImage(crt.Passed ? Test.TestState.PASS : Test.TestState.FAIL);
 				ListViewItem pitem = new ListViewItem(pnames, nImageIndex);
 				pitem.UseItemStyleForSubItems = true;
 				pitem.Checked = crt.Passed;
