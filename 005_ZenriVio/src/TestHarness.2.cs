@@ -86,7 +86,7 @@ namespace ZenriVio
 			RemoteMgr.I.AddFwProperty("MarginHighlightingEnabled", Settings.GetInstance(), "MarginHighlightingEnabled");
 			RemoteMgr.I.AddFwProperty("MarginWarningLevel", Settings.GetInstance(), "MarginWarningLevel");
 			RemoteMgr.I.AddFwProperty("MarginCriticalLevel", Settings.GetInstance(), "MarginCriticalLevel");
-			RemoteMgr.I.AddFwProperty("NumTrialsShown", typeof(ComplianceReporter), "ViewFilterWorstNTrials");
+			RemoteMgr.I.AddFwProperty("NumTrialsShown", typeof(ComplianceReporter), "ViewFilterExtremeNTrials");
 			RemoteMgr.I.AddFwProperty("TrialOrderingScheme", typeof(ComplianceReporter), "TrialOrderingScheme");
 			RemoteMgr.I.AddFwProperty("TrialImagesShown", typeof(ComplianceReporter), "ViewFilterShowImages");
 			RemoteMgr.I.AddFwProperty("LoadTestSelectionWithProject", ProjectManager.Instance, "RestoreSavedTestSelection");

@@ -9,16 +9,17 @@ using System.Xml.XPath;
 using AgtAppUtilClass;
 using TestStepLib.Objects;
 
-namespace TestStepLib
+namespace TestStepLib.Transforms
 {
     public class DataFormatConverter
     {
         public enum Characteristic
         {
             Unknown,
-            Unusable,
-            NeedsConversion,
-            OK,
+            Invalid,
+            Stale,
+            CurrentFormat,
+            Compatible,
         }
 
         public class Characteristics
@@ -31,32 +32,38 @@ namespace TestStepLib
             public Characteristic TrialDetails { get { return mTrialDetails; } }
             public Characteristic TrialsWithFiles { get { return mTrialsWithFiles; } }
             /// <summary>
-            /// Precedence order is: all OK, then any Unusable, then any NeedsConversion. A mix of
-            /// OK and Unknown comes out as Unknown.
+            /// Precedence order is: all CurrentFormat, then any Invalid, then any Compatible (a
+            /// newer format), then any Stale. A mix of CurrentFormat and Unknown comes out as
+            /// Unknown.
             /// </summary>
             public Characteristic Overall
             {
                 get
                 {
-                    if (mDataFormat == Characteristic.OK
-                        && mTrialDetails == Characteristic.OK
-                        && mTrialsWithFiles == Characteristic.OK)
+                    if (mDataFormat == Characteristic.CurrentFormat
+                        && mTrialDetails == Characteristic.CurrentFormat
+                        && mTrialsWithFiles == Characteristic.CurrentFormat)
                     {
-                        return Characteristic.OK;
+                        return Characteristic.CurrentFormat;
                     }
 
-                    if (mDataFormat == Characteristic.Unusable
-                        || mTrialDetails == Characteristic.Unusable
-                        || mTrialsWithFiles == Characteristic.Unusable)
+                    if (mDataFormat == Characteristic.Invalid
+                        || mTrialDetails == Characteristic.Invalid
+                        || mTrialsWithFiles == Characteristic.Invalid)
                     {
-                        return Characteristic.Unusable;
+                        return Characteristic.Invalid;
                     }
 
-                    if (mDataFormat == Characteristic.NeedsConversion
-                        || mTrialDetails == Characteristic.NeedsConversion
-                        || mTrialsWithFiles == Characteristic.NeedsConversion)
+                    if (mDataFormat == Characteristic.Compatible)
                     {
-                        return Characteristic.NeedsConversion;
+                        return Characteristic.Compatible;
+                    }
+
+                    if (mDataFormat == Characteristic.Stale
+                        || mTrialDetails == Characteristic.Stale
+                        || mTrialsWithFiles == Characteristic.Stale)
+                    {
+                        return Characteristic.Stale;
                     }
 
                     return Characteristic.Unknown;
@@ -141,48 +148,85 @@ namespace TestStepLib
             switch (dataFormat)
             {
                 case eDataFormat.LegacyVersionDDR2CC:
-                    charFormat = DataFormatConverter.Characteristic.Unusable;
+                    charFormat = DataFormatConverter.Characteristic.Invalid;
                     break;
                 case eDataFormat.LegacyVersionNoTrials:
-                    charFormat = DataFormatConverter.Characteristic.NeedsConversion;
+                    charFormat = DataFormatConverter.Characteristic.Stale;
                     break;
                 case eDataFormat.LegacyVersionExplicitTrials:
-                    charFormat = DataFormatConverter.Characteristic.NeedsConversion;
+                    charFormat = DataFormatConverter.Characteristic.Stale;
                     break;
                 case eDataFormat.LegacyVersionEngineeringUnits:
-                    charFormat = DataFormatConverter.Characteristic.NeedsConversion;
+                    charFormat = DataFormatConverter.Characteristic.Stale;
                     break;
                 case eDataFormat.LegacyVersionMultiTrials:
-                    charFormat = DataFormatConverter.Characteristic.OK;
+                    charFormat = DataFormatConverter.Characteristic.CurrentFormat;
                     break;
                 default:
-                    throw new NotSupportedException("Specified project contains unknown data format.");
+                    // A format above the latest one known here was written by a newer version.
+                    charFormat = dataFormat > eDataFormat.LegacyVersionMultiTrials
+                        ? Characteristic.Compatible
+                        : throw new NotSupportedException("Specified project contains unknown data format.");
+                    break;
             }
             #endregion Data Format
 
             #region Trials With Files
-            Characteristic charTrialWithFiles = Characteristic.OK;
-            // Checked for every format, not only for OK, because it counts files on disk rather
+            Characteristic charTrialWithFiles = Characteristic.CurrentFormat;
+            // Checked for every format, not only for CurrentFormat, because it counts files on disk rather
             // than report contents.
             if (AteFileManager.Instance.MaxNumTrialsInFile(path) > ComplianceReporter.MaxTrialsToStoreFiles)
             {
-                charTrialWithFiles = Characteristic.NeedsConversion;
+                charTrialWithFiles = Characteristic.Stale;
             }
             #endregion Trials With Files
 
             #region Trial Details
             Characteristic charTrialDetails = Characteristic.Unknown;
             // Trial counts are read only from files already in MultiTrials format. Otherwise this
-            // stays Unknown, which does not affect Overall unless the other two are OK.
-            if (charFormat == Characteristic.OK)
+            // stays Unknown, which does not affect Overall unless the other two are CurrentFormat.
+            if (charFormat == Characteristic.CurrentFormat)
             {
                 int numTrials = Objects.XmlTransformToMultiTrials.MaxNumTrialsInReport(xmlDoc);
-                bool isOK = numTrials <= ComplianceReporter.NUM_WORST_TRIALS_TO_STORE;
-                charTrialDetails = isOK ? Characteristic.OK : Characteristic.NeedsConversion;
+                bool isOK = numTrials <= ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE;
+                charTrialDetails = isOK ? Characteristic.CurrentFormat : Characteristic.Stale;
             }
             #endregion Trial Details
 
             return new Characteristics(charFormat, charTrialDetails, charTrialWithFiles);
+        }
+
+        /// <summary>
+        /// The overall characteristic of a project's report.dat, with a message that tells what
+        /// a conversion would change.
+        /// </summary>
+        public static Characteristic GetDataCharacteristicsFromFile(string applicationName, string path, ref string message)
+        {
+            Characteristics c = GetDataCharacteristicsFromFile(applicationName, path);
+            List<string> changes = new List<string>();
+            if (c.DataFormat == Characteristic.Stale)
+                changes.Add("\t- results are upgraded to the current data format");
+            if (c.TrialDetails == Characteristic.Stale)
+                changes.Add(string.Format("\t- details are kept for the {0} extreme trials only", ComplianceReporter.NumExtremeTrialsToStore));
+            if (c.TrialsWithFiles == Characteristic.Stale)
+                changes.Add(string.Format("\t- files are kept for the {0} extreme trials only", ComplianceReporter.MaxTrialsToStoreFiles));
+            message = string.Join("\n", changes.ToArray());
+            return c.Overall;
+        }
+
+        /// <summary>
+        /// The worse of two characteristics: Invalid, then Compatible, then Unknown, then Stale,
+        /// then CurrentFormat.
+        /// </summary>
+        public static Characteristic CombineCharacteristics(Characteristic first, Characteristic second)
+        {
+            Characteristic[] order = { Characteristic.Invalid, Characteristic.Compatible, Characteristic.Unknown, Characteristic.Stale };
+            foreach (Characteristic c in order)
+            {
+                if (first == c || second == c)
+                    return c;
+            }
+            return Characteristic.CurrentFormat;
         }
 
         internal DataFormatConverter(ComplianceReporter complianceReporter)

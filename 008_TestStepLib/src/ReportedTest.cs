@@ -235,7 +235,7 @@ namespace TestStepLib
             /// <label>WorstTrial</label>
             public ReportedTestTrial GetWorstTrialResult()
             {
-                return mReportedTestTrials.GetWorstStoredTrialResult();
+                return mReportedTestTrials.GetExtremeStoredTrialResult();
             }
 
             /// <summary>
@@ -369,8 +369,8 @@ namespace TestStepLib
                 get
                 {
                     // Depends on a worst stored trial existing; with no stored trials this relies
-                    // on what GetWorstStoredTrialResult returns.
-                    return mReportedTestTrials.GetWorstStoredTrialResult().TrialNumOneBased;
+                    // on what GetExtremeStoredTrialResult returns.
+                    return mReportedTestTrials.GetExtremeStoredTrialResult().TrialNumOneBased;
                 }
                 set
                 {
@@ -525,7 +525,7 @@ namespace TestStepLib
         {
             get
             {
-                return ReportedTestTrials.GetWorstStoredTrialResult().HasImages;
+                return ReportedTestTrials.GetExtremeStoredTrialResult().HasImages;
             }
         }
 
@@ -621,9 +621,9 @@ namespace TestStepLib
             TrialSummaryTables.Clear();
             TrialSummaryTable tbl = TrialSummaryTable.CreateTrialSummaryTable(this);
             tbl.Name = "Overall Summary ";
-            // With ViewFilterWorstNTrials = 5 and 3 trials, this gives "Overall Summary + details
+            // With ViewFilterExtremeNTrials = 5 and 3 trials, this gives "Overall Summary + details
             // of worst 3 trials".
-            tbl.Name += string.Format("+ details of worst {0} trials", Math.Min(ComplianceReporter.ViewFilterWorstNTrials, TrialSummary.NumTrials));
+            tbl.Name += string.Format("+ details of worst {0} trials", Math.Min(ComplianceReporter.ViewFilterExtremeNTrials, TrialSummary.NumTrials));
             TrialSummaryTables.Add(tbl);
 
             IEnumerable<TrialSummaryTable> tbls = TrialSummaryTable.CreateTrialImageSummaryTables(this);
@@ -652,6 +652,26 @@ namespace TestStepLib
         public bool WillFilesBeSavedForThisTrial(double margin)
         {
             return mReportedTestTrials.WillFilesBeSavedForThisTrial(margin);
+        }
+
+        /// <summary>
+        /// The stored trial with this zero-based number, or a trial that stands for one whose
+        /// details were not kept (IsExtremeTrial false).
+        /// </summary>
+        public ReportedTestTrial GetTrial(long zeroBasedTrialNum)
+        {
+            foreach (ReportedTestTrial trial in mReportedTestTrials.mWorstTrialResults)
+            {
+                if (trial.TrialNum == zeroBasedTrialNum)
+                    return trial;
+            }
+            return new ReportedTestTrial(zeroBasedTrialNum, false);
+        }
+
+        /// <summary>The statistics hold more than one trial but only one trial is stored.</summary>
+        public bool HasMultipleTrialsOnly1Extreme
+        {
+            get { return mReportedTestTrials.NumTrials > 1 && mReportedTestTrials.NumStoredTrials == 1; }
         }
 
         public int GetItemId(string actualDescriptor)

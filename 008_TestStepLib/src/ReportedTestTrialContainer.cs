@@ -15,8 +15,8 @@ namespace TestStepLib
 
         public enum ResultSortingScheme
         {
-            Chronological,
-            WorstFirst
+            CHRONOLOGICAL,
+            EXTREME_FIRST
         }
 
         [System.Xml.Serialization.XmlArray("TrialResults")]
@@ -56,7 +56,7 @@ namespace TestStepLib
                 }
                 else
                 {
-                    return GetWorstStoredTrialResult().TrialNum;
+                    return GetExtremeStoredTrialResult().TrialNum;
                 }
             }
         }
@@ -65,7 +65,7 @@ namespace TestStepLib
             get
             {
                 string extra = (NumTrials > 1) ? String.Format(" (Worst of {0} Trials)", NumTrials) : "";
-                return GetWorstStoredTrialResult().SummaryActualDescriptor + extra;
+                return GetExtremeStoredTrialResult().SummaryActualDescriptor + extra;
             }
         }
 
@@ -93,7 +93,7 @@ namespace TestStepLib
         {
             get
             {
-                return GetWorstStoredTrialResult().SummaryPassed;
+                return GetExtremeStoredTrialResult().SummaryPassed;
             }
         }
 
@@ -101,14 +101,14 @@ namespace TestStepLib
         {
             get
             {
-                return GetWorstStoredTrialResult().SummaryActualValue;
+                return GetExtremeStoredTrialResult().SummaryActualValue;
             }
         }
         public bool SummaryPassed
         {
             get
             {
-                return GetWorstStoredTrialResult().SummaryPassed;
+                return GetExtremeStoredTrialResult().SummaryPassed;
             }
         }
 
@@ -234,7 +234,7 @@ namespace TestStepLib
                     }
                 }
 
-                TrimTestTrialList(ref mWorstTrialResults, ComplianceReporter.NumWorstTrialsToStore);
+                TrimTestTrialList(ref mWorstTrialResults, ComplianceReporter.NumExtremeTrialsToStore);
             }
         }
 
@@ -284,9 +284,9 @@ namespace TestStepLib
             }
 
             bool trialWorseThanBestTrial;
-            // Until NumWorstTrialsToStore trials are held, every trial is kept. After that, a
+            // Until NumExtremeTrialsToStore trials are held, every trial is kept. After that, a
             // trial is kept only if its margin is below the highest stored margin.
-            if (mWorstTrialResults.Count < ComplianceReporter.NumWorstTrialsToStore)
+            if (mWorstTrialResults.Count < ComplianceReporter.NumExtremeTrialsToStore)
             {
                 trialWorseThanBestTrial = true;    
             }
@@ -322,10 +322,10 @@ namespace TestStepLib
                 }
 
                 mWorstTrialResults.Sort( new ReportedTestTrialMarginComparer());
-                if (mWorstTrialResults.Count > ComplianceReporter.NumWorstTrialsToStore)
+                if (mWorstTrialResults.Count > ComplianceReporter.NumExtremeTrialsToStore)
                 {
                     // Only one trial is added per call, so removing one keeps the count within
-                    // NumWorstTrialsToStore.
+                    // NumExtremeTrialsToStore.
                     MRemoveLeastWorstStoredTrial();
                 }
 
@@ -339,6 +339,76 @@ namespace TestStepLib
 
             // Test plans can read this flag: 1.0 means this trial was kept.
             Evaluator.Instance.SetVar("Test_NewWorstTrial", trialWorseThanBestTrial ? "1.0" : "0.0");
+        }
+
+        /// <summary>
+        /// Removes a trial from the statistics and the store and numbers the later trials down by
+        /// one. When every trial is stored the statistics are rebuilt from them; otherwise the
+        /// stored trial's values are taken out (min and max stay), or only the counts when its
+        /// details were not kept.
+        /// </summary>
+        internal void DeleteTrial(long trialNum)
+        {
+            bool allStored = NumStoredTrials == NumTrials;
+            ReportedTestTrial trial = mWorstTrialResults.Find(t => t.TrialNum == trialNum);
+            if (trial != null)
+            {
+                DeleteGeneratedFiles(trial);
+                mWorstTrialResults.Remove(trial);
+            }
+            else
+            {
+                AteFileManager.Instance.DeleteFilesForTestIDTrial(TestID, trialNum);
+            }
+
+            if (allStored)
+            {
+                mClearStats();
+                foreach (ReportedTestTrial t in mWorstTrialResults)
+                    mAddTrialStats(t);
+            }
+            else if (trial != null)
+            {
+                mRemoveStat(mActualValueStats, trial.SummaryDoubleActualValue);
+                mRemoveStat(mMarginStats, trial.SummaryDoubleMargin);
+                foreach (ReportedTestTrialItem r in trial.ReportedTestTrialItems)
+                {
+                    ResultStat refS = r.IsSummaryReference && r.AccumulateStatistics ? (ResultStat)mReferenceStats[string.IsNullOrEmpty(r.DescriptorTag) ? r.ActualDescriptor : r.DescriptorTag] : null;
+                    if (refS != null)
+                        mRemoveStat(refS, r.DoubleActualValue);
+                }
+                if (!trial.SummaryPassed)
+                    mFailedTrialCount--;
+            }
+            else
+            {
+                mActualValueStats.mCount--;
+                mMarginStats.mCount--;
+            }
+
+            foreach (ReportedTestTrial t in mWorstTrialResults)
+            {
+                if (t.TrialNum > trialNum)
+                    t.TrialNum--;
+            }
+        }
+
+        private void mAddTrialStats(ReportedTestTrial testTrial)
+        {
+            mActualValueStats.SetUnits(testTrial.SummaryActualValueUnits);
+            mActualValueStats.AddStat(testTrial.SummaryDoubleActualValue);
+            mMarginStats.AddStat(testTrial.SummaryDoubleMargin);
+            foreach (ReportedTestTrialItem r in testTrial.ReportedTestTrialItems)
+                mAccumulateResultStat(r);
+            if (!testTrial.SummaryPassed)
+                mFailedTrialCount++;
+        }
+
+        private static void mRemoveStat(ResultStat stat, double value)
+        {
+            stat.mCount--;
+            stat.mSum -= value;
+            stat.mSumSq -= value * value;
         }
 
         private void DeleteGeneratedFiles(ReportedTestTrial reportedTestTrial)
@@ -367,12 +437,12 @@ namespace TestStepLib
             return mWorstTrialResults[mWorstTrialResults.Count - 1];
         }
 
-        public ReportedTestTrial GetWorstStoredTrialResult()
+        public ReportedTestTrial GetExtremeStoredTrialResult()
         {
             return mWorstTrialResults[0];
         }
 
-        public List<ReportedTestTrial> GetWorstStoredTrialResults(int numTrials)
+        public List<ReportedTestTrial> GetExtremeStoredTrialResults(int numTrials)
         {
             List<ReportedTestTrial> tempList = new List<ReportedTestTrial>();
             for (int i = 0; i < numTrials && i < mWorstTrialResults.Count; i++)
@@ -439,10 +509,10 @@ namespace TestStepLib
             IComparer<ReportedTestTrial> comparer;
             switch (ComplianceReporter.TrialOrderingScheme)
             {
-                case ResultSortingScheme.Chronological:
+                case ResultSortingScheme.CHRONOLOGICAL:
                     comparer =new  ReportedTestTrialChronologicalComparer();
                     break;
-                case ResultSortingScheme.WorstFirst:
+                case ResultSortingScheme.EXTREME_FIRST:
                     comparer = new ReportedTestTrialMarginComparer();
                     break;
                 default:
