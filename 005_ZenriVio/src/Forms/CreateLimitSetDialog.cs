@@ -186,6 +186,7 @@ namespace ZenriVio.Forms
             switch (mSelectedTestLimit.PassLimits.Type)
             {
                 case ComplianceLimits.LimitsType.Range:
+                case ComplianceLimits.LimitsType.RangeExclusive:
                 case ComplianceLimits.LimitsType.Abs:
                     {
                         // Range and Abs use both bounds, so empty ones are filled and written into

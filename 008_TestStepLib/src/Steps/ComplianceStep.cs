@@ -1,16 +1,18 @@
 using System;
+using System.Xml.Serialization;
 
 namespace TestStepLib.Steps
 {
 	//ComplianceLimits is a class used with ComplianceStep
-	public class ComplianceLimits
+	public partial class ComplianceLimits
 	{
-		//There are various types of limits that may be tested
-		public enum LimitsType {MAX_INCLUSIVE, RANGE_INCLUSIVE, MIN_INCLUSIVE,
-								MAX_EXCLUSIVE, RANGE_EXCLUSIVE, MIN_EXCLUSIVE};
+		//There are various types of limits that may be tested (the Abs types test Abs(value))
+		public enum LimitsType {[XmlEnum("MAX_INCLUSIVE")] LessThanOrEquals, [XmlEnum("RANGE_INCLUSIVE")] Range, [XmlEnum("MIN_INCLUSIVE")] GreaterThanOrEquals,
+								[XmlEnum("MAX_EXCLUSIVE")] LessThan, [XmlEnum("RANGE_EXCLUSIVE")] RangeExclusive, [XmlEnum("MIN_EXCLUSIVE")] GreaterThan,
+								Abs, AbsMax, AbsMaxOrEquals, NoLimit};
 
 		//This describes the type of limit testing to be performed
-		public LimitsType Type=LimitsType.MAX_INCLUSIVE;
+		public LimitsType Type=LimitsType.LessThanOrEquals;
 
 		//If this is true, takes the Abs(value) before testing.
 		public bool UseAbsoluteValue=false;
@@ -114,13 +116,13 @@ namespace TestStepLib.Steps
 				}
 
 			//Take the abs?
-			if(UseAbsoluteValue)
+			if(UseAbsoluteValue || IsAbsType())
 				theValue = Math.Abs(theValue);
 
 			//Test this for pass/fail.
-			switch(Type)
+			switch(mBaseType)
 			{
-				case LimitsType.MAX_INCLUSIVE:
+				case LimitsType.LessThanOrEquals:
 					passed = (theValue <= mRealMax);
 
                     // A zero limit would divide by zero, so a nominal, when given, is used as the
@@ -131,7 +133,7 @@ namespace TestStepLib.Steps
 				        Margin = ((mRealMax - theValue)/Math.Abs(mRealMax))*100;
 					break;
 
-				case LimitsType.MIN_INCLUSIVE:
+				case LimitsType.GreaterThanOrEquals:
 					passed = (theValue >= mRealMin);
 
                     if ((mRealMin == 0) && (mHasNominal))
@@ -140,7 +142,7 @@ namespace TestStepLib.Steps
 					    Margin = ((theValue - mRealMin)/Math.Abs(mRealMin))*100;
 					break;
 
-				case LimitsType.RANGE_INCLUSIVE:
+				case LimitsType.Range:
 					passed = ((theValue >= mRealMin) && (theValue <= mRealMax));
 					testMargin = e.DeltaMargin(theValue, mRealMin, mRealMax);
 					// Margin from the evaluator's distance to the bounds, as a percentage of the
@@ -148,7 +150,7 @@ namespace TestStepLib.Steps
 					Margin = testMargin / (mRealMax - mRealMin) * 100;
 					break;
 
-				case LimitsType.MAX_EXCLUSIVE:
+				case LimitsType.LessThan:
 					passed = (theValue < mRealMax);
 
                     if ((mRealMax == 0) && (mHasNominal))
@@ -157,7 +159,7 @@ namespace TestStepLib.Steps
 					    Margin = ((mRealMax - theValue)/Math.Abs(mRealMax))*100;
 					break;
 
-				case LimitsType.MIN_EXCLUSIVE:
+				case LimitsType.GreaterThan:
 					passed = (theValue > mRealMin);
 
                     if ((mRealMin == 0) && (mHasNominal))
@@ -166,10 +168,15 @@ namespace TestStepLib.Steps
 					    Margin = ((theValue - mRealMin)/Math.Abs(mRealMin))*100;
 					break;
 
-				case LimitsType.RANGE_EXCLUSIVE:
+				case LimitsType.RangeExclusive:
 					passed = ((theValue > mRealMin) && (theValue < mRealMax));
 					testMargin = e.DeltaMargin(theValue, mRealMin, mRealMax);
 					Margin = testMargin / (mRealMax - mRealMin) * 100;
+					break;
+
+				case LimitsType.NoLimit:
+					passed = true;
+					Margin = double.NaN;
 					break;
 
 				default:
@@ -188,37 +195,41 @@ namespace TestStepLib.Steps
             string myDescriptor;
 			string description="VALUE";
 
-			if(UseAbsoluteValue)
+			if(UseAbsoluteValue || IsAbsType())
 				description="|VALUE|";
 			
             int precision = ComplianceStep.GetPrecisionDigits(cs);
 
-			switch(Type)
+			switch(mBaseType)
 			{
-				case LimitsType.MAX_INCLUSIVE:
+				case LimitsType.LessThanOrEquals:
 					myDescriptor = description + " <= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.MIN_INCLUSIVE:
+				case LimitsType.GreaterThanOrEquals:
 					myDescriptor = description + " >= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.RANGE_INCLUSIVE:
+				case LimitsType.Range:
 					myDescriptor = AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " <= " +
 						description + " <= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.MAX_EXCLUSIVE:
+				case LimitsType.LessThan:
 					myDescriptor = description + " < " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.MIN_EXCLUSIVE:
+				case LimitsType.GreaterThan:
 					myDescriptor = description + " > " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.RANGE_EXCLUSIVE:
+				case LimitsType.RangeExclusive:
 					myDescriptor = AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " < " +
 						description + " < " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
+					break;
+
+				case LimitsType.NoLimit:
+					myDescriptor = description + " (no limit)";
 					break;
 
 				default:
@@ -239,32 +250,36 @@ namespace TestStepLib.Steps
 
 			int precision = ComplianceStep.GetPrecisionDigits(cs);
 
-			switch(Type)
+			switch(mBaseType)
 			{
-				case LimitsType.MAX_INCLUSIVE:
+				case LimitsType.LessThanOrEquals:
 					desc = "<= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.MIN_INCLUSIVE:
+				case LimitsType.GreaterThanOrEquals:
 					desc = ">= " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.RANGE_INCLUSIVE:
+				case LimitsType.Range:
 					desc = "[" + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " to " +
 						AgtAppUtilClass.Utils.FormatSci( mRealMax, precision ) + cs.GetUnits() + "]";
 					break;
 
-				case LimitsType.MAX_EXCLUSIVE:
+				case LimitsType.LessThan:
 					desc = "< " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.MIN_EXCLUSIVE:
+				case LimitsType.GreaterThan:
 					desc = "> " + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits();
 					break;
 
-				case LimitsType.RANGE_EXCLUSIVE:
+				case LimitsType.RangeExclusive:
 					desc = "(" + AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMin, precision ) + cs.GetUnits() + " to " +
 						AgtAppUtilClass.Utils.FormatSci( cs.UseEngineering, mRealMax, precision ) + cs.GetUnits() + ")";
+					break;
+
+				case LimitsType.NoLimit:
+					desc = "No Limit";
 					break;
 
 				default:
