@@ -236,6 +236,9 @@ namespace AgtAppUtilClass
             return data;
         }
 
+        /// <summary>Bytes of the current reply not read yet.</summary>
+        internal int PendingBytes { get { return mReply.Length - mReplyPosition; } }
+
         /// <summary>The session's last actions, one per line.</summary>
         internal string ActionHistoryText
         {

@@ -149,5 +149,23 @@ namespace ZenriVio.Tests
             Assert.Throws<FileNotFoundException>(() => Utils.GetObjectFromFile(typeof(int[]), dir, "none.xml"));
             Assert.Null(Utils.GetFile(dir, "none.xml"));
         }
+
+        [Fact]
+        public void DisablingAllButOneKeepsItsContainerEnabled()
+        {
+            Form form = new Form();
+            GroupBox group = new GroupBox();
+            Button keep = new Button(), other = new Button(), outside = new Button();
+            group.Controls.Add(keep);
+            group.Controls.Add(other);
+            form.Controls.Add(group);
+            form.Controls.Add(outside);
+
+            GuiUtils.DisableAllControlsExcept(form.Controls, new List<Control> { keep });
+            Assert.True(group.Enabled && keep.Enabled);
+            Assert.False(other.Enabled || outside.Enabled);
+            GuiUtils.EnableAllControls(form.Controls);
+            Assert.True(other.Enabled && outside.Enabled);
+        }
     }
 }
