@@ -97,26 +97,34 @@ public class AteDelegate
 	
 	public delegate DialogResult DialogResultForm(Form f);
 	
+	public delegate double DoubleString(string s);
+	
 	public delegate FileStream FileStreamString(string s);
 	
 	public delegate int[] IntArrayInt(int i);
 	public delegate int[] IntArrayVoid();
+	public delegate int IntVoid();
 	
 	public delegate long LongVoid();
 	
 	public delegate object ObjectObjectMethodInfoObjectArray(object o, MethodInfo mi, object[] oa);
 	public delegate object ObjectObjectPropertyInfo(object o, PropertyInfo pi);
+	public delegate object[] ObjectArrayString(string s);
+	public delegate object[] ObjectArray2Strings(string s1, string s2);
 	
 	public delegate string StringString(string s);
 	public delegate string StringVoid();
+	public delegate string[] StringArrayVoid();
 	
 	public delegate void Void2Strings(string s1, string s2);
 	public delegate void VoidBool(bool b);
 	public delegate void VoidBoolBool(bool b1, bool b2);
 	public delegate void VoidInt(int i);
+	public delegate void VoidIntString(int i, string s);
 	public delegate void VoidIntArray(int[] ia);
 	public delegate void VoidIntList(List<int> il);
 	public delegate void VoidLong(long l);
+	public delegate void VoidPropertyInfoObjectObject(PropertyInfo pi, object o1, object o2);
 	public delegate void VoidString(string s);
 	public delegate void VoidVoid();
 	
@@ -145,6 +153,11 @@ public class AteConstants : PublicAteConstants
 {
 	public readonly static string STR_ACCEPTS_USER_DEFINED_TEXT = "(Accepts user-defined text)";
 	public readonly static string STR_DOESNT_ACCEPT_USER_DEFINED_TEXT = "This configuration item does not accept user-defined values.";
+	// Names of the run repetitions and of the run event that RunMgr offers.
+	public readonly static string RUN_UNTIL_ONCE = "Once";
+	public readonly static string RUN_UNTIL_N_TIMES = "N Times";
+	public readonly static string RUN_UNTIL_MANUAL_STOP = "Manual Stop";
+	public readonly static string RUN_UNTIL_FAIL = "Fail";
 }
 #endregion
 
@@ -391,6 +404,7 @@ public class InternalSettingsMgr : IInternalSettings
 	private bool mNoScope;
     private bool mPrintAllConfigInfo;
 	private bool mInhibitScreenCapture;
+	private bool mDisableUserDefinedLimits;
 	
 	/// <summary>
 	/// This re-reads the file. Every line whose name is not a framework property shows a not-exist
@@ -513,6 +527,15 @@ public class InternalSettingsMgr : IInternalSettings
 	{
 	  get { return mNoScope; }
 	  internal set { mNoScope = value; }
+	}
+
+	/// <summary>
+	/// True when user-defined limit sets are turned off.
+	/// </summary>
+	public bool DisableUserDefinedLimits
+	{
+	  get { return mDisableUserDefinedLimits; }
+	  internal set { mDisableUserDefinedLimits = value; }
 	}
 
 #endregion

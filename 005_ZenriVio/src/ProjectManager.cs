@@ -496,7 +496,7 @@ namespace ZenriVio
                             if (projectLimitSet.IsValid)
                             {
                                 bool isOfficial = LimitModel.IsOfficial(projectLimitSet.Name);
-                                activateOptions.Type = isOfficial ? LimitSetType.Official : LimitSetType.Custom;
+                                activateOptions.Type = isOfficial ? LimitSetType.OFFICIAL : LimitSetType.FILE;
                                 // Official sets are activated by name. A custom set is activated
                                 // from the copy stored in the project directory.
                                 activateOptions.Name = isOfficial ? projectLimitSet.Name : LimitModel.ACTIVE_LIMITSET_STANDARD_FILENAME;

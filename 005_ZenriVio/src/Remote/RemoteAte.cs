@@ -18,6 +18,8 @@ namespace ZenriVio.Remote
     using Objects = TestStepLib.Objects;
     using Basics = Agilent.Velmevio.AppFW.Basics;
     using Agilent.Velmevio.AppFW.Remote.Exceptions;
+    using static Agilent.Velmevio.AppFW.Basics.AteType;
+    using TestInfo = Agilent.Velmevio.AppFW.Remote.TestInfo;
 
 	/// <summary>
 	/// 83490 Compliance Test Application Remote Programming Interface class. The interface implementing

@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.Remoting; //Need this for RemotingConfiguration.Configure in InitializeRemoting
 using Microsoft.Win32;
 using Agilent.Velmevio.AppFW.Basics;
+using static Agilent.Velmevio.AppFW.Basics.AteType;
 using Agilent.Velmevio.AppFW.Remote;
 using AgtAppUtilClass;
 
