@@ -3,7 +3,9 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
 using Agilent.Velmevio.AppFW.Remote;
+using Agilent.Velmevio.AppFW.Remote.ContextHelp;
 using Agilent.Velmevio.AppFW.Remote.Exceptions;
 using Agilent.Velmevio.Apps.SATA6G.Remote;
 using Xunit;
@@ -108,6 +110,34 @@ namespace ZenriVio.Tests
             new EmailInfo("a@b.com,c@d.com", "ate@b.com", "smtp.b.com").Validate();
             Assert.Throws<ArgumentException>(() => new EmailInfo("not an address", "ate@b.com", "smtp.b.com").Validate());
             Assert.Throws<ArgumentException>(() => new EmailInfo("a@b.com", "ate@b.com", " ").Validate());
+        }
+
+        [Fact]
+        public void TooltipsCarryTheRemoteHintInTheChosenLanguage()
+        {
+            ContextHelpMgr help = ContextHelpMgr.I;
+            using (Form form = new Form())
+            {
+                Button button = new Button();
+                form.Controls.Add(button);
+                ToolTip toolTip;
+                help.RegisterControlToolTip(form, out toolTip);
+                help.ShowRemoteInterfaceHints = false;
+                help.SetControlContextHelp(form, button, "Selects the run event.", RemoteHintFactory.MakeForConfigVar("RunEvent", new[] { "Fail", "Margin" }));
+                Assert.Equal("Selects the run event.", toolTip.GetToolTip(button));
+
+                help.ActiveRemoteLanguage = ContextHelpMgr.RemoteLanguage.CSharp;
+                help.ShowRemoteInterfaceHints = true;
+                string text = toolTip.GetToolTip(button);
+                Assert.Contains("remoteAte.SetConfig(\"RunEvent\", <value>);", text);
+                Assert.Contains("<value>: Fail | Margin", text);
+
+                help.ActiveRemoteLanguage = ContextHelpMgr.RemoteLanguage.Arsl;
+                Assert.Contains("SetConfig RunEvent, <value>", toolTip.GetToolTip(button));
+                help.ShowRemoteInterfaceHints = false;
+            }
+            RemoteHint hint = RemoteHintFactory.MakeSimpleSingleProperty(help.RemoteAteType, "ConnectionPromptAction", "action");
+            Assert.Equal("ConnectionPromptAction <action>\r\nConnectionPromptAction?\r\n<action>: Prompt | UserContinue | UserQuit | Abort | Suppress", hint.ToString());
         }
 
         private static T RoundTrip<T>(T value)
