@@ -53,7 +53,7 @@ namespace Agilent.Velmevio.AppFW.Remote
                 Array array = Array.CreateInstance(elementType, items.Length);
                 for (int i = 0; i < items.Length; i++)
                 {
-                    array.SetValue(ConvertParameter(items[i], elementType), i);
+                    array.SetValue(ConvertParameter(items[i].Trim(), elementType), i);
                 }
                 return array;
             }

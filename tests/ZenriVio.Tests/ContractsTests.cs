@@ -94,6 +94,18 @@ namespace ZenriVio.Tests
             Assert.Equal("no such limit set", error.Message);
         }
 
+        [Theory]
+        [InlineData("9944", true)]
+        [InlineData("65535", true)]
+        [InlineData("0", false)]
+        [InlineData("65536", false)]
+        [InlineData("-1", false)]
+        [InlineData("", false)]
+        public void UserPortMustBeAPortNumber(string port, bool valid)
+        {
+            Assert.Equal(valid, RemoteAteUtilities.ValidatePortNumber(port));
+        }
+
         [Fact]
         public void StringRulesOfTheRemoteReplies()
         {
