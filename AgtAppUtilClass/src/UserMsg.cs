@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Agilent.Velmevio.AppFW.Basics;
+using Agilent.Velmevio.AppFW.Remote;
 
 namespace AgtAppUtilClass
 {
     /// <summary>
     /// Every message box and yes/no prompt of the program goes through this class. It writes the
     /// application log, answers registered prompts by itself while a remote client drives the
-    /// program, and holds back the messages that the user or the remote client switched off.
+    /// program, hands messages to a subscribed remote client and waits for its answer, and holds
+    /// back the messages that the user or the remote client switched off.
     /// </summary>
     public class UserMsg
     {
@@ -42,6 +45,9 @@ namespace AgtAppUtilClass
         private static string sLogFile;
         private static string sAppName = "";
         private static Form sMainForm;
+        private static readonly List<MessageEventArgs> sSuppressed = new List<MessageEventArgs>();
+        private static readonly Dictionary<int, MessageEventArgs> sAwaitingRemote = new Dictionary<int, MessageEventArgs>();
+        private static int sLastMessageId;
 
         private bool mBeepOnUserPrompt;
         private bool mBeepOnlyDuringRun = true;
@@ -117,10 +123,31 @@ namespace AgtAppUtilClass
             }
         }
 
-        /// <summary>Called before a remote run starts: answers to earlier remote prompts are dropped.</summary>
+        /// <summary>The messages held back since the last remote run started.</summary>
+        public static MessageEventArgs[] SuppressedMessages
+        {
+            get { lock (sSuppressed) { return sSuppressed.ToArray(); } }
+        }
+
+        /// <summary>Called before a remote run starts: the record of held-back messages restarts.</summary>
         public static void PreRemoteRun()
         {
+            lock (sSuppressed) { sSuppressed.Clear(); }
             WriteToLog("Remote run starting");
+        }
+
+        /// <summary>The remote client's answer to a message handed to it by Ask.</summary>
+        public static void ReceiveRemoteResponse(MessageEventArgs args)
+        {
+            lock (sAwaitingRemote)
+            {
+                MessageEventArgs pending;
+                if (sAwaitingRemote.TryGetValue(args.Id, out pending))
+                {
+                    pending.Response = args.Response;
+                }
+            }
+            if (sLogEvents) WriteToLog("Remote response " + args.Response + " to message " + args.Id);
         }
 
         public static void Tell(string msg)
@@ -144,12 +171,21 @@ namespace AgtAppUtilClass
         /// </summary>
         public static void Tell(IWin32Window owner, string msg, string title, EMsgType type)
         {
-            if (sLogEvents) WriteToLog("Tell " + type + ": " + msg);
-            if (!mShowsType(type) || sRemoteSuppressAllMessages || sRemoteSuppressSimpleMessages)
+            if (sLogEvents) WriteToLog("Tell " + mTypeName(type) + ": " + msg);
+            MessageEventArgs args = mMakeArgs(msg, title, type, MessageBoxButtons.OK);
+            if (sRemoteSuppressAllMessages || sRemoteSuppressSimpleMessages)
+            {
+                mSuppress(args, DialogResult.OK);
+                return;
+            }
+            if (RemoteAppUtils.IsRemote && mNotifyRemote(args))
             {
                 return;
             }
-            MessageBox.Show(owner ?? sMainForm, msg, title, MessageBoxButtons.OK, mIcon(type));
+            if (mShowsType(type))
+            {
+                MessageBox.Show(owner ?? sMainForm, msg, title, MessageBoxButtons.OK, mIcon(type));
+            }
         }
 
         public static DialogResult Ask(string msg, string title, MessageBoxButtons buttons, MessageBoxDefaultButton defaultButton)
@@ -169,11 +205,19 @@ namespace AgtAppUtilClass
                 if (sLogEvents) WriteToLog("Ask (auto-response " + result + "): " + msg);
                 return result;
             }
+            MessageEventArgs args = mMakeArgs(msg, title, EMsgType.Info, buttons);
             if (sRemoteSuppressAllMessages || sRemoteSuppressDataInputMessages)
             {
                 result = mDefaultAnswer(buttons, defaultButton);
+                mSuppress(args, result);
                 if (sLogEvents) WriteToLog("Ask (suppressed, " + result + "): " + msg);
                 return result;
+            }
+            if (RemoteAppUtils.IsRemote && RemoteAppUtils.AppMessageEventHandlers != null)
+            {
+                result = mAskRemote(args);
+                if (sLogEvents) WriteToLog("Ask (remote " + result + "): " + msg);
+                if (result != DialogResult.None) return result;
             }
             if (I.BeepOnUserPrompt && (!I.BeepOnlyDuringRun || Utils.IsRunning))
             {
@@ -182,6 +226,65 @@ namespace AgtAppUtilClass
             result = MessageBox.Show(owner ?? sMainForm, msg, title, buttons, MessageBoxIcon.Question, defaultButton);
             if (sLogEvents) WriteToLog("Ask (" + result + "): " + msg);
             return result;
+        }
+
+        private static MessageEventArgs mMakeArgs(string msg, string title, EMsgType type, MessageBoxButtons buttons)
+        {
+            return new MessageEventArgs(Interlocked.Increment(ref sLastMessageId), msg, title, mTypeName(type), buttons);
+        }
+
+        /// <summary>Records a held-back message with the answer it got and tells a subscribed client.</summary>
+        private static void mSuppress(MessageEventArgs args, DialogResult answer)
+        {
+            args.Response = answer;
+            lock (sSuppressed) { sSuppressed.Add(args); }
+            mNotifyRemote(args);
+        }
+
+        /// <summary>Hands a message to the subscribed remote client; false when there is none or it is gone.</summary>
+        private static bool mNotifyRemote(MessageEventArgs args)
+        {
+            EventHandler<MessageEventArgs> handler = RemoteAppUtils.AppMessageEventHandlers;
+            if (handler == null) return false;
+            try
+            {
+                handler(null, args);
+                return true;
+            }
+            catch (Exception e)
+            {
+                WriteToLog("Remote client did not take message " + args.Id + ": " + e.Message);
+                return false;
+            }
+        }
+
+        /// <summary>Hands a prompt to the remote client and waits, keeping the window alive, for its ReceiveRemoteResponse.</summary>
+        private static DialogResult mAskRemote(MessageEventArgs args)
+        {
+            lock (sAwaitingRemote) { sAwaitingRemote[args.Id] = args; }
+            try
+            {
+                if (!mNotifyRemote(args)) return DialogResult.None;
+                while (true)
+                {
+                    lock (sAwaitingRemote)
+                    {
+                        if (args.Response != DialogResult.None) return args.Response;
+                    }
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+            }
+            finally
+            {
+                lock (sAwaitingRemote) { sAwaitingRemote.Remove(args.Id); }
+            }
+        }
+
+        /// <summary>The name of a message's kind: Info, Warning, Error or Critical.</summary>
+        private static string mTypeName(EMsgType type)
+        {
+            return new string[] { "Info", "Warning", "Error", "Critical" }[(int)type];
         }
 
         private static bool mShowsType(EMsgType type)

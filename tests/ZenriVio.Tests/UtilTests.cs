@@ -8,6 +8,13 @@ using Xunit;
 
 namespace ZenriVio.Tests
 {
+    /// <summary>UserMsg and RemoteAppUtils are static: these tests run apart from the others.</summary>
+    [CollectionDefinition("UserMsg", DisableParallelization = true)]
+    public class UserMsgCollection
+    {
+    }
+
+    [Collection("UserMsg")]
     public class UtilTests
     {
         static Sicl Open(string name, string address)
@@ -34,16 +41,42 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
-        public void SuppressedAskTakesItsDefaultButton()
+        public void SuppressedMessagesAreRecordedAndAskTakesItsDefaultButton()
         {
+            UserMsg.PreRemoteRun();
             UserMsg.RemoteSuppressAllMessages = true;
             try
             {
+                UserMsg.Tell("Scope not found", UserMsg.EMsgType.MSG_WARNING);
                 Assert.Equal(DialogResult.Cancel, UserMsg.Ask("Delete?", "Delete", MessageBoxButtons.OKCancel, MessageBoxDefaultButton.Button2));
             }
             finally
             {
                 UserMsg.RemoteSuppressAllMessages = false;
+            }
+            Agilent.Velmevio.AppFW.Remote.MessageEventArgs[] held = UserMsg.SuppressedMessages;
+            Assert.Equal(2, held.Length);
+            Assert.Equal("Warning", held[0].MessageType);
+            Assert.Equal(DialogResult.Cancel, held[1].Response);
+        }
+
+        [Fact]
+        public void RemoteClientAnswersAPrompt()
+        {
+            RemoteAppUtils.AppMessageEventHandlers = delegate(object sender, Agilent.Velmevio.AppFW.Remote.MessageEventArgs e)
+            {
+                e.Response = DialogResult.No;
+                UserMsg.ReceiveRemoteResponse(e);
+            };
+            RemoteAppUtils.IsRemote = true;
+            try
+            {
+                Assert.Equal(DialogResult.No, UserMsg.Ask("Overwrite the project?", "Save", MessageBoxButtons.YesNo, MessageBoxDefaultButton.Button1));
+            }
+            finally
+            {
+                RemoteAppUtils.IsRemote = false;
+                RemoteAppUtils.AppMessageEventHandlers = null;
             }
         }
 
