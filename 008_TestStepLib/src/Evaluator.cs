@@ -12,8 +12,8 @@ namespace TestStepLib
     public class Evaluator
     {
         /// <summary>
-        /// The instance field initializers run after the static fields above it, so sSymbolTable is
-        /// already set when the constructor runs and its setup block is skipped.
+        /// Created first, while sSymbolTable is still null, so the constructor builds the table, the
+        /// math evaluator and the installed functions.
         /// </summary>
         private static Evaluator sInstance = new Evaluator();
         public static Evaluator Instance { get { return sInstance; } }
@@ -21,9 +21,9 @@ namespace TestStepLib
 
         /// <summary>
         /// This table is the one exposed through the SymbolTable property and written or read by
-        /// SaveVariables and LoadVariables.
+        /// SaveVariables and LoadVariables, and the one the math evaluator reads.
         /// </summary>
-        private static SymbolTable sSymbolTable = new SymbolTable();
+        private static SymbolTable sSymbolTable;
         public static SymbolTable SymbolTable { get { return sSymbolTable; } }
         public static Parser mParser = new Parser();
         private static MathExpr.Evaluator sMathEvaluator;
