@@ -32,12 +32,9 @@ namespace Agilent.SATA6GMatlab
       // the runtime.
       string ctfFilePath= assembly.Location;
 
-      // Finds the last backslash so that the file name and the separator before it can be cut off.
-      int lastDelimiter= ctfFilePath.LastIndexOf(@"\");
-
-      // Example: "C:\tools\x.dll" has length 14 and its last backslash at index 8, so Remove(8, 6)
-      // yields "C:\tools". A path with no backslash gives -1 above, and Remove throws.
-      ctfFilePath= ctfFilePath.Remove(lastDelimiter, (ctfFilePath.Length - lastDelimiter));
+      // Cuts off the file name and the separator before it, whichever separator the system uses.
+      // Example: "C:\tools\x.dll" yields "C:\tools".
+      ctfFilePath= System.IO.Path.GetDirectoryName(ctfFilePath);
 
       // No application options are passed to runtime initialization.
       string[] applicationOptions = new string[0];
