@@ -183,7 +183,7 @@ namespace TestStepLib {
                 var cricticalPercent = Settings.GetInstance().MarginCriticalLevel;
                 var marginEnabled = Settings.GetInstance().MarginHighlightingEnabled;
                 if (marginEnabled)
-                    return this.mGetMarginStatus(this.mMargin, warnPercent, cricticalPercent);
+                    return this.mGetMarginStatus(this.mMargin, (double)warnPercent, (double)cricticalPercent);
                 return eMarginStatus.PASS;
             }
         }

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using TestStepLib;
+using Xunit;
+
+namespace ZenriVio.Tests
+{
+    public class EvaluatorTests
+    {
+        readonly Evaluator mEval = Evaluator.Instance;
+
+        public EvaluatorTests()
+        {
+            TestDirs.Fresh("evaluator-culture");
+        }
+
+        [Fact]
+        public void ArithmeticFollowsPrecedenceAndComparisonsAndLogicGiveOneOrZero()
+        {
+            mEval.SetVar("evX", 3);
+            Assert.Equal(19, mEval.Evaluate("1 + 2 * 3 ^ 2"));
+            Assert.Equal(-4, mEval.Evaluate("-2^2"));
+            Assert.Equal(9, mEval.Evaluate("(1 + 2) * evX"));
+            Assert.Equal(2, mEval.Evaluate("abs(-evX) - floor(1.5)"));
+            Assert.Equal(1, mEval.Evaluate("evX >= 3 && !(evX == 2) || evX < 0"));
+            Assert.Equal(0, mEval.Evaluate("evX != 3 || evX > 10"));
+        }
+
+        [Fact]
+        public void AConditionIsTrueOnlyAtExactlyOne()
+        {
+            mEval.SetVar("evY", 2);
+            Assert.True(mEval.Evaluate("evY > 1") == 1);
+            // two true terms add up to 2: not a true condition
+            Assert.False(mEval.Evaluate("(evY > 1) + (evY > 0)") == 1);
+        }
+
+        [Fact]
+        public void EachKindOfSubstitutionIsExpanded()
+        {
+            mEval.SetVar("evZ", 1234.5);
+            Config.GetInstance().SetVariable("evMode", "Gen III");
+            Settings.GetInstance().SetSetting("evStation", "bench2");
+
+            Assert.Equal("v=1.234500e+003", mEval.SubstituteVars("v=%ST:evZ%"));
+            Assert.Equal("2.469000e+003", mEval.SubstituteVars("%EV:evZ*2%"));
+            Assert.Equal("Gen III on bench2", mEval.SubstituteVars("%CFG:evMode% on %stg:evStation%"));
+            Assert.Equal("1.23450k", mEval.SubstituteVars("%FMT:evZ,0.01%"));
+            // the "e" form written by %ST% is read back by the parser
+            Assert.Equal(1, mEval.Evaluate("%ST:evZ% == evZ && streq(%CFG:evMode%, Gen III)"));
+            Assert.Equal(0, mEval.Evaluate("streq(%CFG:evMode%,Gen II)"));
+        }
+
+        [Fact]
+        public void AnExpressionThatCannotBeParsedOrEvaluatedThrows()
+        {
+            Exception e = Assert.Throws<Exception>(() => mEval.Evaluate("2 * (3"));
+            Assert.StartsWith("Parser could not parse node", e.Message);
+            e = Assert.Throws<Exception>(() => mEval.Evaluate("evUndefined + 1"));
+            Assert.StartsWith("Error Evaluating Expression", e.Message);
+            Assert.False(mEval.IsVarDefined("evUndefined"));
+        }
+
+        [Fact]
+        public void VariablesAreSavedAndLoaded()
+        {
+            string file = Path.Combine(TestDirs.Fresh("evaluator-vars"), "vars.xml");
+            mEval.SetVar("evSaved", 0.25);
+            mEval.SaveVariables(file);
+            mEval.SetVar("evSaved", 7);
+            mEval.LoadVariables(file);
+            Assert.Equal(0.25, mEval.GetVar("evSaved"));
+        }
+
+        [Fact]
+        public void AHandlerCancelsASettingChange()
+        {
+            Settings s = Settings.GetInstance();
+            s.SetSetting("evGuarded", "old");
+            int changed = 0;
+            Settings.SettingChangedHandler cancel = (o, e) => { if (e.Setting == "evGuarded") e.Cancel = true; };
+            Settings.SettingChangedHandler count = (o, e) => { if (e.Setting == "evGuarded") changed++; };
+            s.SettingChanging += cancel;
+            s.SettingChanged += count;
+            try
+            {
+                s.SetSetting("evGuarded", "new");
+                Assert.Equal("old", s.GetSetting("evGuarded"));
+                Assert.Equal(0, changed);
+                // a confirmed change is not offered to the handlers
+                s.SetSetting("evGuarded", "forced", true);
+                Assert.Equal("forced", s.GetSetting("evGuarded"));
+                Assert.Equal(1, changed);
+            }
+            finally
+            {
+                s.SettingChanging -= cancel;
+                s.SettingChanged -= count;
+            }
+        }
+    }
+}
