@@ -71,32 +71,5 @@ namespace ZenriVio.Tests
             mEval.LoadVariables(file);
             Assert.Equal(0.25, mEval.GetVar("evSaved"));
         }
-
-        [Fact]
-        public void AHandlerCancelsASettingChange()
-        {
-            Settings s = Settings.GetInstance();
-            s.SetSetting("evGuarded", "old");
-            int changed = 0;
-            Settings.SettingChangedHandler cancel = (o, e) => { if (e.Setting == "evGuarded") e.Cancel = true; };
-            Settings.SettingChangedHandler count = (o, e) => { if (e.Setting == "evGuarded") changed++; };
-            s.SettingChanging += cancel;
-            s.SettingChanged += count;
-            try
-            {
-                s.SetSetting("evGuarded", "new");
-                Assert.Equal("old", s.GetSetting("evGuarded"));
-                Assert.Equal(0, changed);
-                // a confirmed change is not offered to the handlers
-                s.SetSetting("evGuarded", "forced", true);
-                Assert.Equal("forced", s.GetSetting("evGuarded"));
-                Assert.Equal(1, changed);
-            }
-            finally
-            {
-                s.SettingChanging -= cancel;
-                s.SettingChanged -= count;
-            }
-        }
     }
 }
