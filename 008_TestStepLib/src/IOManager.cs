@@ -61,11 +61,65 @@ namespace TestStepLib
                 return string.Empty;
             }
 
-            ChooseDeviceDialog dlog = new ChooseDeviceDialog();
+            ChooseDeviceDialog dlog = mChooseDialog = new ChooseDeviceDialog();
             dlog.Owner = Utils.MainGui;
             dlog.Devices = connectedDevices;
             dlog.ShowDialog();
+            mChooseDialog = null;
             return (dlog.SelectedDevice.SiclAddress);
+        }
+
+        ChooseDeviceDialog mChooseDialog;
+
+        /// <summary>
+        /// Closes the dialog of ChooseExternalDevice when it is open.
+        /// </summary>
+        public void CloseChooseExternalDeviceDialog()
+        {
+            if (mChooseDialog != null) mChooseDialog.Close();
+        }
+
+        /// <summary>
+        /// Disconnects the scope and forgets its connection.
+        /// </summary>
+        public void ClearScopeConnection()
+        {
+            Sicl scope = instrumentConnections[STR_DEVICE_NAME_SCOPE] as Sicl;
+            if (scope != null) scope.Disconnect();
+            instrumentConnections.Remove(STR_DEVICE_NAME_SCOPE);
+        }
+
+        /// <summary>
+        /// The addresses given to GetConnection(deviceName, address), by device name.
+        /// </summary>
+        readonly Dictionary<string, string> mAddressHistory = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Writes the address history as &lt;Device name=".." address=".."/&gt; elements.
+        /// </summary>
+        public void PersistToUserPrefsXml(System.Xml.XmlWriter xml)
+        {
+            foreach (KeyValuePair<string, string> entry in mAddressHistory)
+            {
+                xml.WriteStartElement("Device");
+                xml.WriteAttributeString("name", entry.Key);
+                xml.WriteAttributeString("address", entry.Value);
+                xml.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// Reads the address history back and gives the declared devices their last address.
+        /// </summary>
+        public void LoadFromUserPrefsXml(System.Xml.XmlElement element)
+        {
+            foreach (System.Xml.XmlElement device in element.GetElementsByTagName("Device"))
+            {
+                string name = device.GetAttribute("name");
+                mAddressHistory[name] = device.GetAttribute("address");
+                SiclDevice declared = SiclDevices.GetDevice(name);
+                if (declared != null) declared.Address = mAddressHistory[name];
+            }
         }
 
         public static List<ExternalDeviceInfo> FindExternalDevices()
@@ -172,6 +226,7 @@ namespace TestStepLib
             // make a new one
             SiclDevice device = GetDevice(deviceName);
             device.Address = address;
+            mAddressHistory[deviceName] = address;
             return MakeConnection(device);
         }
 
