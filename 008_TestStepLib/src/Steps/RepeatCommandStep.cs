@@ -1,5 +1,6 @@
 using System;
 using TestStepLib;
+using AgtAppUtilClass;
 
 namespace TestStepLib.Steps
 {
