@@ -315,7 +315,10 @@ namespace TestStepLib
             if (!File.Exists(reportFile))
                 return;
             if (bringUpToDate)
+            {
+                Directory.CreateDirectory(Settings.GetInstance().DataFormatTransformDir);
                 new DataFormatConverter(this).BringDataFormatUpToDate(applicationName, reportFile);
+            }
 
             ComplianceReporter loaded;
             XmlSerializer xs = new XmlSerializer(typeof(ComplianceReporter));

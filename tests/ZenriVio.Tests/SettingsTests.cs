@@ -4,6 +4,7 @@ using Xunit;
 
 namespace ZenriVio.Tests
 {
+    [Collection("Settings")]
     public class SettingsTests
     {
         [Fact]
