@@ -24,6 +24,9 @@ namespace TestStepLib
         [XmlArrayItem("ComplianceResult", typeof(ReportedTestTrialComplianceItem))]
         public List<ReportedTestTrialItem> ReportedTestTrialItems = new List<ReportedTestTrialItem>();
 
+        /// <summary>A table of values the test reports with the trial, handed to remote clients.</summary>
+        public TrialSummaryTable UserTable = new TrialSummaryTable();
+
         public ReportedTestTrial()
         {
         }

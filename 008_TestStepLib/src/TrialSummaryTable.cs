@@ -29,6 +29,15 @@ namespace TestStepLib
 
         public List<Row> Rows = new List<Row>();
 
+        public Agilent.Velmevio.AppFW.Remote.TableData ToTableData()
+        {
+            Agilent.Velmevio.AppFW.Remote.TableData data = new Agilent.Velmevio.AppFW.Remote.TableData();
+            data.ColumnNames.AddRange(Headings);
+            foreach (Row row in Rows)
+                data.Rows.Add(row.Cells.ToArray());
+            return data;
+        }
+
         /// <summary>
         /// One row per trial shown by the view filter, in the chosen order. The columns are the
         /// rows of the extreme trial, then margin and result.
