@@ -147,7 +147,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                             }
                             else
                             {
-                                AgtAppUtilClass.UserMsg.Tell("Maximum of 6 retries has been met, current test will be cancelled. Please verify the setup and the required test pattern is available before retry.", AgtAppUtilClass.UserMsg.EMsgType.MsgError);
+                                AgtAppUtilClass.UserMsg.Tell("Maximum of 6 retries has been met, current test will be cancelled. Please verify the setup and the required test pattern is available before retry.", AgtAppUtilClass.UserMsg.EMsgType.Error);
 
                                 cancelflag = true;
                                 string file = dir + "\\satatemp.set";

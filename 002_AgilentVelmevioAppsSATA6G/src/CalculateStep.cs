@@ -67,7 +67,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
 
                 if (resultStatement == "Failed")
                 {
-                    AgtAppUtilClass.UserMsg.Tell("Measurement does not meet 1537 * Sqr(s/x_mean) <= n criteria" + "\\n", AgtAppUtilClass.UserMsg.EMsgType.error);
+                    AgtAppUtilClass.UserMsg.Tell("Measurement does not meet 1537 * Sqr(s/x_mean) <= n criteria" + "\\n", AgtAppUtilClass.UserMsg.EMsgType.Error);
                     CancelTest();
                 }
             }

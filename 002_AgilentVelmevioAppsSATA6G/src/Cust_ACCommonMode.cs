@@ -121,7 +121,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             // Generic Exception
             catch (Exception ex)
             {
-                AgtAppUtilClass.UserMsg.Tell(@"Error thrown: " + '\n' + ex.Message + '\n' + @"from Cust_ACCommonMode->ACCommonModeMeasurement", AgtAppUtilClass.UserMsg.EMsgType.msgError);
+                AgtAppUtilClass.UserMsg.Tell(@"Error thrown: " + '\n' + ex.Message + '\n' + @"from Cust_ACCommonMode->ACCommonModeMeasurement", AgtAppUtilClass.UserMsg.EMsgType.Error);
                 CancelTest();
             }
         }

@@ -43,7 +43,7 @@ public class Cust_ACCommonModeGen3Setup : TestStepLib.Steps.TestStep
 			}
 			catch (Exception exc)
 			{
-				AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + exc.Message + "\nfrom Cust_ACCommonModeGen3Setup", AgtAppUtilClass.UserMsg.EMsgType.MsgError);
+				AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + exc.Message + "\nfrom Cust_ACCommonModeGen3Setup", AgtAppUtilClass.UserMsg.EMsgType.Error);
 				CancelTest();				
 			}
 			return true;

@@ -43,7 +43,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
         /// </summary>
         private static void PulsegenCmdFileError(int something, string anotherthing)
         {
-            AgtAppUtilClass.UserMsg.Tell("Error in Pulsegen Command File Creation in " + callerLocation, AgtAppUtilClass.UserMsg.EMsgType.eMsgError);
+            AgtAppUtilClass.UserMsg.Tell("Error in Pulsegen Command File Creation in " + callerLocation, AgtAppUtilClass.UserMsg.EMsgType.Error);
         }
 
         static string callerLocation = "";

@@ -88,7 +88,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception e)
             {
-                AgtAppUtilClass.UserMsg.Tell("Error From: Cust_OOBGapDetectionManualTest", AgtAppUtilClass.UserMsg.EMsgType.error);
+                AgtAppUtilClass.UserMsg.Tell("Error From: Cust_OOBGapDetectionManualTest", AgtAppUtilClass.UserMsg.EMsgType.Error);
             }
         }
     }

@@ -440,7 +440,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             {
 
                 AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + ex.Message + "\nFrom Cust_OOBResponseDetectionSetup->PreDetectionSetup",
-                   AgtAppUtilClass.UserMsg.EMsgType.msgerr);
+                   AgtAppUtilClass.UserMsg.EMsgType.Error);
                 CancelTest();
             }
         }

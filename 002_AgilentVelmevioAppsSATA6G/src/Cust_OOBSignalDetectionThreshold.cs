@@ -356,7 +356,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (CalibrationFailureException ce)
             {
-                AgtAppUtilClass.UserMsg.Tell(ce.Message + "\nFrom Cust_OOBSignalDetectionThreshold->LoadPulsegenStimulusVpp", AgtAppUtilClass.UserMsg.EMsgType.error);
+                AgtAppUtilClass.UserMsg.Tell(ce.Message + "\nFrom Cust_OOBSignalDetectionThreshold->LoadPulsegenStimulusVpp", AgtAppUtilClass.UserMsg.EMsgType.Error);
                 Test.CancelTest();
             }
         }
@@ -390,7 +390,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                             msg += "\n";
                             msg += "\n";
                             msg += "Please refer to the connection diagram at the following path: " + file;
-                            AgtAppUtilClass.UserMsg.Tell(msg, "SATA Test Connection", AgtAppUtilClass.UserMsg.EMsgType.info);
+                            AgtAppUtilClass.UserMsg.Tell(msg, "SATA Test Connection", AgtAppUtilClass.UserMsg.EMsgType.Informational);
                         }
                         else
                         {
@@ -417,7 +417,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                             msg += "5)Connect the SMA Cable from 2 (J2) of the test fixture to CH1 of the oscilloscope via an 11742A DC blocker.";
                             msg += "\n";
                             msg += "Please refer to the connection diagram at the following path: " + file;
-                            AgtAppUtilClass.UserMsg.Tell(msg, "SATA Test Connection", AgtAppUtilClass.UserMsg.EMsgType.info);
+                            AgtAppUtilClass.UserMsg.Tell(msg, "SATA Test Connection", AgtAppUtilClass.UserMsg.EMsgType.Informational);
                         }
                         else
                         {
@@ -472,7 +472,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception e)
             {
-                AgtAppUtilClass.UserMsg.Tell(e.Message + "\nFrom Cust_OOBSignalDetectionThreshold->TurnOffPulsegenOutput", AgtAppUtilClass.UserMsg.EMsgType.error);
+                AgtAppUtilClass.UserMsg.Tell(e.Message + "\nFrom Cust_OOBSignalDetectionThreshold->TurnOffPulsegenOutput", AgtAppUtilClass.UserMsg.EMsgType.Error);
                 CancelTest();
             }
         }

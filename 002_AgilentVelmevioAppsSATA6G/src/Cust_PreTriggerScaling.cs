@@ -31,7 +31,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
 			catch (Exception exPerformStep) 
 			{
 				AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + exPerformStep.Message + 
-					"\nfrom Cust_PreTriggerScaling", AgtAppUtilClass.UserMsg.EMsgType.eMsgError);
+					"\nfrom Cust_PreTriggerScaling", AgtAppUtilClass.UserMsg.EMsgType.Error);
 				Test.CancelTest();
 			}
 

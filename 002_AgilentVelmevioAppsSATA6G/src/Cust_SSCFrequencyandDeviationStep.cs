@@ -67,7 +67,7 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 		}
 		catch (Exception ex)
 		{
-			UserMsg.Tell(ex.Message, UserMsg.EMsgType.msgCAUTION);  //displays exception calling message
+			UserMsg.Tell(ex.Message, UserMsg.EMsgType.Warning);  //displays exception calling message
 			CancelTest();
 		}
 		return base.ImplementPerformStep();
@@ -390,7 +390,7 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 
 		catch (Exception ex)
 		{
-			UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_SSCFrequencyDeviationStep->SpecialGetStatFunc", UserMsg.EMsgType.msgCAUTION);
+			UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_SSCFrequencyDeviationStep->SpecialGetStatFunc", UserMsg.EMsgType.Warning);
 			CancelTest();
 		}
 

@@ -38,7 +38,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom TSGRiseFallTime", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom TSGRiseFallTime", UserMsg.EMsgType.Warning);
                 CancelTest();
             }
 

@@ -41,7 +41,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             catch (Exception exPerformStep) 
             {
                 AgtAppUtilClass.UserMsg.Tell("Error thrown: \n" + exPerformStep.Message + "\nfrom Cust_TXJitterRJ", 
-                    AgtAppUtilClass.UserMsg.EMsgType.eMsgError);
+                    AgtAppUtilClass.UserMsg.EMsgType.Error);
                 CancelTest();
             }
             return(true);

@@ -37,7 +37,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
             }
 
@@ -68,7 +68,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             // the period.
             if (period > 3.5E-09)
             {
-                UserMsg.Tell("Measured period is too large. Suspect invalid input patterns used. Please verify that only HFTP or MFTP patterns are used.", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Measured period is too large. Suspect invalid input patterns used. Please verify that only HFTP or MFTP patterns are used.", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
                 return;
             }
@@ -238,7 +238,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch(Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->TimingAndVertDisplayAndThreshold", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->TimingAndVertDisplayAndThreshold", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
             }
         }
@@ -283,7 +283,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SkewMeasurementISCAN", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SkewMeasurementISCAN", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
             }
         }
@@ -349,7 +349,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SkewMeasurementNoISCAN", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SkewMeasurementNoISCAN", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
             }
         }
@@ -369,7 +369,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch(Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SkewCalculateAndReportVariables", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SkewCalculateAndReportVariables", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
             }
         }
@@ -390,7 +390,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SpecialGetStatFunc", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Error thrown: \n" + ex.Message + "\nfrom Cust_TxDifferentialSkewTest->SpecialGetStatFunc", UserMsg.EMsgType.Warning);
                 Test.CancelTest();
             }
         }

@@ -45,7 +45,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception e)
             {
-                UserMsg.Tell("Error thrown: \n" + e.Message + "\nfrom Cust_VdiffTXMaxGen3i", UserMsg.EMsgType.MSG_CRITICAL);
+                UserMsg.Tell("Error thrown: \n" + e.Message + "\nfrom Cust_VdiffTXMaxGen3i", UserMsg.EMsgType.Critical);
                 CancelTest();
             }
 

@@ -301,7 +301,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                AgtAppUtilClass.UserMsg.Tell(ex.Message, AgtAppUtilClass.UserMsg.EMsgType.msgError);
+                AgtAppUtilClass.UserMsg.Tell(ex.Message, AgtAppUtilClass.UserMsg.EMsgType.Error);
                 CancelTest();
             }
             return base.ImplementPerformStep();

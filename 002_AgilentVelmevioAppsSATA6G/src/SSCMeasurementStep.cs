@@ -151,7 +151,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                     {
                         DoExit = true;
                         SuccessFlag = false;
-                        UserMsg.Tell("No valid SSC is available for Spread Spectrum Modulation Frequency measurement. Please make sure the device under test with SSC has been enabled before running the test again.", UserMsg.EMsgType.MSG_ERROR);
+                        UserMsg.Tell("No valid SSC is available for Spread Spectrum Modulation Frequency measurement. Please make sure the device under test with SSC has been enabled before running the test again.", UserMsg.EMsgType.Error);
                         // After cancelling, the outer loop stops after this cycle. Unfilled slots
                         // stay zero and still count in the means.
                         Test.CancelTest();

@@ -55,7 +55,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                 // Remote runs with empty ShowText show nothing.
                 if (showText != "")
                 {
-                    UserMsg.Tell(showText, UserMsg.EMsgType.info);
+                    UserMsg.Tell(showText, UserMsg.EMsgType.Informational);
                 }
             }
             return true;

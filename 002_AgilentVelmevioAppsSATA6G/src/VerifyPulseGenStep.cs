@@ -38,13 +38,13 @@ namespace Agilent.Velmevio.Apps.SATA6G
                 else
                 {
                     //Something isn't right, cancel the test
-                    AgtAppUtilClass.UserMsg.Tell("81134A Pulse Generator is not properly configured. Please configure Pulse Generator at the Set Up tab, before performing the test again.", AgtAppUtilClass.UserMsg.EMsgType.error);
+                    AgtAppUtilClass.UserMsg.Tell("81134A Pulse Generator is not properly configured. Please configure Pulse Generator at the Set Up tab, before performing the test again.", AgtAppUtilClass.UserMsg.EMsgType.Error);
                     Test.CancelTest(false);
                 }
             }
             catch (Exception e)
             {
-                AgtAppUtilClass.UserMsg.Tell("Error sending commands to 81134A.\nError: " + e.Message, AgtAppUtilClass.UserMsg.EMsgType.error);
+                AgtAppUtilClass.UserMsg.Tell("Error sending commands to 81134A.\nError: " + e.Message, AgtAppUtilClass.UserMsg.EMsgType.Error);
                 Test.CancelTest(false);
             }
 

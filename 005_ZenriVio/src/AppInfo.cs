@@ -234,7 +234,7 @@ using ZenriVio.Framework;
             {
                 if (value != AppDebug.ProductReleaseStatus.RELEASED)
                 {
-                    AgtAppUtilClass.UserMsg.Tell(string.Format("The AppInfo 'ReleaseStatus' setting is deprecated. The default and only legal value is now 'RELEASED'. \n\n Your value, '{0}' will be ignored.", value), AgtAppUtilClass.UserMsg.EMsgType.WARNING);
+                    AgtAppUtilClass.UserMsg.Tell(string.Format("The AppInfo 'ReleaseStatus' setting is deprecated. The default and only legal value is now 'RELEASED'. \n\n Your value, '{0}' will be ignored.", value), AgtAppUtilClass.UserMsg.EMsgType.Warning);
                 }
             }
         }
@@ -284,7 +284,7 @@ using ZenriVio.Framework;
             Version mcrInstallVersion = new Version();
             if (null == objMcrInstallVer)
             {
-                AgtAppUtilClass.UserMsg.Tell("Unable to verify installed MCR version; registry key 'HKEY_LOCAL_MACHINE\\Software\\Agilent\\Infinium' missing value 'MATLABCRVersion'", AgtAppUtilClass.UserMsg.EMsgType.WARNING);
+                AgtAppUtilClass.UserMsg.Tell("Unable to verify installed MCR version; registry key 'HKEY_LOCAL_MACHINE\\Software\\Agilent\\Infinium' missing value 'MATLABCRVersion'", AgtAppUtilClass.UserMsg.EMsgType.Warning);
             }
             else
             {

@@ -192,7 +192,7 @@ namespace ZenriVio
                 // later duplicate is skipped.
                 if (mConnections.Contains(Def.Tag))
                 {
-                    UserMsg.Tell(null, "You have repeated a connection tag.  Please correct this error.", "Error Reading Connections.xml", UserMsg.EMsgType.BLOCKING);
+                    UserMsg.Tell(null, "You have repeated a connection tag.  Please correct this error.", "Error Reading Connections.xml", UserMsg.EMsgType.Critical);
                     continue;
                 }
                 mConnections.Add(Def.Tag, Def);

@@ -75,7 +75,7 @@ namespace ZenriVio
             }
             catch (Exception ex)
             {
-                UserMsg.Tell(ex.Message, UserMsg.EMsgType.MSG_ERROR);
+                UserMsg.Tell(ex.Message, UserMsg.EMsgType.Error);
             }
 
             // Children are visited even when the parent failed, so one bad node does not hide the

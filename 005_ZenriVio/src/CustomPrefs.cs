@@ -109,7 +109,7 @@ namespace ZenriVio
                 }
                 else
                 {
-                    UserMsg.Tell("Error Finding Custom Class (" + mCustomControlClass + ")", UserMsg.EMsgType.CRITICAL);
+                    UserMsg.Tell("Error Finding Custom Class (" + mCustomControlClass + ")", UserMsg.EMsgType.Critical);
                 }
             }
         }

@@ -571,7 +571,7 @@ namespace ZenriVio
 				bool exitApp = (!mVerifyScopeHasRequiredOptions());
                 if (exitApp)
                 {
-                    UserMsg.Tell("The application will now close", UserMsg.EMsgType.InfoWarning);
+                    UserMsg.Tell("The application will now close", UserMsg.EMsgType.Warning);
                     this.Close();
 
                     return;

@@ -429,7 +429,7 @@ namespace ZenriVio
                 if (AgtAppUtilClass.RemoteAppUtils.IsRemote == false)
                     Utils.AttentionBeep();
 
-                UserMsg.Tell(s, UserMsg.EMsgType.TELL);
+                UserMsg.Tell(s, UserMsg.EMsgType.Informational);
             }
 
             this.TopMost = Utils.KeepApplicationOnTop;
@@ -546,12 +546,12 @@ namespace ZenriVio
             if (mActiveTest == null)
             {
                 AgtAppUtilClass.RemoteAppUtils.AssertLocal();
-                UserMsg.Tell("You must select a test first!\n", UserMsg.EMsgType.WARNING);
+                UserMsg.Tell("You must select a test first!\n", UserMsg.EMsgType.Warning);
                 return;
             }
 
             AgtAppUtilClass.RemoteAppUtils.AssertLocal();
-            UserMsg.Tell("Not implemented", UserMsg.EMsgType.INFO);
+            UserMsg.Tell("Not implemented", UserMsg.EMsgType.Informational);
         }
 
         private void SyncSettings()

@@ -150,7 +150,7 @@ namespace ZenriVio
             dlgres = selectDialog.ShowDialog(this);
             if (dlgres == DialogResult.Cancel)
             {
-                UserMsg.Tell("Delete aborted.", UserMsg.EMsgType.Info);
+                UserMsg.Tell("Delete aborted.", UserMsg.EMsgType.Informational);
                 return;
             }
             // Trial numbers are zero-based here and are shown to the user plus one. For example,
@@ -211,7 +211,7 @@ namespace ZenriVio
             bool exists = mCoreResultsManager.DoesResultExist(test.TestDescription.TestID, zeroBasedTrialNumToDelete);
             if (!exists)
             {
-                UserMsg.Tell("Unable to delete Trial " + (zeroBasedTrialNumToDelete + 1) + "\nof test: " + test.TestDescription.TestName + "\n\nReason: The trial does not exist.", "Trial does not exist", UserMsg.EMsgType.StopError);
+                UserMsg.Tell("Unable to delete Trial " + (zeroBasedTrialNumToDelete + 1) + "\nof test: " + test.TestDescription.TestName + "\n\nReason: The trial does not exist.", "Trial does not exist", UserMsg.EMsgType.Error);
                 return;
             }
 
@@ -267,7 +267,7 @@ namespace ZenriVio
                 dlgres = selectDialog.ShowDialog(this);
                 if (dlgres == DialogResult.Cancel)
                 {
-                    UserMsg.Tell("Delete aborted.", UserMsg.EMsgType.Info);
+                    UserMsg.Tell("Delete aborted.", UserMsg.EMsgType.Informational);
                     return;
                 }
                 testIdTrialsToDelete = selectDialog.CheckedTestIdTrials;
@@ -300,7 +300,7 @@ namespace ZenriVio
                           "Trial #3 (Actual Value = 300)\n\n" +
                           "Then affter deleting Trial #2, Trial #3 gets renumbered:\n\n" +
                           "Trial #1 (Actual Value = 100)\n" +
-                          "Trial #2 (Actual Value = 300)", UserMsg.EMsgType.Info);
+                          "Trial #2 (Actual Value = 300)", UserMsg.EMsgType.Informational);
         }
 
         private void mDeleteTrials(List<TestIdTrialNumPair> testIdTrialsToDelete)
@@ -339,7 +339,7 @@ namespace ZenriVio
                     string address = IOManager.I.ChooseExternalDevice();
                     if (string.IsNullOrEmpty(address))
                     {
-                        UserMsg.Tell("Connection change aborted.", UserMsg.EMsgType.Message);
+                        UserMsg.Tell("Connection change aborted.", UserMsg.EMsgType.Informational);
                         break;
                     }
 
@@ -429,7 +429,7 @@ namespace ZenriVio
 
             if (connectedSuccessfully)
             {
-                UserMsg.Tell("Successfully connected to " + deviceName + ".", UserMsg.EMsgType.Info);
+                UserMsg.Tell("Successfully connected to " + deviceName + ".", UserMsg.EMsgType.Informational);
                 // User preferences are saved only after a successful connection.
                 UserPrefs.PersistToFile();
             }

@@ -323,7 +323,7 @@ using TestStepLib;
 		{
 			// The read-only reason comes from ProjectManager, and the caption assumes a legacy
 			// project import.
-			UserMsg.Tell(this, ProjectManager.Instance.ReadOnlyReason, "Legacy Project Import", UserMsg.EMsgType.WARNING);
+			UserMsg.Tell(this, ProjectManager.Instance.ReadOnlyReason, "Legacy Project Import", UserMsg.EMsgType.Warning);
 		}
 
 		private void LockDownUI()
@@ -510,7 +510,7 @@ using TestStepLib;
 						}
 						catch (Exception ex)
 						{
-							UserMsg.Tell("Export failed. Reason:\n" + ex.Message, UserMsg.EMsgType.ERROR);
+							UserMsg.Tell("Export failed. Reason:\n" + ex.Message, UserMsg.EMsgType.Error);
 						}
 					}
 				}

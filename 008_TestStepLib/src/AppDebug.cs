@@ -328,7 +328,7 @@ namespace TestStepLib
             }
 
 			// The blank line between title and msg is added only when msg is non-empty.
-			UserMsg.Tell("Exception: " + title + (String.IsNullOrEmpty(msg) ? String.Empty : "\r\n") + msg + "\r\n" + "\r\n" + e.Message, UserMsg.EMsgType.ERROR);
+			UserMsg.Tell("Exception: " + title + (String.IsNullOrEmpty(msg) ? String.Empty : "\r\n") + msg + "\r\n" + "\r\n" + e.Message, UserMsg.EMsgType.Error);
 		}
 
         public static ProductReleaseStatus ReleaseStatus

@@ -288,7 +288,7 @@ namespace TestStepLib
                 }
                 catch (NullReferenceException)
                 {
-                    UserMsg.Tell("Legacy project import not supported.", UserMsg.EMsgType.Notify);
+                    UserMsg.Tell("Legacy project import not supported.", UserMsg.EMsgType.Informational);
                     throw;
                 }
             }

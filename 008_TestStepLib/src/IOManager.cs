@@ -121,7 +121,7 @@ namespace TestStepLib
                     "\tOn the scope:\n" +
                     "\t- Right click the Agilent IO Control icon in the system tray and launch the Connection Expert.\n" +
                     "\t- If the device is not listed the LAN node, right click the node and add the device.\n",
-                    UserMsg.EMsgType.warning
+                    UserMsg.EMsgType.Warning
                    );
             }
             return discoveredDevices;

@@ -17,17 +17,18 @@ namespace AgtAppUtilClass
     public class UserMsg
     {
         /// <summary>
-        /// Kind of a message. The code base spells the four kinds several ways; each spelling is an
-        /// alias of one of the first four members.
+        /// Kind of a message. The callers use the first four names; the other spellings that the
+        /// code base once used stay as aliases of them.
         /// </summary>
         public enum EMsgType
         {
-            Info = 0,
+            Informational = 0,
             Warning = 1,
             Error = 2,
             Critical = 3,
 
-            info = Info, INFO = Info, Informational = Info, Message = Info, TELL = Info, Notify = Info,
+            Info = Informational, info = Informational, INFO = Informational, Message = Informational,
+            TELL = Informational, Notify = Informational,
             warning = Warning, WARNING = Warning, MSG_WARNING = Warning, msgCAUTION = Warning, InfoWarning = Warning,
             error = Error, ERROR = Error, MSG_ERROR = Error, MsgError = Error, msgError = Error, eMsgError = Error,
             msgerr = Error, StopError = Error,
@@ -152,7 +153,7 @@ namespace AgtAppUtilClass
 
         public static void Tell(string msg)
         {
-            Tell(null, msg, sAppName, EMsgType.Info);
+            Tell(null, msg, sAppName, EMsgType.Informational);
         }
 
         public static void Tell(string msg, EMsgType type)
@@ -205,7 +206,7 @@ namespace AgtAppUtilClass
                 if (sLogEvents) WriteToLog("Ask (auto-response " + result + "): " + msg);
                 return result;
             }
-            MessageEventArgs args = mMakeArgs(msg, title, EMsgType.Info, buttons);
+            MessageEventArgs args = mMakeArgs(msg, title, EMsgType.Informational, buttons);
             if (sRemoteSuppressAllMessages || sRemoteSuppressDataInputMessages)
             {
                 result = mDefaultAnswer(buttons, defaultButton);
@@ -281,17 +282,17 @@ namespace AgtAppUtilClass
             }
         }
 
-        /// <summary>The name of a message's kind: Info, Warning, Error or Critical.</summary>
+        /// <summary>The name of a message's kind: Informational, Warning, Error or Critical.</summary>
         private static string mTypeName(EMsgType type)
         {
-            return new string[] { "Info", "Warning", "Error", "Critical" }[(int)type];
+            return new string[] { "Informational", "Warning", "Error", "Critical" }[(int)type];
         }
 
         private static bool mShowsType(EMsgType type)
         {
             switch (type)
             {
-                case EMsgType.Info: return sShowInformationDialogs;
+                case EMsgType.Informational: return sShowInformationDialogs;
                 case EMsgType.Warning: return sShowWarningDialogs;
                 case EMsgType.Error: return sShowErrorDialogs;
                 default: return true;
@@ -302,7 +303,7 @@ namespace AgtAppUtilClass
         {
             switch (type)
             {
-                case EMsgType.Info: return MessageBoxIcon.Information;
+                case EMsgType.Informational: return MessageBoxIcon.Information;
                 case EMsgType.Warning: return MessageBoxIcon.Warning;
                 default: return MessageBoxIcon.Error;
             }

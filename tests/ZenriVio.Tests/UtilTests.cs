@@ -47,7 +47,7 @@ namespace ZenriVio.Tests
             UserMsg.RemoteSuppressAllMessages = true;
             try
             {
-                UserMsg.Tell("Scope not found", UserMsg.EMsgType.MSG_WARNING);
+                UserMsg.Tell("Scope not found", UserMsg.EMsgType.Warning);
                 Assert.Equal(DialogResult.Cancel, UserMsg.Ask("Delete?", "Delete", MessageBoxButtons.OKCancel, MessageBoxDefaultButton.Button2));
             }
             finally

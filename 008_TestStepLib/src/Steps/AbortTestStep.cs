@@ -17,7 +17,7 @@ namespace TestStepLib.Steps
             if (!string.IsNullOrEmpty(Message))
             {
 
-                UserMsg.Tell(Message, UserMsg.EMsgType.ERROR);
+                UserMsg.Tell(Message, UserMsg.EMsgType.Error);
             }
 
             throw new TestCancelledException();
