@@ -1,5 +1,5 @@
+namespace Agilent.SA.Graph.DrawEngine {
 using System.Runtime.InteropServices;
-using Microsoft.VisualC;
 
 internal partial class Module1
 {
@@ -797,7 +797,7 @@ internal partial class Module1
 				// the same pointer returns at once and leaves the string untouched.
 				if (*(int*)((byte*)existing + 4) == 0)
 				{
-					*(int*)((byte*)existing + 4) = ase(*(int*)existing);
+					*(int*)((byte*)existing + 4) = (int)ase((char*)*(int*)existing);
 				}
 				current = (sbyte*)(*(int*)((byte*)existing + 4));
 			}
@@ -815,7 +815,7 @@ internal partial class Module1
 		uint old = (uint)(*(int*)b);
 		if (old != 0)
 		{
-			abv(old);
+			abv((_bstr_t.Data_t*)old);
 			*(int*)b = 0;
 		}
 		_bstr_t.Data_t* created = (_bstr_t.Data_t*)@new(12u);
@@ -827,7 +827,7 @@ internal partial class Module1
 			{
 				*(int*)((byte*)created + 4) = 0;
 				*(int*)((byte*)created + 8) = 1;
-				*(int*)created = asf(s);
+				*(int*)created = (int)asf(s);
 				assigned = created;
 				constructed = true;
 			}
@@ -1189,4 +1189,5 @@ internal partial class Module1
 		TraceSetMapUserColorArr(trc, MyArrayLockPtr(newVal), MyArraySize(newVal), MyArrayType(newVal));
 		MyArrayUnlock(newVal);
 	}
+}
 }

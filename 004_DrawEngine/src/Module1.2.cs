@@ -1,3 +1,4 @@
+namespace Agilent.SA.Graph.DrawEngine {
 using System;
 using System.Runtime.InteropServices;
 
@@ -6,10 +7,6 @@ using static point;
 using static MarkerProp;
 using static DataTrace;
 using static ImageProp;
-using static Structs;
-using static LimitStruct;
-using static scanningStat;
-using static plotLogic;
 
 using int16_t = System.Int16;
 using int32_t = System.Int32;
@@ -781,4 +778,5 @@ internal partial class Module1
 		// Partial means some data but fewer points than the trace holds.
 		return (0 < data->DataPoints) && (data->DataPoints < tracePoints(trc, iData));
 	}
+}
 }

@@ -1,3 +1,4 @@
+namespace Agilent.SA.Graph.DrawEngine {
 using System;
 using System.Runtime.InteropServices;
 
@@ -795,4 +796,5 @@ internal partial class Module1
 	{
 		return trc->coordAct == 12 || trc->coordAct == 13;
 	}
+}
 }

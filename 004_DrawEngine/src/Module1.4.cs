@@ -1,3 +1,4 @@
+namespace Agilent.SA.Graph.DrawEngine {
 using System;
 
 internal partial class Module1 {
@@ -551,11 +552,11 @@ internal static unsafe double trcXPerDiv(TraceStruct* trc) {
 internal static unsafe void ScaleFree(TraceStruct* trc) {
     // Pointers and sizes are zeroed after freeing. Calling this twice is then harmless, and later
     // code sees the buffers as empty.
-    void* buffer = *(void**)((int)trc + 948);
+    void* buffer = (void*)*(uint*)((int)trc + 948);
     if (buffer != null) {
         free(buffer);
     }
-    void* buffer2 = *(void**)((int)trc + 952);
+    void* buffer2 = (void*)*(uint*)((int)trc + 952);
     if (buffer2 != null) {
         free(buffer2);
     }
@@ -566,7 +567,7 @@ internal static unsafe void ScaleFree(TraceStruct* trc) {
 }
 
 internal static unsafe void StateFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 732);
+    void* buffer = (void*)*(uint*)((int)trc + 732);
     if (buffer != null) {
         free(buffer);
     }
@@ -576,7 +577,7 @@ internal static unsafe void StateFree(TraceStruct* trc) {
 }
 
 internal static unsafe void PilotFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 740);
+    void* buffer = (void*)*(uint*)((int)trc + 740);
     if (buffer != null) {
         free(buffer);
     }
@@ -657,7 +658,7 @@ internal static unsafe int MapBytesOneScan(TraceStruct* trc) {
 }
 
 internal static unsafe void BarColorFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 0x558);
+    void* buffer = (void*)*(uint*)((int)trc + 0x558);
     if (buffer != null) {
         free(buffer);
     }
@@ -667,7 +668,7 @@ internal static unsafe void BarColorFree(TraceStruct* trc) {
 }
 
 internal static unsafe void BarDataFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 832);
+    void* buffer = (void*)*(uint*)((int)trc + 832);
     if (buffer != null) {
         free(buffer);
     }
@@ -677,7 +678,7 @@ internal static unsafe void BarDataFree(TraceStruct* trc) {
 }
 
 internal static unsafe void BarColorInxFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 840);
+    void* buffer = (void*)*(uint*)((int)trc + 840);
     if (buffer != null) {
         free(buffer);
     }
@@ -687,7 +688,7 @@ internal static unsafe void BarColorInxFree(TraceStruct* trc) {
 }
 
 internal static unsafe void DataTraceDispRgnFree(TraceStruct* trc, DataTrace* dataTrc) {
-    void* buffer = *(void**)((int)dataTrc + 112);
+    void* buffer = (void*)*(uint*)((int)dataTrc + 112);
     if (buffer != null) {
         free(buffer);
     }
@@ -700,7 +701,7 @@ internal static unsafe void DispRgnDataFree(TraceStruct* trc) {
     // This loop clears the region buffer of every block, up to the stored block count.
     for (int i = 0; i < *(int*)((int)trc + 0x2FC); i++) {
         DataTrace* dataTrc = (DataTrace*)(i * 160 + *(int*)((int)trc + 0x300));
-        void* buffer = *(void**)((int)dataTrc + 112);
+        void* buffer = (void*)*(uint*)((int)dataTrc + 112);
         if (buffer != null) {
             free(buffer);
         }
@@ -711,7 +712,7 @@ internal static unsafe void DispRgnDataFree(TraceStruct* trc) {
 }
 
 internal static unsafe void DataTraceAltRgnFree(TraceStruct* trc, DataTrace* dataTrc) {
-    void* buffer = *(void**)((int)dataTrc + 120);
+    void* buffer = (void*)*(uint*)((int)dataTrc + 120);
     if (buffer != null) {
         free(buffer);
     }
@@ -723,7 +724,7 @@ internal static unsafe void DataTraceAltRgnFree(TraceStruct* trc, DataTrace* dat
 internal static unsafe void AltRgnDataFree(TraceStruct* trc) {
     for (int i = 0; i < *(int*)((int)trc + 0x2FC); i++) {
         DataTrace* dataTrc = (DataTrace*)(i * 160 + *(int*)((int)trc + 0x300));
-        void* buffer = *(void**)((int)dataTrc + 120);
+        void* buffer = (void*)*(uint*)((int)dataTrc + 120);
         if (buffer != null) {
             free(buffer);
         }
@@ -734,7 +735,7 @@ internal static unsafe void AltRgnDataFree(TraceStruct* trc) {
 }
 
 internal static unsafe void DataTraceMgnRgnFree(TraceStruct* trc, DataTrace* dataTrc) {
-    void* buffer = *(void**)((int)dataTrc + 136);
+    void* buffer = (void*)*(uint*)((int)dataTrc + 136);
     if (buffer != null) {
         free(buffer);
     }
@@ -746,7 +747,7 @@ internal static unsafe void DataTraceMgnRgnFree(TraceStruct* trc, DataTrace* dat
 internal static unsafe void MgnRgnDataFree(TraceStruct* trc) {
     for (int i = 0; i < *(int*)((int)trc + 0x2FC); i++) {
         DataTrace* dataTrc = (DataTrace*)(i * 160 + *(int*)((int)trc + 0x300));
-        void* buffer = *(void**)((int)dataTrc + 136);
+        void* buffer = (void*)*(uint*)((int)dataTrc + 136);
         if (buffer != null) {
             free(buffer);
         }
@@ -757,7 +758,7 @@ internal static unsafe void MgnRgnDataFree(TraceStruct* trc) {
 }
 
 internal static unsafe void SegColorFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 0x560);
+    void* buffer = (void*)*(uint*)((int)trc + 0x560);
     if (buffer != null) {
         free(buffer);
     }
@@ -767,7 +768,7 @@ internal static unsafe void SegColorFree(TraceStruct* trc) {
 }
 
 internal static unsafe void SegDataFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 848);
+    void* buffer = (void*)*(uint*)((int)trc + 848);
     if (buffer != null) {
         free(buffer);
     }
@@ -777,7 +778,7 @@ internal static unsafe void SegDataFree(TraceStruct* trc) {
 }
 
 internal static unsafe void AvgDataFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 192);
+    void* buffer = (void*)*(uint*)((int)trc + 192);
     if (buffer != null) {
         free(buffer);
     }
@@ -787,12 +788,13 @@ internal static unsafe void AvgDataFree(TraceStruct* trc) {
 }
 
 internal static unsafe void AvgCordFree(TraceStruct* trc) {
-    void* buffer = *(void**)((int)trc + 200);
+    void* buffer = (void*)*(uint*)((int)trc + 200);
     if (buffer != null) {
         free(buffer);
     }
     *(int*)((int)trc + 200) = 0;
     *(int*)((int)trc + 204) = 0;
     return;
+}
 }
 }

@@ -1,3 +1,4 @@
+namespace Agilent.SA.Graph.DrawEngine {
 using System;
 using System.Runtime.InteropServices;
 
@@ -1076,4 +1077,5 @@ internal unsafe partial class Module1 {
 		drawMove(trc, x, y);
 		drawLine(trc, x, y2);
 	}
+}
 }

@@ -8,7 +8,7 @@ namespace Agilent.SA.Graph.DrawEngine
 	//*********************************************************************************************************
 	// Data
 	//*********************************************************************************************************
-	public class Data
+	public partial class Data
 	{
 		private DrawEngineCtl m_trcCtl;
 		unsafe private TraceStruct* m_trc;
@@ -367,7 +367,7 @@ namespace Agilent.SA.Graph.DrawEngine
 	//*********************************************************************************************************
 	// Trace
 	//*********************************************************************************************************
-	public class Trace
+	public partial class Trace
 	{
 		private DrawEngineCtl m_trcCtl;
 		private int m_inx;
@@ -435,6 +435,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 		unsafe public int SegCount 
 		{
+			get { return m_inx < m_trc->m_dataTraceCount ? ((DataTrace*)m_trc->m_dataTraces + m_inx)->m_segCount : 0; }
 			set
 			{
 				if (m_inx < m_trc->m_dataTraceCount)
@@ -454,6 +455,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
 		unsafe public double XFirst
 		{
+			get { return m_inx < m_trc->m_dataTraceCount ? ((DataTrace*)m_trc->m_dataTraces + m_inx)->m_xFirst : 0.0; }
 			set
 			{
 				if (m_inx < m_trc->m_dataTraceCount)
@@ -474,6 +476,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 		unsafe public double XDelta
 		{
+			get { return m_inx < m_trc->m_dataTraceCount ? ((DataTrace*)m_trc->m_dataTraces + m_inx)->m_xDelta : 0.0; }
 			set
 			{
 				if (m_inx < m_trc->m_dataTraceCount)
@@ -492,6 +495,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 		unsafe public bool IsMinMax
 		{
+			get { return m_inx < m_trc->m_dataTraceCount && ((DataTrace*)m_trc->m_dataTraces + m_inx)->m_min_max_data != 0; }
 			set
 			{
 				if (m_inx < m_trc->m_dataTraceCount)

@@ -1,14 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using Microsoft.VisualC;
 
 namespace Agilent.SA.Graph.DrawEngine
 {
 	//*********************************************************************************************************
 	// Annotation
 	//*********************************************************************************************************
-	public class Annotation
+	public partial class Annotation
 	{
 		private DrawEngineCtl m_trcCtl;
 		unsafe private TraceStruct* m_trc;

@@ -7,7 +7,7 @@ namespace Agilent.SA.Graph.DrawEngine
     /// Wraps the native trace state of one DrawEngineCtl; every setter writes straight into that
     /// shared struct and repaints only when the stored value actually changes.
     /// </summary>
-    public class Draw
+    public partial class Draw
     {
         private DrawEngineCtl m_trcCtl;
         private unsafe TraceStruct* m_trc;
@@ -216,6 +216,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 }
                 return result;
             }
+            set { if (value != null && value.Length > 0) { m_trcCtl.m_drawColor = (Color[])value.Clone(); m_trcCtl.InvalidateControl(); } }
         }
 
         public Color[] AltColor
@@ -232,6 +233,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 }
                 return result;
             }
+            set { if (value != null && value.Length > 0) { m_trcCtl.m_drawAltColor = (Color[])value.Clone(); m_trcCtl.InvalidateControl(); } }
         }
 
         public Color[] MgnColor
@@ -250,10 +252,11 @@ namespace Agilent.SA.Graph.DrawEngine
             }
         }
 
-        public Color SymColor
+        public unsafe Color SymColor
         {
             // Throws if the control's symbol colour array is empty.
             get { return m_trcCtl.m_drawSymColors[0]; }
+            set { m_trcCtl.m_drawSymColors = new Color[] { value }; m_trc->symColor = Markers.ColorRef(value); m_trcCtl.InvalidateControl(); }
         }
 
         public Color[] SymColors

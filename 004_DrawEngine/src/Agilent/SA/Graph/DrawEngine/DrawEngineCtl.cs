@@ -137,7 +137,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		unsafe private DrawTraceEventArgs NewDrawTraceEventArgs (IntPtr pTrc, IntPtr hdc, int index)
 		{
 			TraceStruct* trc = (TraceStruct*)pTrc.ToPointer();
-			Graphics g = Graphics.FromHdc(hdc);
+			Graphics g = Module1.GraphicsFromHdc(hdc);
 			g.PageUnit = GraphicsUnit.Pixel;
 			g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
 			Font font;
@@ -147,8 +147,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			hfont = (uint)(*(int*)((byte*)trc + 16));
 			if (0 != hfont)
 			{
-				IntPtr iptr = new IntPtr(hfont);
-				font = Font.FromHfont(iptr);
+				font = Module1.FontFromHandle((int)hfont) ?? base.Font;
 			}
 			else
 			{
@@ -232,7 +231,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				return;
 			}
 
-			IntPtr hFontNew = Font.ToHfont();
+			IntPtr hFontNew = new IntPtr(Module1.CreateFontHandle(Font));
 			HFONT__* hFontOld = m_hFont;
 			// The old handle is deleted before the new one is built, so m_hFont must be replaced
 			// before it is used again.
@@ -268,7 +267,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		{
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
-			{ return (m_reflectToObj & ReflectToObjectsType.Ann) != 0; }
+			{ return (m_reflectToObj & ReflectToObjectsType.Annotation) != 0; }
 		}
 		private bool DoData
 		{
@@ -298,13 +297,13 @@ namespace Agilent.SA.Graph.DrawEngine
 		{
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
-			{ return (m_reflectToObj & ReflectToObjectsType.Mkrs) != 0; }
+			{ return (m_reflectToObj & ReflectToObjectsType.Markers) != 0; }
 		}
 		private bool DoScl
 		{
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
-			{ return (m_reflectToObj & ReflectToObjectsType.Scl) != 0; }
+			{ return (m_reflectToObj & ReflectToObjectsType.Scale) != 0; }
 		}
 		#endregion
 		#endregion

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 
 namespace Agilent.SA.Graph.DrawEngine
@@ -6,7 +7,7 @@ namespace Agilent.SA.Graph.DrawEngine
     /// Grid settings share the same native trace struct as Draw, so Visible here and in Draw read
     /// and write the same bVisible flag.
     /// </summary>
-    public class Grid
+    public partial class Grid
     {
         private DrawEngineCtl m_trcCtl;
         private unsafe TraceStruct* m_trc;
@@ -94,11 +95,13 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             // Stored in tenths of a pixel; a stored 10 reads back as 1.0.
             get { return (float) (m_trc->gridLineWidth / 10.0); }
+            set { int v = (int) Math.Round(value * 10.0); if (m_trc->gridLineWidth != v) { m_trc->gridLineWidth = v; m_trcCtl.InvalidateControl(); } }
         }
 
         public unsafe float BorderLineWidth
         {
             get { return (float) (m_trc->boxLineWidth / 10.0); }
+            set { int v = (int) Math.Round(value * 10.0); if (m_trc->boxLineWidth != v) { m_trc->boxLineWidth = v; m_trcCtl.InvalidateControl(); } }
         }
 
         public unsafe GridDrawType YLineType

@@ -7,7 +7,7 @@ namespace Agilent.SA.Graph.DrawEngine
     /// Accesses one marker, chosen by index, in the shared native trace structure; an index at or
     /// beyond numMarkerChannels makes reads return defaults and writes do nothing.
     /// </summary>
-    public class Marker
+    public partial class Marker
     {
         //***********Local variables***********
         DrawEngineCtl m_trcCtl;
@@ -87,7 +87,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 if (inx >= trc->numMarkerChannels) return 0;
                 // Native code addresses this marker as a 256-unit stride from mkrArr; e.g. marker
                 // 2 is at mkrArr + 512.
-                return Module1.MkrPosition(trc, inx * 256 + trc->markersStruct.mkrArr);
+                return Module1.MkrPosition(trc, (MarkerProp*)(inx * 256 + trc->markersStruct.mkrArr));
             }
             set { int inx; TraceStruct* trc = m_trc; inx = m_inx; if (inx < trc->numMarkerChannels) Module1.TraceSetMkrPosition(trc, value, inx); }
         }
@@ -108,7 +108,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 inx = m_inx;
 
                 if (inx >= trc->numMarkerChannels) return 0.0;
-                return Module1.MkrPositionSeg(trc, inx * 256 + trc->markersStruct.mkrArr);
+                return Module1.MkrPositionSeg(trc, (MarkerProp*)(inx * 256 + trc->markersStruct.mkrArr));
             }
             set { int inx; TraceStruct* trc = m_trc; inx = m_inx; if (inx < trc->numMarkerChannels) Module1.TraceSetMkrSeg(trc, value, inx); }
         }
@@ -123,7 +123,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 inx = m_inx;
 
                 if (inx >= trc->numMarkerChannels) return 0.0;
-                return Module1.MkrPositionZ(trc, inx * 256 + trc->markersStruct.mkrArr);
+                return Module1.MkrPositionZ(trc, (MarkerProp*)(inx * 256 + trc->markersStruct.mkrArr));
             }
             set { int inx; TraceStruct* trc = m_trc; inx = m_inx; if (inx < trc->numMarkerChannels) Module1.TraceSetMkrZ(trc, value, inx); }
         }
@@ -151,6 +151,19 @@ namespace Agilent.SA.Graph.DrawEngine
                 // so missing entries fall back to black.
                 if (inx >= clrs.Length) return Color.Black;
                 return clrs[inx];
+            }
+            set
+            {
+                Color[] clrs = m_trcCtl.m_markerColors;
+                if (m_inx >= clrs.Length)
+                {
+                    Color[] grown = new Color[m_inx + 1];
+                    for (int i = 0; i < grown.Length; i++) grown[i] = i < clrs.Length ? clrs[i] : Color.Black;
+                    m_trcCtl.m_markerColors = clrs = grown;
+                }
+                clrs[m_inx] = value;
+                unsafe { if (m_inx < m_trc->numMarkers) m_trc->mkr[m_inx].color = Markers.ColorRef(value); }
+                m_trcCtl.InvalidateControl();
             }
         }
     }

@@ -520,12 +520,6 @@ namespace Agilent.SA.Graph.DrawEngine {
             return *(int*)((byte*)DataTraceAt(trc, iData) + 24) > 0;
         }
 
-        internal static unsafe bool isPartialData(TraceStruct* trc, int iData) {
-            DataTrace* data = DataTraceAt(trc, iData);
-            int count = *(int*)((byte*)data + 24);
-            return count > 0 && count < tracePoints(trc, iData);
-        }
-
         internal static unsafe bool isSegmentView(TraceStruct* trc) {
             return hasSegments(trc) && !hasDataPoints(trc, -1) && isSegmentCoord(*(int*)((byte*)trc + 128));
         }

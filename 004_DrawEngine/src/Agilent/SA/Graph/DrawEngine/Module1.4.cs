@@ -535,11 +535,6 @@ namespace Agilent.SA.Graph.DrawEngine
             return result;
         }
 
-        internal static bool isPolarCoord(int cord)
-        {
-            return cord == 8 || cord == 9 || cord == 10 || cord == 11;
-        }
-
         internal static bool isCenteredPolarCoord(int cord)
         {
             return cord == 8 || cord == 10;
@@ -593,11 +588,6 @@ namespace Agilent.SA.Graph.DrawEngine
         internal static bool isGroupCoord(int cord)
         {
             return cord == 12 || cord == 13 || cord == 14;
-        }
-
-        internal unsafe static bool hasTraceData(TraceStruct* trc, int iData)
-        {
-            return *(int*)((byte*)Module1.DataTraceAt(trc, iData) + 24) > 0;
         }
 
         internal unsafe static bool isSubUnitGroupTrace(TraceStruct* trc)
