@@ -82,6 +82,14 @@ namespace ZenriVio.Tests
             m.MoveTo(MkrMoveType.Minimum);
             Assert.Equal(9, m.Position);
 
+            // Keys move the active marker: Left one point, Ctrl+Left ten (held to the trace), Up to the next larger peak.
+            g.CMarkers.KeyDown(System.Windows.Forms.Keys.Left, false);
+            Assert.Equal(8, m.Position);
+            g.CMarkers.KeyDown(System.Windows.Forms.Keys.Left, true);
+            Assert.Equal(0, m.Position);
+            g.CMarkers.KeyDown(System.Windows.Forms.Keys.Up, false);
+            Assert.Equal(1, m.Position);
+
             // No peak above the highest one: the marker stays.
             m.MoveTo(MkrMoveType.Peak);
             m.MoveTo(MkrMoveType.NextLargerPeak);

@@ -51,6 +51,10 @@ namespace Agilent.SA.Graph.DrawEngine
 				CtlChainDrawData(trc, h, h);
 				SelectClipRgn(hdc, 0);
 
+				// The texts drawn below register again; earlier blocks of the engine's own types are freed.
+				for (int t = (int)TextType.YTop; t <= (int)TextType.Mkr9; t++)
+					beginTextGroup(trc, t);
+				endTextGroup(trc);
 				drawAnnotation(trc);
 
 				CtlOnDrawBeforeMarker(trc, h, h);
@@ -317,9 +321,11 @@ namespace Agilent.SA.Graph.DrawEngine
 		internal static string FormatMetric(double v, double res, string unit)
 		{
 			string[] prefixes = { "f", "p", "n", "u", "m", "", "k", "M", "G", "T" };
-			double mag = Math.Max(Math.Abs(v), Math.Abs(res));
+			// Logarithmic units (dB, dBm ...) and percentages take no prefix.
+			bool prefixed = unit.Length > 0 && !unit.StartsWith("dB", StringComparison.Ordinal) && unit != "%";
+			double mag = Math.Abs(v);
 			int exp3 = 0;
-			if (mag > 0 && unit.Length > 0)
+			if (mag > 0 && prefixed)
 				exp3 = (int)Math.Floor(Math.Log10(mag) / 3);
 			exp3 = Math.Max(-5, Math.Min(4, exp3));
 			double scaleBy = Math.Pow(1000.0, exp3);
@@ -359,7 +365,8 @@ namespace Agilent.SA.Graph.DrawEngine
 			saveAnImage(trc, &which->imgMarker, xs - size, ys - 2 * size - 1, 2 * size + 1, 2 * size + 2, 0);
 			setMarkerColor(trc, mkrNum);
 			drawMarkerAt(trc, mkrNum, xs, ys, size, yLogHigh > 0 ? yLogHigh : size, 0);
-			if (trc->isAnnotVisible != 0)
+			// The readout above the grid is the active marker's.
+			if (trc->isAnnotVisible != 0 && mkrNum == trc->iActiveMkr)
 			{
 				string xUnit = BstrSlotGet(&trc->xUnit) ?? "";
 				string yUnit = BstrSlotGet(&trc->yUnit) ?? "";
@@ -370,7 +377,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				int lineHeight = TextExtent(trc->ps.hdc, "0").Height;
 				SetTextColor(trc->ps.hdc, which->color);
 				beginTextGroup(trc, (int)TextType.Mkr0 + Math.Min(mkrNum, 9));
-				textAt(trc, trc->gridXMax - w, trc->gridYMax - lineHeight - 3 - (mkrNum * 0), s, (int)TextType.Mkr0 + Math.Min(mkrNum, 9), false);
+				textAt(trc, trc->gridXMax - w, trc->gridYMax - lineHeight - 3, s, (int)TextType.Mkr0 + Math.Min(mkrNum, 9), false);
 				endTextGroup(trc);
 			}
 		}
@@ -549,6 +556,8 @@ namespace Agilent.SA.Graph.DrawEngine
 			int iData = which->iTrace;
 			if (!hasTraceData(trc, iData))
 				return -1;
+			// The search reads the points in the current Y coordinate.
+			convertTrace(trc, DataTraceAt(trc, iData));
 			short active = trc->iActiveMkr;
 			trc->iActiveMkr = (short)mkrNum;
 			try

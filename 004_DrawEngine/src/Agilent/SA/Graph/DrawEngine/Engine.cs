@@ -53,6 +53,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			trc->Perim.unit = (int)PerimeterUnit.Pixel;
 			trc->m_Ximage.m_perim.unit = (int)PerimeterUnit.LineColumn;
 			DataTraceAlloc(trc, 1);
+			plotColorDataInit(trc);
 		}
 
 		/// <summary>Resizes the DataTrace array to n entries (n = 0 frees it); kept entries keep their data.</summary>
@@ -284,9 +285,20 @@ namespace Agilent.SA.Graph.DrawEngine
 				info = (byte*)malloc((uint)(108 + 8 + 256 * 4));
 				*(int*)((byte*)trc + 1096) = (int)info;
 			}
+			// Palette entries are RGBQUADs (blue, green, red, reserved) after the header.
 			byte* colors = info + 108 + 8;
+			int* user = (int*)(uint)*(int*)((byte*)trc + 1052);
+			int nUser = *(int*)((byte*)trc + 1056);
 			for (int i = 0; i < n && i < 256; i++)
 			{
+				if (trc->mapColorType == (int)MapColorType.User && user != null && nUser > 0)
+				{
+					int c = user[i * nUser / n];
+					colors[i * 4] = (byte)(c >> 16);
+					colors[i * 4 + 1] = (byte)(c >> 8);
+					colors[i * 4 + 2] = (byte)c;
+					continue;
+				}
 				double t = (double)i / (n - 1);
 				if (trc->mapColorType == 1 || trc->mapColorType == 3)
 					t = 1.0 - t;
@@ -301,9 +313,9 @@ namespace Agilent.SA.Graph.DrawEngine
 					g = (byte)(255 * Math.Max(0.0, 2 * t - 1));
 					b = (byte)(255 * Math.Max(0.0, 1 - 2 * t));
 				}
-				colors[i * 4] = r;
+				colors[i * 4] = b;
 				colors[i * 4 + 1] = g;
-				colors[i * 4 + 2] = b;
+				colors[i * 4 + 2] = r;
 			}
 			trc->mapColorChanged = 0;
 		}
@@ -487,12 +499,6 @@ namespace Agilent.SA.Graph.DrawEngine
 				lo = trc->yMin;
 				hi = trc->yMax;
 			}
-			else if (trc->yCord.cordTyp != 3)
-			{
-				double margin = (hi - lo) * 0.05;
-				lo -= margin;
-				hi += margin;
-			}
 			if (!bInit && trc->yStyle == (int)YAxisType.AutoUp)
 			{
 				lo = Math.Min(lo, trc->yScaleMin);
@@ -510,14 +516,18 @@ namespace Agilent.SA.Graph.DrawEngine
 			double span = hi - lo;
 			if (span <= 0)
 				return;
-			double raw = span / divs;
-			double mag = Math.Pow(10.0, Math.Floor(Math.Log10(raw)));
-			double step = raw / mag <= 1 ? mag : raw / mag <= 2 ? 2 * mag : raw / mag <= 5 ? 5 * mag : 10 * mag;
-			lo = Math.Floor(lo / step) * step;
-			trc->yScaleMin = lo;
-			trc->yScaleMax = lo + step * divs;
-			if (trc->yScaleMax < hi)
-				trc->yScaleMax = lo + step * Math.Ceiling((hi - lo) / step);
+			double mag = Math.Pow(10.0, Math.Floor(Math.Log10(span / divs)));
+			double[] steps = { 1, 2, 5, 10, 20, 50 };
+			double step = 0, start = lo;
+			foreach (double k in steps)
+			{
+				step = k * mag;
+				start = Math.Floor(lo / step) * step;
+				if (start + step * divs >= hi)
+					break;
+			}
+			trc->yScaleMin = start;
+			trc->yScaleMax = start + step * divs;
 		}
 
 		/// <summary>True when there is data to take an AutoOnce scale from.</summary>

@@ -7,7 +7,7 @@ namespace Agilent.SA.Graph.DrawEngine
 	/// <summary>
 	/// Summary description for VsaDrawEngineCtl.
 	/// </summary>
-	public class VsaDrawEngineCtl : DrawEngineCtl
+	public partial class VsaDrawEngineCtl : DrawEngineCtl
 	{
 		private System.ComponentModel.Container components = null;
 		private System.Drawing.Graphics _graphics;
