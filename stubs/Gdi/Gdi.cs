@@ -119,13 +119,6 @@ namespace Agilent.SA.Graph.DrawEngine
 			return 1;
 		}
 
-		/// <summary>The back buffer last drawn for a window.</summary>
-		internal static Bitmap BackBuffer(int hwnd)
-		{
-			Bitmap bmp;
-			lock (s_backBuffers) return s_backBuffers.TryGetValue(hwnd, out bmp) ? bmp : null;
-		}
-
 		internal static int CreateCompatibleDC(int hdc)
 		{
 			GdiDC src = DC(hdc);

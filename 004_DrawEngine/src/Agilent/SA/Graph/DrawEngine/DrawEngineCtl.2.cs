@@ -99,6 +99,9 @@ namespace Agilent.SA.Graph.DrawEngine
 			}
 			if (!m_bDisposed)
 			{
+				// Frees the marker array, then the trace.
+				if (m_markers != null)
+					m_markers.Count = 0;
 				DisposeControl();
 			}
 			base.Dispose(disposing);
