@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 
 namespace AgtAppUtilClass
@@ -10,72 +9,37 @@ namespace AgtAppUtilClass
     /// </summary>
     public static partial class Utils
     {
-        private const string AUTO_FORMAT = "{0:At4}";
-        private const string STANDARD_FORMAT = "0.0########e+00";
-        private static readonly Regex reSci = new Regex(@"^([\+\-]*)([0-9]+)\.([0-9]+)e([\+\-][0-9]+)$", RegexOptions.Compiled);
-
         /// <summary>Engineering notation with 4 significant digits, e.g. "1.235m".</summary>
         public static string FormatSci(double num)
         {
-            return string.Format(new PrecisionEngineeringFormatter(), AUTO_FORMAT, num);
+            return TestStepLib.Evaluator.FormatSci(num);
         }
 
         /// <summary>Engineering notation rounded to a resolution of 10^NumSigFigs.</summary>
         public static string FormatSci(double num, int NumSigFigs)
         {
-            return FormatSci(true, num, NumSigFigs);
+            return TestStepLib.Evaluator.FormatSci(num, NumSigFigs);
         }
 
         /// <summary>As FormatSci(double, int) with the resolution given as text, e.g. "1E-3".</summary>
         public static string FormatSci(double num, string PrecisionDigits)
         {
-            return FormatSci(true, num, GetPrecisionDigits(PrecisionDigits));
+            return TestStepLib.Evaluator.FormatSci(num, PrecisionDigits);
         }
 
         /// <summary>
-        /// With UseEngineering, engineering notation with an SI prefix rounded to 10^NumSigFigs;
-        /// else the mantissa with 3 decimals and an exponent lowered to a multiple of 3, e.g.
-        /// 12345 gives "12.345e+3".
+        /// With UseEngineering, engineering notation rounded to 10^NumSigFigs; else the mantissa
+        /// with 3 decimals and an exponent lowered to a multiple of 3, e.g. 12345 gives "12.345e+3".
         /// </summary>
         public static string FormatSci(bool UseEngineering, double num, int NumSigFigs)
         {
-            if (UseEngineering)
-            {
-                return string.Format(new PrecisionEngineeringFormatter(), "{0:Pt" + NumSigFigs + "}", num);
-            }
-            string formattedVal = num.ToString(STANDARD_FORMAT);
-            Match m = reSci.Match(formattedVal);
-            if (!m.Success)
-            {
-                throw new Exception("invalid scientific format " + num + "\n");
-            }
-            int iexpo = int.Parse(m.Groups[4].Value);
-            int mod3 = iexpo % 3;
-            int newmod3 = mod3 < 0 ? -(3 + mod3) : -mod3;
-            int newexpo = iexpo + newmod3;
-            if (iexpo == 0)
-            {
-                return num.ToString("0.0#############");
-            }
-            double newnum = num * Math.Pow(10, -iexpo - newmod3);
-            if (newexpo == 0)
-                return string.Format("{0:n3}", newnum);
-            return string.Format("{0:n3}", newnum) + "e" + ((iexpo > 0) ? "+" : "") + newexpo.ToString("#####0");
+            return TestStepLib.Evaluator.FormatSci(UseEngineering, num, NumSigFigs);
         }
 
-        /// <summary>
-        /// The decimal order of magnitude of str, truncated toward zero ("0.001" and "1E-3" give
-        /// -3, "250" gives 2); -3 for an empty string, 0 for zero.
-        /// </summary>
+        /// <summary>The decimal order of magnitude of a resolution text ("1E-3" gives -3).</summary>
         public static int GetPrecisionDigits(string str)
         {
-            int precision = -3;
-            if (!string.IsNullOrEmpty(str))
-            {
-                double value = double.Parse(str);
-                precision = value == 0 ? 0 : (int)Math.Round(Math.Log10(Math.Abs(value)), 9);
-            }
-            return precision;
+            return TestStepLib.Evaluator.GetPrecisionDigits(str);
         }
 
         /// <summary>The resolution text of a precision: -3 gives "1E-3".</summary>
