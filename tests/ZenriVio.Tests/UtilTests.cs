@@ -100,30 +100,27 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
-        public void WaveformBlockScalesToTheSimulatedSignal()
+        public void WaveformStepReadsTheSimulatedSignalAsABinaryBlock()
         {
             TestDirs.Fresh("sicl-wave");
             Sicl scope = Open("scope", "lan[127.0.0.1]:inst1");
-            scope.Output(":WAVeform:FORMat WORD;BYTeorder LSBFirst;SOURce CHAN1");
-            double yInc = 0, yOrg = 0, xInc = 0, xOrg = 0;
-            Utils.GetVoltageConversionFactors("CHAN1", scope, ref yInc, ref yOrg, ref xInc, ref xOrg);
-            int points = Convert.ToInt32(scope.Query(":WAV:POIN?"));
+            scope.Output(":TIMebase:SCALe 2ns");
+            Agilent.Velmevio.Apps.SATA6G.GetWaveform step = new Agilent.Velmevio.Apps.SATA6G.GetWaveform();
 
-            scope.Output(":WAVeform:DATA?");
-            Assert.Equal((byte)'#', scope.ReadByte());
-            int digits = scope.ReadByte() - '0';
-            int length = Convert.ToInt32(scope.ReadString(digits));
-            byte[] data = scope.ReadBinary(length + 1);
+            double[] volts = step.ReadWaveform(scope, "CHAN1");
+            double[] times = step.GetTimeArray();
 
-            Assert.Equal(2 * points, length);
-            Assert.Equal((byte)'\n', data[length]);
+            Assert.Equal(Convert.ToInt32(scope.Query(":WAV:POIN?")), volts.Length);
+            Assert.InRange(Max(volts), 0.245, 0.255);
+            Assert.Equal(25e-12, times[1] - times[0], 15);
+            Assert.Equal(-10e-9, times[0], 15);
+        }
+
+        static double Max(double[] values)
+        {
             double max = double.MinValue;
-            for (int i = 0; i < length; i += 2)
-            {
-                max = Math.Max(max, BitConverter.ToInt16(data, i) * yInc + yOrg);
-            }
-            Assert.InRange(max, 0.245, 0.255);
-            Assert.Equal(25e-12, xInc, 15);
+            foreach (double v in values) max = Math.Max(max, v);
+            return max;
         }
 
         [Fact]
