@@ -182,18 +182,13 @@ namespace AgtAppUtilClass
         public static void MakeInstrumentInfoFile(string configDir, string outFile)
         {
             StringBuilder sb = new StringBuilder("Name|Address" + Environment.NewLine);
-            string devices = Path.Combine(LocalPath(configDir), "devices.xml");
-            if (File.Exists(devices))
+            if (File.Exists(Path.Combine(LocalPath(configDir), "devices.xml")))
             {
-                XmlDocument doc = new XmlDocument();
-                doc.Load(devices);
-                foreach (XmlElement e in doc.SelectNodes("//*[@Address or Address]"))
+                TestStepLib.SiclDevices.DeviceFile devices = (TestStepLib.SiclDevices.DeviceFile)GetObjectFromFile(
+                    typeof(TestStepLib.SiclDevices.DeviceFile), configDir, "devices.xml");
+                foreach (TestStepLib.SiclDevices.DeviceEntry device in devices.Devices ?? new TestStepLib.SiclDevices.DeviceEntry[0])
                 {
-                    string name = e.GetAttribute("DeviceName");
-                    if (name == "") name = mChildText(e, "DeviceName");
-                    if (name == "") name = e.GetAttribute("Name");
-                    string address = e.HasAttribute("Address") ? e.GetAttribute("Address") : mChildText(e, "Address");
-                    sb.Append(name + "|" + address + Environment.NewLine);
+                    sb.Append(device.Name + "|" + device.Address + Environment.NewLine);
                 }
             }
             File.WriteAllText(LocalPath(outFile), sb.ToString());
