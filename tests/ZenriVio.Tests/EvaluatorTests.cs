@@ -1,10 +1,13 @@
 using System;
+using System.Collections;
 using System.IO;
 using TestStepLib;
+using TestStepLib.Steps;
 using Xunit;
 
 namespace ZenriVio.Tests
 {
+    [Collection("TestStepLib singletons")]
     public class EvaluatorTests
     {
         readonly Evaluator mEval = Evaluator.Instance;
@@ -26,13 +29,21 @@ namespace ZenriVio.Tests
             Assert.Equal(0, mEval.Evaluate("evX != 3 || evX > 10"));
         }
 
-        [Fact]
-        public void AConditionIsTrueOnlyAtExactlyOne()
+        [Theory]
+        [InlineData(1, 11)]
+        [InlineData(2, 40)]   // 2 is not exactly 1: the else branch
+        public void AConditionIsTrueOnlyAtExactlyOne(double c, double expected)
         {
-            mEval.SetVar("evY", 2);
-            Assert.True(mEval.Evaluate("evY > 1") == 1);
-            // two true terms add up to 2: not a true condition
-            Assert.False(mEval.Evaluate("(evY > 1) + (evY > 0)") == 1);
+            mEval.SetVar("evC", c);
+            ComputeStep then = new ComputeStep { StepDescriptor = "evBranch = max(evC, 0.5) + 10" };
+            ComputeStep other = new ComputeStep { StepDescriptor = "evBranch = evC * 20" };
+            ConditionalStep cond = new ConditionalStep { Condition = "evC", Steps = new ArrayList { then }, ElseSteps = new ArrayList { other } };
+            cond.SetObjRefs(mEval, null);
+            StepList steps = new StepList(new ArrayList { cond });
+            steps.Reset();
+
+            Assert.True(steps.GetCurrentSubstep().PerformStep());
+            Assert.Equal(expected, mEval.GetVar("evBranch"));
         }
 
         [Fact]

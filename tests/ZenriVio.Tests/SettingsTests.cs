@@ -4,6 +4,13 @@ using Xunit;
 
 namespace ZenriVio.Tests
 {
+    /// <summary>The tests that change the Settings, Config and Evaluator singletons run alone.</summary>
+    [CollectionDefinition("TestStepLib singletons", DisableParallelization = true)]
+    public class SingletonsCollection
+    {
+    }
+
+    [Collection("TestStepLib singletons")]
     public class SettingsTests
     {
         [Fact]
