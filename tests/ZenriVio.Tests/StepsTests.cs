@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using TestStepLib;
+using TestStepLib.Steps;
+using Xunit;
+
+namespace ZenriVio.Tests
+{
+    /// <summary>
+    /// tests.xml (data/) loaded through TestList and run step by step through Test against the
+    /// simulated scope of devices.xml, the way the program's runner does.
+    /// </summary>
+    public class StepsTests
+    {
+        readonly Evaluator mEval = Evaluator.Instance;
+        readonly TestList mTests;
+        readonly ComplianceReporter mReporter = new ComplianceReporter();
+
+        public StepsTests()
+        {
+            TestDirs.Fresh("steps");
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+            SiclDevices.ReadFromFile(Path.Combine(data, "devices.xml"));
+            XmlTestCache.Instance.ClearCache();
+            mTests = new TestList(Path.Combine(data, "tests.xml"), mEval);
+            mTests.NewResult += delegate(object sender, TestStep.ReportResultArgs e)
+            {
+                mReporter.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
+            };
+            mTests.SetComplianceReport(mReporter);
+        }
+
+        static void Run(Test test)
+        {
+            test.Reset();
+            test.StartTest();
+            TestStep step = test.CurrentStep();
+            bool last = step == null;
+            while (!last)
+            {
+                step.PerformStep();
+                step = test.NextStep(ref last);
+            }
+            test.EndTest();
+        }
+
+        [Fact]
+        public void ATestRunsItsStepsAndContainersAndPassesOrFailsByItsLimits()
+        {
+            Test test = mTests.GetTest(1);
+            mEval.SetVar("stScale", 2e-9);
+            mEval.SetVar("stMax", 11);
+            Run(test);
+
+            Assert.Equal(2e-9, double.Parse(IOManager.I.Scope.Query(":TIMebase:SCALe?")), 15);
+            Assert.Equal(6, mEval.GetVar("stTotal"));   // repeat 3 times
+            Assert.Equal(4, mEval.GetVar("stCount"));   // while < 4
+            Assert.Equal(1, mEval.GetVar("stBranch"));  // if, not else
+            Assert.Equal(Test.TestState.PASS, test.State);
+            ReportedTest result = test.GetExistingResult();
+            Assert.True(result.TrialSummary.Pass);
+            Assert.Equal(1, result.TrialSummary.NumTrials);
+            Assert.StartsWith("Total plus count", result.TrialSummary.SummaryActualDescriptor);
+
+            mEval.SetVar("stMax", 10);
+            Run(test);
+            Assert.Equal(Test.TestState.FAIL, test.State);
+            Assert.Equal(1, result.TrialSummary.NumFailedTrials);
+        }
+
+        [Fact]
+        public void ACancelledTestStopsAtItsNextStepAndKeepsItsFormerState()
+        {
+            Test test = mTests.GetTest(1);
+            mEval.SetVar("stScale", 1e-9);
+            mEval.SetVar("stMax", 11);
+            mEval.SetVar("stAfter", 0);
+            test.NewResult += delegate { test.CancelTest(); };
+
+            Assert.Throws<Test.UserCancelledTestException>(() => Run(test));
+            Assert.Equal(0, mEval.GetVar("stAfter"));
+            Assert.True(test.IsCancelled());
+            Assert.Equal(Test.TestState.UNTESTED, test.State);
+        }
+
+        [Fact]
+        public void AFailedStepIsRetriedOnlyWhileItHasRetriesLeft()
+        {
+            Test test = mTests.GetTest(2);
+            Config.GetInstance().SetVariable("stRetryExpr", "");
+            test.Reset();
+            test.StartTest();
+            TestStep step = test.CurrentStep();
+            Assert.ThrowsAny<Exception>(() => step.PerformStep());
+            Assert.Same(step, test.CanRetryCurrentStep());
+
+            Config.GetInstance().SetVariable("stRetryExpr", "stRetried = 7");
+            Assert.True(step.PerformStep());
+            Assert.Equal(7, mEval.GetVar("stRetried"));
+            bool last = false;
+            step = test.NextStep(ref last);
+            Assert.False(last);
+
+            Assert.ThrowsAny<Exception>(() => step.PerformStep());
+            Assert.Null(test.CanRetryCurrentStep());
+            test.NextStep(ref last);
+            Assert.True(last);
+        }
+    }
+}
