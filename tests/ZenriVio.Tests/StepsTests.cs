@@ -106,5 +106,26 @@ namespace ZenriVio.Tests
             test.NextStep(ref last);
             Assert.True(last);
         }
+
+        [Fact]
+        public void TheAddressTheScopeWasConnectedAtComesBackFromTheUserPrefs()
+        {
+            IOManager.I.GetConnection("scope", "lan[127.0.0.2]:inst0");
+            System.Text.StringBuilder prefs = new System.Text.StringBuilder();
+            using (System.Xml.XmlWriter xml = System.Xml.XmlWriter.Create(prefs))
+            {
+                xml.WriteStartElement("SiclAddressHistory");
+                IOManager.I.PersistToUserPrefsXml(xml);
+                xml.WriteEndElement();
+            }
+            IOManager.I.ClearScopeConnection();
+            SiclDevices.ReadFromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "devices.xml"));
+            Assert.Equal("lan[127.0.0.1]:inst0", SiclDevices.GetDevice("scope").Address);
+
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(prefs.ToString());
+            IOManager.I.LoadFromUserPrefsXml(doc.DocumentElement);
+            Assert.Equal("lan[127.0.0.2]:inst0", SiclDevices.GetDevice("scope").Address);
+        }
     }
 }
