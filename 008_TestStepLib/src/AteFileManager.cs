@@ -43,6 +43,17 @@ namespace TestStepLib
                 tfa.DeleteFilesForTrial(trial);
         }
 
+        /// <summary>Deletes the files of a trial and numbers the later trials of the test down by one.</summary>
+        public void DeleteTrial(int testId, long trial)
+        {
+            TestFilesAssociation tfa;
+            if (mTests.TryGetValue(testId, out tfa))
+            {
+                tfa.DeleteFilesForTrial(trial);
+                tfa.NumberTrialsDownAfter(trial);
+            }
+        }
+
         public void DeleteFilesForTestID(int testId)
         {
             TestFilesAssociation tfa;

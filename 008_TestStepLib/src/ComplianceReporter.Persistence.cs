@@ -177,7 +177,7 @@ namespace TestStepLib
 
         private static IEnumerable<ReportedTestTrialItem> mExtraItems(ReportedTestTrial trial)
         {
-            return trial.ReportedTestTrialItems.Where(i => !(i is ReportedTestTrialComplianceItem) && !i.HasImage);
+            return trial.ReportedTestTrialItems.Where(i => !(i is ReportedTestTrialComplianceItem));
         }
 
         /// <summary>Called when a test finished a trial: records it and updates the report.</summary>

@@ -127,7 +127,7 @@ namespace TestStepLib
             {
                 ReportedTestTrial extreme = trials.GetExtremeStoredTrialResult();
                 sb.AppendFormat("<h3>Results of trial {0}</h3>\n<table class=\"results\">\n<tr><th>Result</th><th>Value</th><th>Margin</th><th>Pass</th></tr>\n", extreme.TrialNumOneBased);
-                foreach (ReportedTestTrialItem item in extreme.ReportedTestTrialItems.Where(i => !i.HasImage))
+                foreach (ReportedTestTrialItem item in extreme.ReportedTestTrialItems)
                 {
                     ReportedTestTrialComplianceItem ci = item as ReportedTestTrialComplianceItem;
                     string value = mEnc(string.IsNullOrEmpty(item.ActualText) ? item.ActualValue : item.ActualText);

@@ -389,6 +389,14 @@ namespace TestStepLib {
             }
         }
 
+        /// <summary>After a trial is deleted the later trials are numbered down by one.</summary>
+        internal void NumberTrialsDownAfter(long trial) {
+            foreach (TrialFilesAssociation trialFilesAssociation in mTrialFilesAssociations) {
+                if (trialFilesAssociation.Trial > trial)
+                    trialFilesAssociation.Trial--;
+            }
+        }
+
         internal void DeleteAllFiles() {
             foreach (string fileName in mFileNames) {
                 if (System.IO.File.Exists(fileName))

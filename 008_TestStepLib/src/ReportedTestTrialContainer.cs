@@ -353,13 +353,10 @@ namespace TestStepLib
             ReportedTestTrial trial = mWorstTrialResults.Find(t => t.TrialNum == trialNum);
             if (trial != null)
             {
-                DeleteGeneratedFiles(trial);
+                trial.DeleteGeneratedFileReferences();
                 mWorstTrialResults.Remove(trial);
             }
-            else
-            {
-                AteFileManager.Instance.DeleteFilesForTestIDTrial(TestID, trialNum);
-            }
+            AteFileManager.Instance.DeleteTrial(TestID, trialNum);
 
             if (allStored)
             {

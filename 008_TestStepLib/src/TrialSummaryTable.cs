@@ -51,7 +51,7 @@ namespace TestStepLib
                 return table;
 
             List<string> descriptors = trials.GetExtremeStoredTrialResult().ReportedTestTrialItems
-                .Where(i => !i.HasImage).Select(i => i.ActualDescriptor).ToList();
+                .Select(i => i.ActualDescriptor).ToList();
             table.Headings.AddRange(descriptors);
             table.Headings.Add("Margin");
             table.Headings.Add("Result");

@@ -1,9 +1,13 @@
 // Stand-in for a real-time oscilloscope behind the SICL I/O library (see Sicl.cs): keeps its
 // timebase, channel, acquisition, trigger and waveform settings, and answers :WAVeform:DATA?
-// and the preamble/scaling queries by sampling its SimulatedSignal with those settings.
+// and the preamble/scaling queries by sampling its SimulatedSignal with those settings; its
+// screen image (:DISPlay:DATA?) is drawn from the same samples.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
+using System.IO;
 using System.Text;
 
 namespace AgtAppUtilClass.Simulation
@@ -107,6 +111,7 @@ namespace AgtAppUtilClass.Simulation
                 case "WAV:YREF": return query ? Text("0") : Undefined();
                 case "WAV:PRE": return query ? Text(mPreamble(mRecord())) : Undefined();
                 case "WAV:DATA": return query ? mData(mRecord()) : Undefined();
+                case "DISP:DATA": return query ? Block(mScreenImage()) : Undefined();
             }
             if (header.StartsWith("CHAN") && header.EndsWith(":RANG"))
             {
@@ -248,6 +253,44 @@ namespace AgtAppUtilClass.Simulation
                 data[2 * i + 1] = lsbFirst ? hi : lo;
             }
             return Block(data);
+        }
+
+        /// <summary>The screen as a PNG: the graticule and the traces of the displayed channels.</summary>
+        private byte[] mScreenImage()
+        {
+            const int W = 640, H = 480;
+            Color[] colors = { Color.Yellow, Color.LimeGreen, Color.DodgerBlue, Color.HotPink };
+            double range = GetNumber(":TIM:SCAL") * DIVISIONS_X;
+            string reference = (string)Get(":TIM:REF");
+            double position = GetNumber(":TIM:POS");
+            double start = reference == "LEFT" ? position : reference == "RIGH" ? position - range : position - range / 2;
+            using (Bitmap bmp = new Bitmap(W, H))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Black);
+                using (Pen grid = new Pen(Color.DimGray))
+                {
+                    for (int i = 0; i <= DIVISIONS_X; i++) g.DrawLine(grid, i * (W - 1) / (int)DIVISIONS_X, 0, i * (W - 1) / (int)DIVISIONS_X, H);
+                    for (int i = 0; i <= DIVISIONS_Y; i++) g.DrawLine(grid, 0, i * (H - 1) / (int)DIVISIONS_Y, W, i * (H - 1) / (int)DIVISIONS_Y);
+                }
+                for (int n = 1; n <= 4; n++)
+                {
+                    if (!(bool)Get(":CHAN" + n + ":DISP")) continue;
+                    double scale = GetNumber(":CHAN" + n + ":SCAL"), offset = GetNumber(":CHAN" + n + ":OFFS");
+                    PointF[] points = new PointF[W];
+                    for (int x = 0; x < W; x++)
+                    {
+                        double v = mSignal.Voltage(n, start + x * range / W);
+                        points[x] = new PointF(x, (float)Math.Max(-1, Math.Min(H, H / 2 - (v - offset) / scale * H / DIVISIONS_Y)));
+                    }
+                    using (Pen pen = new Pen(colors[n - 1])) g.DrawLines(pen, points);
+                }
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    bmp.Save(ms, ImageFormat.Png);
+                    return ms.ToArray();
+                }
+            }
         }
 
         #endregion

@@ -21,6 +21,9 @@ namespace ZenriVio.Tests
   <Test><Header><Name>Swing</Name><ID>2</ID></Header><Steps>
     <Step xsi:type=""ComplianceStep""><ActualDescriptor>Swing</ActualDescriptor><ActualValue>rvSwing</ActualValue><Units>V</Units>
       <PassLimits><Type>RANGE_INCLUSIVE</Type><Min>0</Min><Max>10</Max></PassLimits></Step></Steps></Test>
+  <Test><Header><Name>Eye</Name><ID>3</ID></Header><Steps>
+    <Step xsi:type=""ComplianceStep""><ActualDescriptor>Eye Height</ActualDescriptor><ActualValue>rvEye</ActualValue><Units>V</Units>
+      <PassLimits><Type>MIN_INCLUSIVE</Type><Min>0.1</Min></PassLimits><NeedImage>true</NeedImage></Step></Steps></Test>
 </Tests>";
 
         readonly TestList mTests;
@@ -39,6 +42,9 @@ namespace ZenriVio.Tests
             mReporter.CoreResultsManager = new CoreResultsManager();
             mReporter.CoreResultsManager.PersistenceDirectory = s.ProjectDir;
             mTests.SetComplianceReport(mReporter);
+            SiclDevices.ReadFromFile(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "devices.xml"));
+            foreach (Test t in mTests.Tests)
+                t.ReportNewImage += (o, e) => mReporter.ReportImage(e.compliancestep, e.test, e.compliancestep.ImageCaption, e.CircleRedPoints);
             // as the main window joins them
             mTests.NewResult += (o, e) => mReporter.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
             ComplianceReporter.MaxTrialsToStoreDetails = ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE;
@@ -154,6 +160,27 @@ namespace ZenriVio.Tests
             ComplianceReporter.TrialOrderingScheme = ReportedTestTrialContainer.ResultSortingScheme.CHRONOLOGICAL;
             table = TrialSummaryTable.CreateTrialSummaryTable(rise);
             Assert.Equal(new[] { "2", "4" }, table.Rows.Select(r => r.Cells[0]).ToArray());
+        }
+
+        [Fact]
+        public void AScopeImageOfATrialIsShownInTheReportAndDeletedWithTheTrial()
+        {
+            RunTrial(3, "rvEye", 0.25);
+            RunTrial(3, "rvEye", 0.2);
+            RunTrial(3, "rvEye", 0.3);
+            string files = Settings.GetInstance().ReportFilesDir;
+            Assert.True(File.Exists(Path.Combine(files, "3_0_image1.png")));
+            Assert.True(File.Exists(Path.Combine(files, "3_1_image1.png")));
+            string html = File.ReadAllText(Settings.GetInstance().GetReportFile());
+            Assert.Contains("<img src=\"report_files/3_2_image1.png\"", html);
+
+            mReporter.DeleteTrials(new List<TestIdTrialNumPair> { new TestIdTrialNumPair(3, 0) });
+            Assert.False(File.Exists(Path.Combine(files, "3_0_image1.png")));
+            Assert.True(File.Exists(Path.Combine(files, "3_1_image1.png")));
+            // the second trial is now trial 0, with its file
+            mReporter.DeleteTrials(new List<TestIdTrialNumPair> { new TestIdTrialNumPair(3, 0) });
+            Assert.False(File.Exists(Path.Combine(files, "3_1_image1.png")));
+            Assert.True(File.Exists(Path.Combine(files, "3_2_image1.png")));
         }
 
         [Fact]
