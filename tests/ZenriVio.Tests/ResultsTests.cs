@@ -184,6 +184,28 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void AnExportedReportFindsItsFilesBesideIt()
+        {
+            Settings s = Settings.GetInstance();
+            mReporter.CopyDistribFiles(s.ReportFilesDir);
+            RunTrial(3, "rvEye", 0.25);
+            string target = TestDirs.Fresh("results-export");
+
+            // as the main window exports a report into one folder
+            File.Copy(s.GetReportFile(), Path.Combine(target, "bench.html"));
+            ComplianceReporter.RemoveRelativePathsInReport(Path.Combine(target, "bench.html"));
+            foreach (string name in ComplianceReporter.GetNamesOfReportFilesToExport())
+                File.Copy(Path.Combine(s.ReportFilesDir, name), Path.Combine(target, name));
+
+            string html = File.ReadAllText(Path.Combine(target, "bench.html"));
+            Assert.Contains("href=\"report.css\"", html);
+            Assert.Contains("<img src=\"3_0_image1.png\"", html);
+            Assert.Contains("href=\"#test3\"", html);
+            Assert.True(File.Exists(Path.Combine(target, "report.css")));
+            Assert.True(File.Exists(Path.Combine(target, "3_0_image1.png")));
+        }
+
+        [Fact]
         public void AReportDatWithoutTrialsIsUpgradedToTheCurrentDataFormat()
         {
             string file = Path.Combine(Settings.GetInstance().ProjectDir, ComplianceReporter.REPORT_DATA_FILE);
@@ -196,6 +218,11 @@ namespace ZenriVio.Tests
     <Passed>false</Passed><Margin>-25.0</Margin><DoubleMargin>-25</DoubleMargin></ComplianceResult></Results>
 </ReportedTest></ReportedTests></ComplianceReporter>");
 
+            string message = "";
+            Assert.Equal(TestStepLib.Transforms.DataFormatConverter.Characteristic.Stale,
+                TestStepLib.Transforms.DataFormatConverter.GetDataCharacteristicsFromFile("app", Settings.GetInstance().ProjectDir, ref message));
+            Assert.Contains("current data format", message);
+
             ReportedTest swing = Reload().GetReportedTest(2);
 
             Assert.Equal(1, swing.TrialSummary.NumTrials);
@@ -204,6 +231,8 @@ namespace ZenriVio.Tests
             Assert.Equal(-25, swing.TrialSummary.DoubleMargin);
             Assert.Equal("Swing", swing.TestDescription.TestName);
             Assert.Contains("<DataFormat>3</DataFormat>", File.ReadAllText(file));
+            Assert.Equal(TestStepLib.Transforms.DataFormatConverter.Characteristic.CurrentFormat,
+                TestStepLib.Transforms.DataFormatConverter.GetDataCharacteristicsFromFile("app", Settings.GetInstance().ProjectDir, ref message));
         }
     }
 }
