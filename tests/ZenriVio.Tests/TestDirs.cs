@@ -1,6 +1,10 @@
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using Xunit;
+
+// The program's singletons (Settings, Config, UserMsg, the simulated instruments) are process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ZenriVio.Tests
 {
