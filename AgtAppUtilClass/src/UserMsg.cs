@@ -168,7 +168,7 @@ namespace AgtAppUtilClass
 
         /// <summary>
         /// Shows msg in a message box with the icon of its type, unless that type of dialog is
-        /// switched off or a remote client suppresses messages.
+        /// switched off, a remote client suppresses messages, or a remote client takes it.
         /// </summary>
         public static void Tell(IWin32Window owner, string msg, string title, EMsgType type)
         {
@@ -282,10 +282,10 @@ namespace AgtAppUtilClass
             }
         }
 
-        /// <summary>The name of a message's kind: Informational, Warning, Error or Critical.</summary>
+        /// <summary>The name of a message's kind as the remote interface gives it: Info, Warning, Error or Critical.</summary>
         private static string mTypeName(EMsgType type)
         {
-            return new string[] { "Informational", "Warning", "Error", "Critical" }[(int)type];
+            return new string[] { "Info", "Warning", "Error", "Critical" }[(int)type];
         }
 
         private static bool mShowsType(EMsgType type)

@@ -124,7 +124,11 @@ namespace AgtAppUtilClass
         {
             mEnsureConnected();
             mAddHistory((traceLabel == null ? "" : traceLabel + ": ") + "out " + cmd.TrimEnd('\n', '\r'));
-            byte[] reply = mInstrument.Process(cmd);
+            byte[] reply;
+            lock (mInstrument)
+            {
+                reply = mInstrument.Process(cmd);
+            }
             mReply = reply ?? new byte[0];
             mReplyPosition = 0;
         }
