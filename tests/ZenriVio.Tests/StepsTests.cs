@@ -103,6 +103,10 @@ namespace ZenriVio.Tests
 
             Assert.ThrowsAny<Exception>(() => step.PerformStep());
             Assert.Null(test.CanRetryCurrentStep());
+            test.Header.AllowRetry = true;   // one retry for every step
+            Assert.Same(step, test.CanRetryCurrentStep());
+            Assert.ThrowsAny<Exception>(() => step.PerformStep());
+            Assert.Null(test.CanRetryCurrentStep());
             test.NextStep(ref last);
             Assert.True(last);
         }

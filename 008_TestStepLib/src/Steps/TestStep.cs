@@ -34,7 +34,8 @@ namespace TestStepLib.Steps
         public string StepDescriptor;
 
         /// <summary>
-        /// How often a failed step may be tried again (see StepList.CanRetryCurrentStep).
+        /// How often a failed step may be tried again (see StepList.CanRetryCurrentStep); at least
+        /// once in a test whose header has AllowRetry.
         /// </summary>
         [XmlAttribute("retries")]
         public int Retries;
@@ -190,7 +191,11 @@ namespace TestStepLib.Steps
         /// </summary>
         internal bool CanRetry
         {
-            get { return mFailed && mTries <= Retries && !(mTest != null && mTest.IsCancelled()); }
+            get
+            {
+                int retries = (mTest != null && mTest.Header != null && mTest.Header.AllowRetry) ? Math.Max(Retries, 1) : Retries;
+                return mFailed && mTries <= retries && !(mTest != null && mTest.IsCancelled());
+            }
         }
 
         public override string ToString()
