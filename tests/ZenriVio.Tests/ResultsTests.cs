@@ -11,7 +11,7 @@ namespace ZenriVio.Tests
 {
     /// <summary>Results of tests run from tests.xml: report.dat, the HTML report, trials.</summary>
     [Collection("TestStepLib singletons")]
-    public class ResultsTests
+    public class ResultsTests : System.IDisposable
     {
         const string TestsXml = @"<?xml version=""1.0""?>
 <Tests xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"">
@@ -28,6 +28,7 @@ namespace ZenriVio.Tests
 
         readonly TestList mTests;
         readonly ComplianceReporter mReporter;
+        readonly string mOldDataDir = Settings.GetInstance().ApplicationDataDir;
 
         public ResultsTests()
         {
@@ -50,6 +51,12 @@ namespace ZenriVio.Tests
             ComplianceReporter.MaxTrialsToStoreDetails = ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE;
             ComplianceReporter.SetDefaultViewFilterExtremeNTrials(ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE);
             ComplianceReporter.TrialOrderingScheme = ReportedTestTrialContainer.ResultSortingScheme.EXTREME_FIRST;
+        }
+
+        public void Dispose()
+        {
+            Settings.GetInstance().ApplicationDataDir = mOldDataDir;
+            Settings.GetInstance().UpdatePathSettings();
         }
 
         /// <summary>Runs one more trial of a test with the given measured value.</summary>
