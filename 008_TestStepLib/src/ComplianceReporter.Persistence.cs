@@ -291,6 +291,9 @@ namespace TestStepLib
         {
             string projectDir = Settings.GetInstance().ProjectDir;
             Directory.CreateDirectory(projectDir);
+            // the results were tested against the active limit set
+            if (!string.IsNullOrEmpty(Settings.LimitSetName))
+                mLimitSetName = Settings.LimitSetName;
             foreach (ReportedTest rt in mAllReportedTests())
             {
                 rt.PreSerialize();
