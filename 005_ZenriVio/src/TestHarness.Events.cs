@@ -272,7 +272,7 @@ using TestStepLib;
 			{
 				return;
 			}
-			bool fullAccess = projectAccess == ProjectAccess.ReadWrite;
+			bool fullAccess = projectAccess == ProjectAccess.ReadAndWrite;
 			mnuSaveProject.Enabled = fullAccess;
 			mnuSaveProjectAs.Enabled = fullAccess;
 			mnuViewTaskFlow.Enabled = fullAccess;
@@ -288,7 +288,7 @@ using TestStepLib;
 			LockDownUI();
 			switch (projectAccess)
 			{
-				case ProjectAccess.ReadWrite:
+				case ProjectAccess.ReadAndWrite:
 					mShowPanelTaskFlow(true);
 					splitter1.Show();
 					lstResults.ContextMenu = mnuResult;

@@ -39,6 +39,10 @@ namespace TestStepLib.Objects
     /// The choices offered remotely for this setting.
     /// </summary>
     string[] RemoteChoiceList { get; }
+    /// <summary>
+    /// Extra text added to the control's remote hint.
+    /// </summary>
+    string RemoteHint { get; }
 
     void PersistSetting();
     /// <summary>

@@ -226,6 +226,9 @@ namespace TestStepLib.Objects
         public string RemoteDescription { get; set; }
 
         /// <ignore/>
+        public string RemoteHint { get; set; }
+
+        /// <ignore/>
         public string[] RemoteChoiceList
         {
             get

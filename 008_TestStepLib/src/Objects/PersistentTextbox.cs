@@ -112,6 +112,9 @@ namespace TestStepLib.Objects
         }
 
         /// <ignore/>
+        public string RemoteHint { get; set; }
+
+        /// <ignore/>
         public string[] RemoteChoiceList
         {
             get
