@@ -41,7 +41,6 @@ namespace TestStepLib.Objects
         private bool mPauseOnTestStart;
         private bool mEmailEnabled;
         private EmailInfo mEmail = new EmailInfo();
-        private ITestRunner mTestRunner;
         private IConnectionMgr mConnectionMgr;
         private ISelectedTestIdsProvider mSelectedTestIdsProvider;
         private TestList mTestNameProvider;
@@ -97,11 +96,12 @@ namespace TestStepLib.Objects
 
         #region Providers
         /// <summary>
-        /// Takes the test runner; run events registered afterwards listen to its results.
+        /// A new test runner (after an application load): the events of the previous one are
+        /// dropped; the events then registered listen to the results of this one.
         /// </summary>
         public void Initialize(ITestRunner testRunner)
         {
-            mTestRunner = testRunner;
+            mRunEvent.EventDefinitions[0] = mRunEvent.EventDefinitions[1] = mNoEvent;
             foreach (RunEvent runEvent in mEvents)
                 runEvent.ConfigChanged -= new EventHandler(mDefinition_ConfigChanged);
             mEvents.Clear();

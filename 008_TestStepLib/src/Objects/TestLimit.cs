@@ -69,23 +69,6 @@ namespace TestStepLib.Objects
     }
 
     /// <summary>
-    /// The limits a test's results were judged by.
-    /// </summary>
-    public class TestIdLimitsPair
-    {
-        public int TestId;
-        public ComplianceLimits Limits;
-
-        public TestIdLimitsPair() { }
-
-        public TestIdLimitsPair(int testId, ComplianceLimits limits)
-        {
-            TestId = testId;
-            Limits = limits;
-        }
-    }
-
-    /// <summary>
     /// A test group with its tests and sub-groups (given to remote callers).
     /// </summary>
     [Serializable]
