@@ -49,6 +49,7 @@ namespace TestStepLib.Objects
         private RunEvent mDetectedEvent;
         private bool mEventInCurrentTrial;
         private string mCompletionStatusMessage = string.Empty;
+        private int mSuppressModelChanged;
 
         /// <summary>
         /// Raised when the set-up changes (the main window then shows it again).
@@ -77,7 +78,7 @@ namespace TestStepLib.Objects
 
         private void mRaiseModelChanged()
         {
-            if (ModelChanged != null)
+            if (mSuppressModelChanged == 0 && ModelChanged != null)
                 ModelChanged(this, EventArgs.Empty);
         }
 
@@ -136,11 +137,26 @@ namespace TestStepLib.Objects
         }
 
         /// <summary>
+        /// The whole set-up as text, to tell whether a reload changed it.
+        /// </summary>
+        private string mStateString()
+        {
+            string state = mRunEvent + ";" + mRunEvent.RepetitionDefinition.Name + ";" + mRunEventAction + ";" +
+                mRunEventActionEnabled + ";" + mStoreMode;
+            foreach (RunUntilDefinition definition in mAllDefinitions())
+                foreach (RunConfigItem item in definition.Items)
+                    state += ";" + item.Value;
+            return state;
+        }
+
+        /// <summary>
         /// Restores the set-up kept in the settings (by Save) once the providers are in place.
         /// </summary>
         public void ConfigureProviders()
         {
+            string before = mStateString();
             Settings settings = Settings.GetInstance();
+            mSuppressModelChanged++;
             try
             {
                 ActivateRunRepetition(settings.GetOrDefaultSetting(SETTING_PREFIX + "Repetition", mRunEvent.RepetitionDefinition.Name));
@@ -153,11 +169,18 @@ namespace TestStepLib.Objects
                     foreach (RunConfigItem item in definition.Items)
                         item.Value = settings.GetOrDefaultSetting(SETTING_PREFIX + definition.ConfigKey(item), item.Value);
             }
-            catch (ArgumentException)
+            catch (Exception e)
             {
                 // a setting from another version of the application: keep the rest as it is
+                if (!(e is ArgumentException || e is FormatException))
+                    throw;
             }
-            mRaiseModelChanged();
+            finally
+            {
+                mSuppressModelChanged--;
+            }
+            if (mStateString() != before)
+                mRaiseModelChanged();
         }
 
         /// <summary>
@@ -182,8 +205,10 @@ namespace TestStepLib.Objects
         /// </summary>
         public void Reset()
         {
+            string before = mStateString();
             mSetDefaults();
-            mRaiseModelChanged();
+            if (mStateString() != before)
+                mRaiseModelChanged();
         }
         #endregion
 
