@@ -1,125 +1,211 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 using TestStepLib.Steps;
 
 namespace TestStepLib
 {
     /// <summary>
-    /// One trial (one run) of a test: a result row per reported step, and the summary taken from
-    /// the last summary-reference row when the trial is finished.
+    /// One trial of a test: its result rows in report order, and the summary taken from the
+    /// compliance row with the smallest margin. Serialized into report.dat.
     /// </summary>
-    public partial class ReportedTestTrial
+    [Serializable]
+    public class ReportedTestTrial
     {
-        private List<ReportedTestTrialItem> mItems = new List<ReportedTestTrialItem>();
+        private bool mIsComplete;
+        private bool mIsExtremeTrial = true;
 
+        /// <summary>Zero-based trial number.</summary>
         public long TrialNum;
-        public bool IsComplete;
-        public string SummaryActualDescriptor;
-        public string SummaryActualValue;
-        public string SummaryActualValueUnits;
-        public double SummaryDoubleActualValue = double.NaN;
-        public double SummaryDoubleMargin = double.MaxValue;
-        public bool SummaryPassed = true;
 
+        [XmlArray("Results")]
+        [XmlArrayItem("Result", typeof(ReportedTestTrialItem))]
+        [XmlArrayItem("ComplianceResult", typeof(ReportedTestTrialComplianceItem))]
+        public List<ReportedTestTrialItem> ReportedTestTrialItems = new List<ReportedTestTrialItem>();
+
+        public ReportedTestTrial()
+        {
+        }
+
+        /// <summary>A trial that is not among the stored extreme trials.</summary>
+        internal ReportedTestTrial(long trialNum, bool isExtremeTrial)
+        {
+            TrialNum = trialNum;
+            mIsExtremeTrial = isExtremeTrial;
+        }
+
+        [XmlIgnore]
         public long TrialNumOneBased
         {
             get { return TrialNum + 1; }
         }
 
-        [XmlArray("Items")]
-        [XmlArrayItem("Item", typeof(ReportedTestTrialItem))]
-        [XmlArrayItem("ComplianceItem", typeof(ReportedTestTrialComplianceItem))]
-        public List<ReportedTestTrialItem> ReportedTestTrialItems
+        [XmlIgnore]
+        public bool IsComplete
         {
-            get { return mItems; }
-            set { mItems = value; }
+            get { return mIsComplete; }
+            set { mIsComplete = value; }
+        }
+
+        [XmlIgnore]
+        public bool IsExtremeTrial
+        {
+            get { return mIsExtremeTrial; }
         }
 
         [XmlIgnore]
         public bool HasImages
         {
-            get
-            {
-                foreach (ReportedTestTrialItem item in mItems)
-                {
-                    if (item.HasImage) return true;
-                }
-                return false;
-            }
+            get { return ReportedTestTrialItems.Any(i => i.HasImage); }
+        }
+
+        [XmlIgnore]
+        public List<ReportedTestTrialComplianceItem> ReportedTestTrialComplianceItems
+        {
+            get { return ReportedTestTrialItems.OfType<ReportedTestTrialComplianceItem>().ToList(); }
+        }
+
+        [XmlIgnore]
+        public List<ReportedTestTrialItem> ReportedTestTrialImageItems
+        {
+            get { return ReportedTestTrialItems.Where(i => i.HasImage).ToList(); }
         }
 
         /// <summary>
-        /// A row for a step: a compliance row (pass/fail, margin, descriptor) when the step is a
-        /// compliance result.
+        /// The compliance row with the smallest margin, or the first row when the trial holds no
+        /// compliance row.
+        /// </summary>
+        private ReportedTestTrialItem mSummaryItem
+        {
+            get
+            {
+                ReportedTestTrialComplianceItem worst = null;
+                foreach (ReportedTestTrialComplianceItem ci in ReportedTestTrialComplianceItems)
+                {
+                    if (ci.IsSummaryReference && (worst == null || ci.DoubleMargin < worst.DoubleMargin))
+                        worst = ci;
+                }
+                if (worst != null)
+                    return worst;
+                return ReportedTestTrialItems.FirstOrDefault();
+            }
+        }
+
+        [XmlIgnore]
+        public string SummaryActualDescriptor
+        {
+            get { ReportedTestTrialItem i = mSummaryItem; return i == null ? "" : i.SummaryActualDescriptor; }
+        }
+
+        [XmlIgnore]
+        public string SummaryActualValue
+        {
+            get
+            {
+                ReportedTestTrialItem i = mSummaryItem;
+                if (i == null)
+                    return "";
+                return string.IsNullOrEmpty(i.ActualText) ? i.ActualValue : i.ActualText;
+            }
+        }
+
+        [XmlIgnore]
+        public string SummaryActualText
+        {
+            get { return SummaryActualValue; }
+        }
+
+        [XmlIgnore]
+        public string SummaryActualValueUnits
+        {
+            get { ReportedTestTrialItem i = mSummaryItem; return i == null ? "" : i.Units; }
+        }
+
+        [XmlIgnore]
+        public double SummaryDoubleActualValue
+        {
+            get { ReportedTestTrialItem i = mSummaryItem; return i == null ? double.NaN : i.DoubleActualValue; }
+        }
+
+        [XmlIgnore]
+        public double SummaryDoubleMargin
+        {
+            get
+            {
+                ReportedTestTrialComplianceItem i = mSummaryItem as ReportedTestTrialComplianceItem;
+                return i == null ? double.MaxValue : i.DoubleMargin;
+            }
+        }
+
+        [XmlIgnore]
+        public bool SummaryIsNumeric
+        {
+            get { ReportedTestTrialItem i = mSummaryItem; return i != null && i.ActualValue != null && i.IsNumeric(); }
+        }
+
+        /// <summary>The trial passes when every compliance row passed.</summary>
+        [XmlIgnore]
+        public bool SummaryPassed
+        {
+            get { return ReportedTestTrialComplianceItems.All(i => i.Passed); }
+        }
+
+        /// <summary>
+        /// Adds the row of a step. A step that has a test descriptor gives a compliance row with
+        /// pass/fail and margin; any other step gives a plain row.
         /// </summary>
         public ReportedTestTrialItem AddItem(ComplianceStep cstep)
         {
             ReportedTestTrialItem item;
             if (cstep.IsComplianceResult)
             {
-                ReportedTestTrialComplianceItem complianceItem = new ReportedTestTrialComplianceItem(cstep);
-                complianceItem.SetTestDescriptor(Evaluator.Instance, cstep);
-                item = complianceItem;
+                ReportedTestTrialComplianceItem ci = new ReportedTestTrialComplianceItem(cstep);
+                ci.SetTestDescriptor(Evaluator.Instance, cstep);
+                item = ci;
             }
             else
             {
                 item = new ReportedTestTrialItem(cstep);
             }
-            item.StepNum = mItems.Count;
-            if (item.InsertAtFront) mItems.Insert(0, item);
-            else mItems.Add(item);
+
+            if (item.InsertAtFront)
+                ReportedTestTrialItems.Insert(0, item);
+            else
+                ReportedTestTrialItems.Add(item);
+            item.StepNum = ReportedTestTrialItems.Count;
             return item;
         }
 
-        /// <summary>
-        /// Takes the summary from the last summary-reference row; the trial passes when every
-        /// compliance row passed.
-        /// </summary>
         public void Finish()
         {
-            ReportedTestTrialItem summary = null;
-            SummaryPassed = true;
-            foreach (ReportedTestTrialItem item in mItems)
-            {
-                if (item.IsSummaryReference || summary == null) summary = item;
-                ReportedTestTrialComplianceItem c = item as ReportedTestTrialComplianceItem;
-                if (c != null && !c.Passed) SummaryPassed = false;
-            }
-            if (summary != null)
-            {
-                SummaryActualDescriptor = summary.SummaryActualDescriptor;
-                SummaryActualValue = summary.ActualValue;
-                SummaryActualValueUnits = summary.Units;
-                SummaryDoubleActualValue = summary.DoubleActualValue;
-                ReportedTestTrialComplianceItem c = summary as ReportedTestTrialComplianceItem;
-                SummaryDoubleMargin = c != null ? c.DoubleMargin : double.MaxValue;
-            }
-            IsComplete = true;
+            mIsComplete = true;
         }
 
         /// <summary>
-        /// Forgets the images and linked files of the rows (their files are deleted).
+        /// Drops the image and link names of the rows; the files themselves are deleted by
+        /// AteFileManager.
         /// </summary>
         public void DeleteGeneratedFileReferences()
         {
-            foreach (ReportedTestTrialItem item in mItems)
+            foreach (ReportedTestTrialItem item in ReportedTestTrialItems)
             {
                 item.ImageFile = null;
                 item.LinkFile = "";
+                item.LinkText = "";
             }
         }
 
         public string GetActualDescriptor(int itemId)
         {
-            return (itemId >= 0 && itemId < mItems.Count) ? mItems[itemId].ActualDescriptor : null;
+            if (itemId < 0 || itemId >= ReportedTestTrialItems.Count)
+                return null;
+            return ReportedTestTrialItems[itemId].ActualDescriptor;
         }
 
-        /// <summary>
-        /// The index of the row with this descriptor, or -1.
-        /// </summary>
         public int GetItemId(string actualDescriptor)
         {
-            return mItems.FindIndex(delegate(ReportedTestTrialItem i) { return i.ActualDescriptor == actualDescriptor; });
+            return ReportedTestTrialItems.FindIndex(i => i.ActualDescriptor == actualDescriptor);
         }
     }
 }
