@@ -14,7 +14,7 @@ namespace ZenriVio.Events
 	public class AppEventConnector
 	{
 		private readonly List<IHandleAppEvents> mSinks = new List<IHandleAppEvents>();
-		private TestHarness mTestHarness;
+		private System.Windows.Forms.Form mTestHarness;
 		private TestManager mTestManager;
 		private bool mSinksCreated;
 
@@ -56,13 +56,13 @@ namespace ZenriVio.Events
 			mSinksCreated = false;
 		}
 
-		public void ConnectEvents(TestHarness testHarness, TestManager testManager)
+		public void ConnectEvents(System.Windows.Forms.Form testHarness, TestManager testManager)
 		{
 			mTestHarness = testHarness;
 			mTestManager = testManager;
 		}
 
-		public void DisconnectEvents(TestHarness testHarness, TestManager testManager)
+		public void DisconnectEvents(System.Windows.Forms.Form testHarness, TestManager testManager)
 		{
 			if (mTestHarness == testHarness)
 			{

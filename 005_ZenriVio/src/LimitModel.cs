@@ -51,10 +51,10 @@ namespace ZenriVio
 		private string mLimitSetFullPath = string.Empty;
 		private bool mDirty;
 
-		public LimitModel(string action, TestHarness testHarness)
+		public LimitModel(string action, Form owner)
 		{
 			mAction = action;
-			mOwner = testHarness;
+			mOwner = owner;
 		}
 
 		#region Statics

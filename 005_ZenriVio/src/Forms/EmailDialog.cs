@@ -24,7 +24,7 @@ namespace ZenriVio.Forms
 
 		private EmailInfo mInfo = new EmailInfo();
 
-		public EmailDialog(TestHarness testHarness)
+		public EmailDialog(Form owner)
 		{
 			InitializeComponent();
 			EmailInfo current = RunMgr.I.Email;
