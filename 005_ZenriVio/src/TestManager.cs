@@ -436,6 +436,7 @@ namespace ZenriVio
 			try
 			{
 				mPage.StartTest(test);
+				mVerifyConnection(test);
 				test.Reset();
 				test.StartTest();
 				TestStep step = test.CurrentStep();
@@ -499,47 +500,50 @@ namespace ZenriVio
 
 		#region Connections
 		/// <summary>
-		/// A step needs a physical connection. If another one is in place, the user is shown the
-		/// connection's instructions (or the remote setting answers): Next makes it current,
-		/// Ignore goes on without it, Cancel stops the run.
+		/// A test starts in the physical connection its header names (StartingConfigTag, a tag of
+		/// connections.xml). If another one is in place, the user is shown the connection's
+		/// instructions (or the remote setting answers): Next makes it current, Ignore goes on
+		/// without it, Cancel stops the run. A step can ask for the same check again.
 		/// </summary>
-		private void mTest_NeedVerifyConnection(object sender, TestStep.VerifyConnectionEventArgs e)
+		private void mVerifyConnection(Test test)
 		{
-			ConnectionDefinition connection = mConnectionDefs == null ? null : mConnectionDefs[e.ConnectionTag];
+			string tag = test.Header.StartingConfigTag;
+			ConnectionDefinition connection = (mConnectionDefs == null || string.IsNullOrEmpty(tag)) ? null : mConnectionDefs[tag];
 			if (connection == null || Settings.GetInstance().CurrentConnnection == connection.Tag)
 			{
 				return;
 			}
-			Test test = mCurrentTest;
-			switch (RemoteTestUtils.RemoteUserConnectionPromptAction)
+			if (RemoteAppUtils.IsRemote)
 			{
-				case CustomPromptAction.Suppress:
-				case CustomPromptAction.UserContinue:
-					if (RemoteAppUtils.IsRemote || RemoteTestUtils.RemoteUserConnectionPromptAction == CustomPromptAction.Suppress)
-					{
+				switch (RemoteTestUtils.RemoteUserConnectionPromptAction)
+				{
+					case CustomPromptAction.Suppress:
+					case CustomPromptAction.UserContinue:
 						connection.SetConfigVariables();
 						Settings.GetInstance().CurrentConnnection = connection.Tag;
 						return;
-					}
-					break;
-				case CustomPromptAction.UserQuit:
-				case CustomPromptAction.Abort:
-					if (RemoteAppUtils.IsRemote)
-					{
+					case CustomPromptAction.UserQuit:
+					case CustomPromptAction.Abort:
 						mStop();
-						throw new Test.UserCancelledTestException(test, test == null ? connection.Tag : test.Header.Name);
-					}
-					break;
+						throw new Test.UserCancelledTestException(test, test.Header.Name);
+				}
 			}
 			using (CheckConnection dialog = new CheckConnection(mEvaluator, test))
 			{
 				dialog.ConnectionDef = connection;
-				DialogResult result = dialog.ShowDialog(mTestHarness);
-				if (result == DialogResult.Cancel)
+				if (dialog.ShowDialog(mTestHarness) == DialogResult.Cancel)
 				{
 					mStop();
-					throw new Test.UserCancelledTestException(test, test == null ? connection.Tag : test.Header.Name);
+					throw new Test.UserCancelledTestException(test, test.Header.Name);
 				}
+			}
+		}
+
+		private void mTest_NeedVerifyConnection(object sender, TestStep.VerifyConnectionEventArgs e)
+		{
+			if (mCurrentTest != null)
+			{
+				mVerifyConnection(mCurrentTest);
 			}
 		}
 		#endregion
