@@ -42,11 +42,25 @@ namespace TestStepLib
         public event ResultChangedHandler ResultChanged;
         public event ResultChangedHandler ResultDeleted;
 
+        private TestList mTestList;
+        private Evaluator mEvaluator;
+        private ReportHeader mReportHeader;
         private string mApplicationName;
         private string mLimitSetName;
         private List<int> mTestTreeOrder;
         private bool mUseHyperlinksInSummaryTable = true;
         private CoreResultsManager mCoreResultsManager;
+
+        public ComplianceReporter()
+        {
+        }
+
+        public ComplianceReporter(TestList testList, Evaluator evaluator, ReportHeader reportHeader)
+        {
+            mTestList = testList;
+            mEvaluator = evaluator;
+            mReportHeader = reportHeader;
+        }
 
         #region View filters and storage limits
         /// <summary>Details are stored for this many extreme trials of a test.</summary>
@@ -135,11 +149,6 @@ namespace TestStepLib
         public void SetTestTreeTestOrder(List<int> testIds)
         {
             mTestTreeOrder = testIds;
-        }
-
-        public ReportedTest GetReportedTest(int testId)
-        {
-            return mAllReportedTests().FirstOrDefault(rt => rt.TestDescription.TestID == testId);
         }
 
         public List<int> GetAllResultTestIds()
@@ -338,6 +347,26 @@ namespace TestStepLib
             }
         }
         #endregion
+
+        private List<ReportedTest> mAllReportedTests()
+        {
+            return ReportedTests;
+        }
+
+        private void mAddReportedTest(ReportedTest rt)
+        {
+            ReportedTests.Add(rt);
+        }
+
+        private void mRemoveReportedTest(ReportedTest rt)
+        {
+            ReportedTests.Remove(rt);
+        }
+
+        private void mClearReportedTests()
+        {
+            ReportedTests.Clear();
+        }
 
         private Test mFindTest(int testId)
         {
