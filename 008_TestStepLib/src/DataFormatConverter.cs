@@ -332,7 +332,7 @@ namespace TestStepLib.Transforms
                 }
                 catch (NullReferenceException)
                 {
-                    UserMsg.Tell("Legacy project import not supported.", UserMsg.EMsgType.Notify);
+                    UserMsg.Tell("Legacy project import not supported.", UserMsg.EMsgType.Informational);
                     throw;
                 }
             }
