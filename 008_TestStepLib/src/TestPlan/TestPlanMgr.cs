@@ -210,6 +210,53 @@ namespace TestStepLib.TestPlan
             return mTestMapSet == null ? childId : mTestMapSet.GetParentTestId(childId);
         }
 
+        /// <summary>
+        /// A test's state across its plan, from the results of its child tests: FAIL when one
+        /// failed, PASS when one passed and none failed, else UNTESTED.
+        /// </summary>
+        private Test.TestState mGetPlanState(int testId)
+        {
+            bool passed = false;
+            foreach (int childId in GetChildTestIdsForParent(testId))
+            {
+                ReportedTest result = mComplianceReporter == null ? null : mComplianceReporter.GetReportedTest(childId);
+                if (result == null)
+                    continue;
+                if (!result.ReportedTestTrials.SummaryPassed)
+                    return Test.TestState.FAIL;
+                passed = true;
+            }
+            return passed ? Test.TestState.PASS : Test.TestState.UNTESTED;
+        }
+
+        /// <summary>
+        /// The test tree's image of a test under test plans (the state of its child tests).
+        /// </summary>
+        public int GetTestStatImageIndex(int testId)
+        {
+            return ZenriVio.TestImages.GetTestStateImage(mGetPlanState(testId));
+        }
+
+        /// <summary>
+        /// The image of a group: FAIL when a test failed, PASS when all passed, else untested.
+        /// </summary>
+        public int GetGroupStateImageIndex(List<int> testIds)
+        {
+            Test.TestState state = testIds.Count > 0 ? Test.TestState.PASS : Test.TestState.UNTESTED;
+            foreach (int testId in testIds)
+            {
+                Test.TestState testState = mGetPlanState(testId);
+                if (testState == Test.TestState.FAIL)
+                {
+                    state = testState;
+                    break;
+                }
+                if (testState != Test.TestState.PASS)
+                    state = Test.TestState.UNTESTED;
+            }
+            return ZenriVio.TestImages.GetTestStateImage(state);
+        }
+
         #region Stepping through a run
         /// <summary>
         /// Collects the variables and values of all the plans of the given tests and selects the
