@@ -211,50 +211,40 @@ namespace TestStepLib.TestPlan
         }
 
         /// <summary>
-        /// A test's state across its plan, from the results of its child tests: FAIL when one
-        /// failed, PASS when one passed and none failed, else UNTESTED.
-        /// </summary>
-        private Test.TestState mGetPlanState(int testId)
-        {
-            bool passed = false;
-            foreach (int childId in GetChildTestIdsForParent(testId))
-            {
-                ReportedTest result = mComplianceReporter == null ? null : mComplianceReporter.GetReportedTest(childId);
-                if (result == null)
-                    continue;
-                if (!result.ReportedTestTrials.SummaryPassed)
-                    return Test.TestState.FAIL;
-                passed = true;
-            }
-            return passed ? Test.TestState.PASS : Test.TestState.UNTESTED;
-        }
-
-        /// <summary>
-        /// The test tree's image of a test under test plans (the state of its child tests).
+        /// The test tree's image of a test while test plans are on: the state of the results of
+        /// the tests its plan maps it to.
         /// </summary>
         public int GetTestStatImageIndex(int testId)
         {
-            return ZenriVio.TestImages.GetTestStateImage(mGetPlanState(testId));
+            return ZenriVio.TestImages.GetTestStateImage(mGetResultState(GetChildTestIdsForParent(testId)));
         }
 
         /// <summary>
-        /// The image of a group: FAIL when a test failed, PASS when all passed, else untested.
+        /// The test tree's image of a group: the state of the results of its tests.
         /// </summary>
         public int GetGroupStateImageIndex(List<int> testIds)
         {
-            Test.TestState state = testIds.Count > 0 ? Test.TestState.PASS : Test.TestState.UNTESTED;
-            foreach (int testId in testIds)
+            List<int> ids = new List<int>();
+            foreach (int id in testIds)
+                ids.AddRange(GetChildTestIdsForParent(id));
+            return ZenriVio.TestImages.GetTestStateImage(mGetResultState(ids));
+        }
+
+        /// <summary>
+        /// FAIL when a result failed, PASS when all have passing results, UNTESTED otherwise.
+        /// </summary>
+        private Test.TestState mGetResultState(List<int> testIds)
+        {
+            bool untested = testIds.Count == 0;
+            foreach (int id in testIds)
             {
-                Test.TestState testState = mGetPlanState(testId);
-                if (testState == Test.TestState.FAIL)
-                {
-                    state = testState;
-                    break;
-                }
-                if (testState != Test.TestState.PASS)
-                    state = Test.TestState.UNTESTED;
+                ReportedTest result = mComplianceReporter == null ? null : mComplianceReporter.GetReportedTest(id);
+                if (result == null)
+                    untested = true;
+                else if (!result.TrialSummary.Pass)
+                    return Test.TestState.FAIL;
             }
-            return ZenriVio.TestImages.GetTestStateImage(state);
+            return untested ? Test.TestState.UNTESTED : Test.TestState.PASS;
         }
 
         #region Stepping through a run
