@@ -10,12 +10,6 @@ namespace TestStepLib
     /// </summary>
     public partial class ComplianceReporter : IResultNotifySink
     {
-        public const int NUM_WORST_TRIALS_TO_STORE = 10;
-        public static int NumWorstTrialsToStore = NUM_WORST_TRIALS_TO_STORE;
-        public static int MaxTrialsToStoreFiles = NUM_WORST_TRIALS_TO_STORE;
-        public static int ViewFilterWorstNTrials = NUM_WORST_TRIALS_TO_STORE;
-        public static ReportedTestTrialContainer.ResultSortingScheme TrialOrderingScheme = ReportedTestTrialContainer.ResultSortingScheme.WorstFirst;
-
         private readonly List<ReportedTest> mReportedTests = new List<ReportedTest>();
 
         public List<ReportedTest> ReportedTests
@@ -49,11 +43,6 @@ namespace TestStepLib
             {
                 result.FinishCurrentTrial(this);
             }
-        }
-
-        void IResultNotifySink.ResultAdded(ReportedTest t)
-        {
-            t.UpdateTrialSummaryTables();
         }
     }
 }
