@@ -595,7 +595,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
         #endregion
 
         //---Read pulse generator calibration settings from the registry into config variables ---
-        private void LoadRegistryPulsegenCalibrationSettings()
+        internal static void LoadRegistryPulsegenCalibrationSettings()
         {
             string regKeyPulsegenCal;
             regKeyPulsegenCal = @"SOFTWARE\Agilent\Infiniium Apps\SATA\PulsegenCal";
@@ -617,7 +617,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             Microsoft.Win32.RegistryKey debugIntpkey;
             debugIntpkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(debugIntpRegKey);
             pulsegenCalkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regKeyPulsegenCal);
-            if (debugIntpkey != null && regKeyPulsegenCal!=null)
+            if (debugIntpkey != null && pulsegenCalkey != null)
             {
                 string tempDebugIntpRegValue, tempPulsegenRegValue;
                 tempDebugIntpRegValue = (string)debugIntpkey.GetValue("DebugCalibrationAndInterpolationStatus");
@@ -668,7 +668,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                     TestStepLib.Config.GetInstance().SetVariable("DebugCalibrationAndInterpolationStatus", "Failed");
                 }
             }
-            else if (debugIntpkey == null && regKeyPulsegenCal != null)
+            else if (debugIntpkey == null && pulsegenCalkey != null)
             {
                 if (pulsegenCalkey != null)
                 {
