@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using AgtAppUtilClass;
 using TestStepLib;
 
 namespace Agilent.Velmevio.Apps.SATA6G
