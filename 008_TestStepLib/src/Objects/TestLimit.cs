@@ -97,7 +97,7 @@ namespace TestStepLib
     /// <summary>
     /// Tests best run together, in this order (testorderhints.xml).
     /// </summary>
-    public class TestOrderSuggestionGroup
+    public partial class TestOrderSuggestionGroup
     {
         [XmlAttribute("name")]
         public string Name;

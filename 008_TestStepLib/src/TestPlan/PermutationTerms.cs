@@ -125,7 +125,7 @@ namespace TestStepLib.TestPlan
     /// of the values given for that variable (so "Rate=Gen1 &amp; Rate=Gen2" means either rate).
     /// </summary>
     [Serializable]
-    public class PermutationPredicate
+    public partial class PermutationPredicate
     {
         [XmlText]
         public string Expression;
