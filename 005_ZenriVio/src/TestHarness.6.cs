@@ -189,8 +189,8 @@ namespace ZenriVio
 
         private bool mIsTrialDeletionAllowed()
         {
-            // Super User access is required for deleting trials
-            if (ProjectManager.Instance.Access < ProjectManager.ItemProtection.SuperUser)
+            // Full (read and write) access to the project is required for deleting trials
+            if (ProjectManager.Instance.Access < ProjectAccess.ReadAndWrite)
             {
                 return false;
             }
