@@ -8,6 +8,7 @@ using AgtAppUtilClass;
 using Agilent.Velmevio.AppFW.Basics;
 using TestStepLib;
 using TestStepLib.Objects;
+using TestStepLib.RunUntil;
 using TestStepLib.Steps;
 using TestStepLib.TestPlan;
 using Xunit;
@@ -16,6 +17,71 @@ namespace ZenriVio.Tests
 {
     public class RunMgrTests
     {
+        /// <summary>The results side of the test runner (TestManager implements ITestRunner).</summary>
+        class ResultSource : ITestRunner
+        {
+            public event TestStep.ReportResultHandler NewResult;
+
+            public void Report(bool passed)
+            {
+                NewResult(this, new TestStep.ReportResultArgs(null, null, passed));
+            }
+        }
+
+        static ResultSource mSetUpRunMgr()
+        {
+            ResultSource runner = new ResultSource();
+            RunMgr.I.Initialize(runner);
+            RunMgr.I.RegisterRunEvent(new RunEventTestFailed(runner));
+            RunMgr.I.RegisterRunEvent(new RunEventTestPassed(runner));
+            RunMgr.I.Reset();
+            return runner;
+        }
+
+        static int mRun(ResultSource runner, params bool[] resultPerTrial)
+        {
+            RunMgr.I.OnStartingRun();
+            int trials = 0;
+            do
+            {
+                runner.Report(resultPerTrial[trials++]);
+            } while (RunMgr.I.OnTrialComplete());
+            RunMgr.I.OnRunComplete();
+            return trials;
+        }
+
+        [Fact]
+        public void RunUntilManualStopEndsAtTheTrialWhereATestFails()
+        {
+            TestDirs.Fresh("runmgr");
+            ResultSource runner = mSetUpRunMgr();
+            RunMgr.I.ActivateRunRepetition(AteConstants.RUN_UNTIL_MANUAL_STOP);
+            RunMgr.I.ActivatePrimaryRunEvent(AteConstants.RUN_UNTIL_FAIL);
+            RunMgr.I.RunEventAction = RunMgr.I.RunEventActionFromString("stop");
+            RunMgr.I.RunEventActionEnabled = true;
+
+            Assert.Equal(3, mRun(runner, true, true, false, true));
+            Assert.True(RunMgr.I.RunEvent.EventDefined);
+            Assert.Equal("Fail,None", RunMgr.I.RunEvent.ToString());
+            Assert.StartsWith("Run event 'Fail' occurred in run 3", RunMgr.I.CompletionStatusMessage);
+        }
+
+        [Fact]
+        public void NTimesRunsTheConfiguredCountAndRefusesABadCount()
+        {
+            TestDirs.Fresh("runmgr-n");
+            ResultSource runner = mSetUpRunMgr();
+            RunMgr.I.ActivateRunRepetition(AteConstants.RUN_UNTIL_N_TIMES);
+            RunMgr.I.SetConfig("RunRep_N Times_NumRuns", "4");
+
+            // the event is watched for the store mode only: no action, the run goes on
+            RunMgr.I.SetStoreMode(RunMgr.StoreModeType.Event, true);
+            Assert.Equal(4, mRun(runner, true, false, true, true));
+            Assert.Equal("4", RunMgr.I.GetConfig("RunRep_N Times_NumRuns"));
+            Assert.Throws<ArgumentException>(() => RunMgr.I.SetConfig("RunRep_N Times_NumRuns", "0"));
+            Assert.Throws<ArgumentException>(() => RunMgr.I.ActivateSecondaryRunEvent(AteConstants.RUN_UNTIL_FAIL));
+        }
+
         [Fact]
         public void TestPlanStepsThroughItsCombinationsLessTheExcludedOne()
         {
