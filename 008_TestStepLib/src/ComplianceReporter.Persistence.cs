@@ -62,6 +62,22 @@ namespace TestStepLib
             mReportHeader = reportHeader;
         }
 
+        private CustomDeviceDescription mDeviceDescription;
+
+        public ComplianceReporter(TestList testList, Evaluator evaluator, ReportHeader reportHeader, CustomDeviceDescription deviceDescription)
+            : this(testList, evaluator, reportHeader)
+        {
+            SetDeviceDescription(deviceDescription);
+        }
+
+        /// <summary>
+        /// The set-up panel whose report header groups (the device description) head the report.
+        /// </summary>
+        public void SetDeviceDescription(CustomDeviceDescription deviceDescription)
+        {
+            mDeviceDescription = deviceDescription;
+        }
+
         #region View filters and storage limits
         /// <summary>Details are stored for this many extreme trials of a test.</summary>
         public static int MaxTrialsToStoreDetails
@@ -298,6 +314,12 @@ namespace TestStepLib
             {
                 rt.PreSerialize();
                 rt.UpdateTrialSummaryTables();
+            }
+            if (mDeviceDescription != null && mReportHeader != null)
+            {
+                foreach (ReportHeader.ReportHeaderGroup group in mDeviceDescription.GetReportHeaderGroups())
+                    foreach (ReportHeader.ReportHeaderItem item in group.ReportHeaderItems)
+                        mReportHeader.AddHeader(group.GroupName, item.Name, item.Value);
             }
             XmlSerializer xs = new XmlSerializer(typeof(ComplianceReporter));
             using (StreamWriter sw = new StreamWriter(Path.Combine(projectDir, REPORT_DATA_FILE)))

@@ -64,6 +64,8 @@ namespace TestStepLib
                     {
                         sCustomStepsAssembly = assembly;
                         sAppNamespace = appType.Namespace;
+                        // tests.xml may name the plug-in's steps.
+                        TestStepLib.Steps.XmlTestCache.Instance.AddStepAssembly(assembly);
                     }
                 }
             }

@@ -210,6 +210,43 @@ namespace TestStepLib.TestPlan
             return mTestMapSet == null ? childId : mTestMapSet.GetParentTestId(childId);
         }
 
+        /// <summary>
+        /// The test tree's image of a test while test plans are on: the state of the results of
+        /// the tests its plan maps it to.
+        /// </summary>
+        public int GetTestStatImageIndex(int testId)
+        {
+            return ZenriVio.TestImages.GetTestStateImage(mGetResultState(GetChildTestIdsForParent(testId)));
+        }
+
+        /// <summary>
+        /// The test tree's image of a group: the state of the results of its tests.
+        /// </summary>
+        public int GetGroupStateImageIndex(List<int> testIds)
+        {
+            List<int> ids = new List<int>();
+            foreach (int id in testIds)
+                ids.AddRange(GetChildTestIdsForParent(id));
+            return ZenriVio.TestImages.GetTestStateImage(mGetResultState(ids));
+        }
+
+        /// <summary>
+        /// FAIL when a result failed, PASS when all have passing results, UNTESTED otherwise.
+        /// </summary>
+        private Test.TestState mGetResultState(List<int> testIds)
+        {
+            bool untested = testIds.Count == 0;
+            foreach (int id in testIds)
+            {
+                ReportedTest result = mComplianceReporter == null ? null : mComplianceReporter.GetReportedTest(id);
+                if (result == null)
+                    untested = true;
+                else if (!result.TrialSummary.Pass)
+                    return Test.TestState.FAIL;
+            }
+            return untested ? Test.TestState.UNTESTED : Test.TestState.PASS;
+        }
+
         #region Stepping through a run
         /// <summary>
         /// Collects the variables and values of all the plans of the given tests and selects the
