@@ -9,7 +9,7 @@ namespace TestStepLib
     /// <summary>
     /// Raised before a configuration combo takes a new value; a handler sets Cancel to refuse it.
     /// </summary>
-    public class ValidatingControlEventArgs : EventArgs
+    public partial class ValidatingControlEventArgs : EventArgs
     {
         public readonly string NewValue;
         public bool Cancel;
