@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.IO;
+using Agilent.Velmevio.AppFW.Remote;
+using AgtAppUtilClass;
+using TestStepLib;
+using TestStepLib.Objects;
+using TestStepLib.Steps;
+using Xunit;
+using ZenriVio.Events;
+
+// The tests share the program's singletons (Settings, Evaluator, the I/O manager, report.dat in
+// the project folder): test classes must not run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZenriVio.Tests
+{
+    /// <summary>The test executive, the limit sets and the scope-option check of 005.</summary>
+    public class ServicesTests
+    {
+        const string TESTS_XML = @"<?xml version=""1.0""?>
+<Tests xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"">
+  <Test><Header><Name>Timebase range</Name><ID>1</ID></Header><Steps>
+    <Step xsi:type=""CommandStep""><StepDescriptor>:TIMebase:RANGe 2E-6</StepDescriptor></Step>
+    <Step xsi:type=""ComputeStep""><StepDescriptor>Range = 2</StepDescriptor></Step>
+    <Step xsi:type=""ComplianceStep""><StepDescriptor>Range</StepDescriptor><ActualDescriptor>Range</ActualDescriptor><ActualValue>Range</ActualValue>
+      <PassLimits><Type>RANGE_INCLUSIVE</Type><Max>5</Max><Min>1</Min></PassLimits></Step>
+  </Steps></Test>
+  <Test><Header><Name>Rise time</Name><ID>2</ID></Header><Steps>
+    <Step xsi:type=""CommandStep""><StepDescriptor>:ACQuire:POINts 1000</StepDescriptor></Step>
+    <Step xsi:type=""ComputeStep""><StepDescriptor>Rise = 20</StepDescriptor></Step>
+    <Step xsi:type=""ComplianceStep""><StepDescriptor>Rise</StepDescriptor><ActualDescriptor>Rise</ActualDescriptor><ActualValue>Rise</ActualValue>
+      <PassLimits><Type>MAX_INCLUSIVE</Type><Max>10</Max></PassLimits></Step>
+  </Steps></Test>
+</Tests>";
+
+        const string GROUPS_XML = @"<?xml version=""1.0""?>
+<TestGroup><LongName>All</LongName><SubGroups/><Tests><TestID>1</TestID><TestID>2</TestID></Tests></TestGroup>";
+
+        class Checked : ISelectedTestIdsProvider
+        {
+            public List<int> Ids = new List<int>();
+            public List<int> GetCheckedTestList() { return Ids; }
+        }
+
+        static TestManager MakeManager(string dir, out TestList list, out ComplianceReporter reporter, out Checked selected)
+        {
+            File.WriteAllText(Path.Combine(dir, "tests.xml"), TESTS_XML);
+            File.WriteAllText(Path.Combine(dir, "testgroups.xml"), GROUPS_XML);
+            Settings.GetInstance().ApplicationDataDir = dir;
+            Settings.GetInstance().UpdatePathSettings();
+            SiclDevices.ReadFromFile(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "devices.xml"));
+            XmlTestCache.Instance.ClearCache();
+            list = new TestList(Path.Combine(dir, "tests.xml"), Evaluator.Instance);
+            ComplianceReporter r = new ComplianceReporter(list, Evaluator.Instance, new ReportHeader());
+            reporter = r;
+            list.SetComplianceReport(r);
+            // As the main window does (TestHarness.Test_NewResult).
+            list.NewResult += (s, e) => r.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
+            TestTree tree = new TestTree(Path.Combine(dir, "testgroups.xml"), list);
+            selected = new Checked();
+            return new TestManager(r, tree, null, selected, null, Evaluator.Instance, null, list, null, null, new AppEventConnector());
+        }
+
+        [Fact]
+        public void RunsTheCheckedTestsIntoTheReporter()
+        {
+            TestList list; ComplianceReporter reporter; Checked selected;
+            TestManager tm = MakeManager(TestDirs.Fresh("services-run"), out list, out reporter, out selected);
+            int completed = 0, finished = 0;
+            tm.TestCompleted += delegate { completed++; };
+            tm.TestingComplete += delegate { finished++; };
+            selected.Ids.AddRange(new[] { 2, 1 });
+
+            tm.RunCheckedTests();
+
+            Assert.Equal(2, completed);
+            Assert.Equal(1, finished);
+            Assert.False(tm.IsRunning);
+            Assert.False(tm.SkippedTestTracker.HasEntries);
+            Assert.True(reporter.GetReportedTest(1).TrialSummary.Pass);
+            Assert.False(reporter.GetReportedTest(2).TrialSummary.Pass);
+            Assert.Equal(Test.TestState.FAIL, list.GetTest(2).State);
+            Assert.Equal("2E-06", IOManager.I.Scope.Query(":TIMebase:RANGe?").Trim());
+        }
+
+        [Fact]
+        public void ExistingResultsAreFollowedOrReplaced()
+        {
+            TestList list; ComplianceReporter reporter; Checked selected;
+            TestManager tm = MakeManager(TestDirs.Fresh("services-trials"), out list, out reporter, out selected);
+            ExistingResultsAction before = RemoteTestUtils.ExistingResultsAction;
+            try
+            {
+                tm.RunTests(new List<int> { 1 });
+                RemoteTestUtils.ExistingResultsAction = ExistingResultsAction.KeepBoth;
+                tm.RunTests(new List<int> { 1 });
+                Assert.Equal(2, reporter.GetReportedTest(1).ReportedTestTrials.NumTrials);
+
+                RemoteTestUtils.ExistingResultsAction = ExistingResultsAction.OverWrite;
+                tm.RunTests(new List<int> { 1 });
+                Assert.Equal(1, reporter.GetReportedTest(1).ReportedTestTrials.NumTrials);
+            }
+            finally
+            {
+                RemoteTestUtils.ExistingResultsAction = before;
+            }
+        }
+
+        [Fact]
+        public void LimitSetFindsTheResultsItWouldChange()
+        {
+            string dir = TestDirs.Fresh("services-limits");
+            TestList list; ComplianceReporter reporter; Checked selected;
+            TestManager tm = MakeManager(dir, out list, out reporter, out selected);
+            tm.RunTests(new List<int> { 1, 2 });
+            string lim = Path.Combine(dir, "user.lim");
+            File.WriteAllText(lim, @"<?xml version=""1.0""?>
+<TestLimitSet><Name>User</Name><TestLimits>
+  <TestLimit><Name>Timebase range</Name><ID>1</ID><PassLimits><Type>RANGE_INCLUSIVE</Type><Max>5</Max><Min>1</Min></PassLimits></TestLimit>
+  <TestLimit><Name>Rise time</Name><ID>2</ID><PassLimits><Type>MAX_INCLUSIVE</Type><Max>25</Max></PassLimits></TestLimit>
+</TestLimits></TestLimitSet>");
+
+            LimitModel.TestInfoProvider = list;   // as the main window does
+            TestLimitSet set = LimitModel.GetLimitSet(lim);
+
+            Assert.True(set.IsValid);
+            Assert.Equal(new List<int> { 2 }, LimitModel.GetTestIdsOfIncompatibleResults(reporter.GetTestIdsAndLimits(), set));
+            Assert.False(LimitModel.GetLimitSet(Path.Combine(dir, "missing.lim")).IsValid);
+        }
+
+        [Fact]
+        public void MissingRequiredScopeOptionIsReported()
+        {
+            ScopeOptions needs = new ScopeOptions();
+            needs.OptionFriendlyMap = "SA6,SATA 6G;S6U,SATA 6G Upgrade;SA1,SATA 3G";
+            Alternative sata6 = new Alternative { Name = "SATA6G", Options = "SA6" };
+            Alternative upgrade = new Alternative { Name = "Upgrade", Options = "S6U,SA1" };
+            needs.RequiredAlternatives = new[] { sata6, upgrade };
+            ScopeOptionValidator validator = new ScopeOptionValidator();
+
+            validator.ProcessScopeOptions(Utils.HostHardwareProfile.ParseOptions(IOManager.I.Scope.Query("*OPT?")), needs);
+            Assert.False(validator.RequiredOptionsPresent);
+            Assert.Contains("SATA 6G Upgrade (S6U) + SATA 3G (SA1)", validator.MissingLicenseMessage);
+
+            validator.ProcessScopeOptions(new List<string> { "S6U", "SA1" }, needs);
+            Assert.True(validator.RequiredOptionsPresent);
+            Assert.True(validator.IsAlternativePresent("Upgrade"));
+            Assert.False(validator.IsAlternativePresent("SATA6G"));
+        }
+    }
+}
