@@ -255,11 +255,16 @@ namespace ZenriVio
 
 			mRunning = true;
 			mCurrentTestList = tests.ToArray();
-			mPage = new XMLWizardPage();
-			mPage.StopRequested += delegate { mStop(); };
-			if (mTestHarness != null && mTestHarness.Visible)
+			// The running test's window belongs to the main window; without one (a run driven
+			// from code) there is none.
+			if (mTestHarness != null)
 			{
-				mPage.Show(mTestHarness);
+				mPage = new XMLWizardPage();
+				mPage.StopRequested += delegate { mStop(); };
+				if (mTestHarness.Visible)
+				{
+					mPage.Show(mTestHarness);
+				}
 			}
 			try
 			{
@@ -288,9 +293,12 @@ namespace ZenriVio
 			{
 				mCurrentTest = null;
 				mRunning = false;
-				mPage.Close();
-				mPage.Dispose();
-				mPage = null;
+				if (mPage != null)
+				{
+					mPage.Close();
+					mPage.Dispose();
+					mPage = null;
+				}
 			}
 			mRaise(ProjectChanged);
 			mRaise(TestingComplete);
@@ -432,17 +440,23 @@ namespace ZenriVio
 		private void mRunTest(Test test)
 		{
 			mCurrentTest = test;
-			test.StatusChanged += new TestStep.StatusHandler(mPage.Test_StatusChanged);
+			if (mPage != null)
+			{
+				test.StatusChanged += new TestStep.StatusHandler(mPage.Test_StatusChanged);
+				mPage.StartTest(test);
+			}
 			try
 			{
-				mPage.StartTest(test);
 				mVerifyConnection(test);
 				test.Reset();
 				test.StartTest();
 				TestStep step = test.CurrentStep();
 				while (step != null && !test.IsCancelled())
 				{
-					mPage.BeforeStep(step);
+					if (mPage != null)
+					{
+						mPage.BeforeStep(step);
+					}
 					if (!step.PerformStep())
 					{
 						TestStep retry = test.CanRetryCurrentStep();
@@ -492,7 +506,10 @@ namespace ZenriVio
 			}
 			finally
 			{
-				test.StatusChanged -= new TestStep.StatusHandler(mPage.Test_StatusChanged);
+				if (mPage != null)
+				{
+					test.StatusChanged -= new TestStep.StatusHandler(mPage.Test_StatusChanged);
+				}
 				mCurrentTest = null;
 			}
 		}
