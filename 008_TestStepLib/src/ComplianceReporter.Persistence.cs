@@ -177,7 +177,7 @@ namespace TestStepLib
 
         private static IEnumerable<ReportedTestTrialItem> mExtraItems(ReportedTestTrial trial)
         {
-            return trial.ReportedTestTrialItems.Where(i => !(i is ReportedTestTrialComplianceItem) && !i.HasImage);
+            return trial.ReportedTestTrialItems.Where(i => !(i is ReportedTestTrialComplianceItem));
         }
 
         /// <summary>Called when a test finished a trial: records it and updates the report.</summary>
@@ -291,6 +291,9 @@ namespace TestStepLib
         {
             string projectDir = Settings.GetInstance().ProjectDir;
             Directory.CreateDirectory(projectDir);
+            // the results were tested against the active limit set
+            if (!string.IsNullOrEmpty(Settings.LimitSetName))
+                mLimitSetName = Settings.LimitSetName;
             foreach (ReportedTest rt in mAllReportedTests())
             {
                 rt.PreSerialize();
