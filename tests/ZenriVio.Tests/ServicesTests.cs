@@ -8,10 +8,6 @@ using TestStepLib.Steps;
 using Xunit;
 using ZenriVio.Events;
 
-// The tests share the program's singletons (Settings, Evaluator, the I/O manager, report.dat in
-// the project folder): test classes must not run in parallel.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ZenriVio.Tests
 {
     /// <summary>The test executive, the limit sets and the scope-option check of 005.</summary>
