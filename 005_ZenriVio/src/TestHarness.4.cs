@@ -35,10 +35,10 @@ namespace ZenriVio
                     throw new ArgumentException("Invalid argument passed to AutomatedTestEngine.exe: " + arg + "\n\nExpected: parameter=value");
                 }
 
-                // Both name and value are lower-cased, so paths, support layer names and profile
-                // names reach ExeParameters in lower case.
+                // The name is lower-cased; the value keeps its case (paths are case-sensitive on
+                // some file systems) except the profile name, which is compared in lower case.
                 string parameter = splitArg[0].Trim().ToLower();
-                string inputString = splitArg[1].Trim().ToLower();
+                string inputString = splitArg[1].Trim();
 
                 if (parameter == "addr") // Visa address
                 {
@@ -65,7 +65,7 @@ namespace ZenriVio
                 }
                 else if(parameter == "profile") // Overrides the scope-provided hw profile with one provided with name value
                 {
-                     ret.HardwareProfile = inputString;
+                     ret.HardwareProfile = inputString.ToLower();
                 }
                 else if(parameter.ToLower() == "docs") // Generates documentation, then closes
                 {

@@ -158,7 +158,6 @@ namespace ZenriVio
 				bool debug = UserDebugMode;
 				radioDebugMode.Checked = debug;
 				radioCompliance.Checked = !debug;
-				lblMode.Text = debug ? "Debug Mode" : "Compliance Mode";
 
 				mNumCheckedTests = mTestViewer.GetCheckedTestList().Count;
 				bool running = mTestManager != null && mTestManager.IsRunning;
@@ -356,6 +355,7 @@ namespace ZenriVio
 			{
 				int numChecked;
 				List<ConnectionDefinition> connections = mGetRequiredConnections(out numChecked);
+				lblRunTestTitle.Text = numChecked == 0 ? "(No Tests Are Selected)" : "Run " + numChecked + " Test" + (numChecked == 1 ? "" : "s");
 				lblRunTestNumChecked.Text = numChecked + " test" + (numChecked == 1 ? " is" : "s are") + " checked.";
 				lblRunTestsNumConnections.Text = connections.Count == 1 ? "1 physical configuration is required" :
 					connections.Count + " Different physical configurations are required";

@@ -315,11 +315,13 @@ namespace TestStepLib
                 rt.PreSerialize();
                 rt.UpdateTrialSummaryTables();
             }
-            if (mDeviceDescription != null && mReportHeader != null)
+            ReportHeader.ReportHeaderGroup[] groups = mDeviceDescription == null ? null : mDeviceDescription.GetReportHeaderGroups();
+            if (groups != null && mReportHeader != null)
             {
-                foreach (ReportHeader.ReportHeaderGroup group in mDeviceDescription.GetReportHeaderGroups())
+                foreach (ReportHeader.ReportHeaderGroup group in groups)
                     foreach (ReportHeader.ReportHeaderItem item in group.ReportHeaderItems)
-                        mReportHeader.AddHeader(group.GroupName, item.Name, item.Value);
+                        if (item != null)
+                            mReportHeader.AddHeader(group.GroupName, item.Name, item.Value);
             }
             XmlSerializer xs = new XmlSerializer(typeof(ComplianceReporter));
             using (StreamWriter sw = new StreamWriter(Path.Combine(projectDir, REPORT_DATA_FILE)))
