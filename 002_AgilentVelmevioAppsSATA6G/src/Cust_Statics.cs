@@ -528,7 +528,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception e)
             {
-                AppDebug.DoException(e, "Error reading the scope's options.");
+                AppDebug.Trace("Error reading the scope's options: " + e.Message);
             }
             return false;
         }

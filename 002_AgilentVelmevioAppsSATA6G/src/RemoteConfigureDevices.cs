@@ -50,7 +50,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception e)
             {
-                TestStepLib.AppDebug.DoException(e, "Error connecting the pulse generator at " + address);
+                TestStepLib.AppDebug.Trace("Error connecting the pulse generator at " + address + ": " + e.Message);
             }
         }
 
