@@ -10,7 +10,7 @@ using Xunit;
 namespace ZenriVio.Tests
 {
     /// <summary>Results of tests run from tests.xml: report.dat, the HTML report, trials.</summary>
-    [Collection("Settings")]
+    [Collection("TestStepLib singletons")]
     public class ResultsTests
     {
         const string TestsXml = @"<?xml version=""1.0""?>
