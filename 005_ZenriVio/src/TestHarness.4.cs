@@ -581,6 +581,7 @@ namespace ZenriVio
 			UserPrefs.Initialize(Settings.GetInstance().ApplicationDataDir);
 			
 			// start remoting so that external objects can interface with the test harness
+			RemoteAte.TestHarness = this;
 			RemoteMgr.I.InitializeRemoting();
 			mAddToRemoteInterface();
 			
