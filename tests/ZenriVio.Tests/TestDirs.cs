@@ -19,8 +19,10 @@ namespace ZenriVio.Tests
         public static string Fresh(string name)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            // A new folder each call: files a test leaves open or still being written can't clash.
             string dir = Path.Combine(Path.GetTempPath(), "zenrivio-tests", name);
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            for (int n = 2; Directory.Exists(dir); n++)
+                dir = Path.Combine(Path.GetTempPath(), "zenrivio-tests", name + "-" + n);
             Directory.CreateDirectory(dir);
             return dir;
         }
