@@ -688,7 +688,7 @@ namespace ZenriVio
 			}
 			UserMsg.WriteToLog("App started: FW " + FWVersion + ", ASL " + AslVersion + ", App " + mAppInfo.InternalAppVersionString);
 
-			string User_icon = Path.Combine(Settings.GetInstance().ProgramFilesDir, @"reportdistrib\user.ico");
+			string User_icon = Path.Combine(Settings.GetInstance().ProgramFilesDir, "reportdistrib", "user.ico");
 			// A user-defined app with no user icon file gets no icon rather than the default one.
 			if (AgtAppUtilClass.Utils.UserDefinedApp)
 			{

@@ -594,6 +594,7 @@ namespace ZenriVio
 			txtSelectedConfigDescription.Text = config.Description;
 			ComboBox combo = config.GetCombo();
 			combo.Dock = DockStyle.Top;
+			combo.Visible = true;
 			combo.Enabled = ProjectManager.Instance.Access == TestStepLib.Objects.ProjectAccess.ReadAndWrite;
 			panelConfigDetailsControls.Controls.Add(combo);
 			combo.SelectedIndexChanged -= mSettingCombo_SelectedIndexChanged;
