@@ -49,6 +49,7 @@ namespace ZenriVio.Tests
             // as the main window joins them
             mTests.NewResult += (o, e) => mReporter.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
             ComplianceReporter.MaxTrialsToStoreDetails = ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE;
+            ComplianceReporter.MaxTrialsToStoreFiles = ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE;
             ComplianceReporter.SetDefaultViewFilterExtremeNTrials(ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE);
             ComplianceReporter.TrialOrderingScheme = ReportedTestTrialContainer.ResultSortingScheme.EXTREME_FIRST;
         }
