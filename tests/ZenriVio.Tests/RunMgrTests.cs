@@ -15,8 +15,14 @@ using Xunit;
 
 namespace ZenriVio.Tests
 {
-    public class RunMgrTests
+    public class RunMgrTests : System.IDisposable
     {
+        /// <summary>The run set-up is the program's singleton: later tests run once, as the program starts.</summary>
+        public void Dispose()
+        {
+            RunMgr.I.Reset();
+        }
+
         /// <summary>The results side of the test runner (TestManager implements ITestRunner).</summary>
         class ResultSource : ITestRunner
         {
