@@ -19,7 +19,8 @@ namespace ZenriVio.Tests
         public static string Fresh(string name)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            string dir = Path.Combine(Path.GetTempPath(), "zenrivio-tests", name);
+            // One root per test process: test runs of other work trees on this machine use their own.
+            string dir = Path.Combine(Path.GetTempPath(), "zenrivio-tests", System.Diagnostics.Process.GetCurrentProcess().Id.ToString(), name);
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Directory.CreateDirectory(dir);
             return dir;
