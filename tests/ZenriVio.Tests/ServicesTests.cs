@@ -27,10 +27,18 @@ namespace ZenriVio.Tests
     <Step xsi:type=""ComplianceStep""><StepDescriptor>Rise</StepDescriptor><ActualDescriptor>Rise</ActualDescriptor><ActualValue>Rise</ActualValue>
       <PassLimits><Type>MAX_INCLUSIVE</Type><Max>10</Max></PassLimits></Step>
   </Steps></Test>
+  <Test><Header><Name>Tx swing</Name><ID>3</ID><StartingConfigTag>Tx</StartingConfigTag></Header><Steps>
+    <Step xsi:type=""ComputeStep""><StepDescriptor>Swing = 3</StepDescriptor></Step>
+    <Step xsi:type=""ComplianceStep""><StepDescriptor>Swing</StepDescriptor><ActualDescriptor>Swing</ActualDescriptor><ActualValue>Swing</ActualValue>
+      <PassLimits><Type>MAX_INCLUSIVE</Type><Max>10</Max></PassLimits></Step>
+  </Steps></Test>
+  <Test><Header><Name>Aborts</Name><ID>4</ID></Header><Steps>
+    <Step xsi:type=""AbortTestStep""/>
+  </Steps></Test>
 </Tests>";
 
         const string GROUPS_XML = @"<?xml version=""1.0""?>
-<TestGroup><LongName>All</LongName><SubGroups/><Tests><TestID>1</TestID><TestID>2</TestID></Tests></TestGroup>";
+<TestGroup><LongName>All</LongName><SubGroups/><Tests><TestID>1</TestID><TestID>2</TestID><TestID>3</TestID><TestID>4</TestID></Tests></TestGroup>";
 
         class Checked : ISelectedTestIdsProvider
         {
@@ -54,7 +62,8 @@ namespace ZenriVio.Tests
             list.NewResult += (s, e) => r.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
             TestTree tree = new TestTree(Path.Combine(dir, "testgroups.xml"), list);
             selected = new Checked();
-            return new TestManager(r, tree, null, selected, null, Evaluator.Instance, null, list, null, null, new AppEventConnector());
+            ConnectionDefinition tx = new ConnectionDefinition { Tag = "Tx", LongUserName = "Transmitter", ConfigVars = "svProbe=Differential" };
+            return new TestManager(r, tree, null, selected, null, Evaluator.Instance, new ConnectionDefs(new[] { tx }), list, null, null, new AppEventConnector());
         }
 
         [Fact]
@@ -99,6 +108,61 @@ namespace ZenriVio.Tests
             finally
             {
                 RemoteTestUtils.ExistingResultsAction = before;
+            }
+        }
+
+        [Fact]
+        public void ARemoteRunAnswersTheConnectionPromptAsSet()
+        {
+            TestList list; ComplianceReporter reporter; Checked selected;
+            TestManager tm = MakeManager(TestDirs.Fresh("services-connection"), out list, out reporter, out selected);
+            CustomPromptAction before = RemoteTestUtils.RemoteUserConnectionPromptAction;
+            RemoteAppUtils.IsRemote = true;
+            try
+            {
+                Settings.GetInstance().CurrentConnnection = "UNKNOWN";
+                RemoteTestUtils.RemoteUserConnectionPromptAction = CustomPromptAction.UserQuit;
+                tm.RunTests(new List<int> { 3, 1 });
+                Assert.True(tm.HasCancelledTests);
+                Assert.Null(reporter.GetReportedTest(3));
+                Assert.Null(reporter.GetReportedTest(1));
+
+                RemoteTestUtils.RemoteUserConnectionPromptAction = CustomPromptAction.UserContinue;
+                tm.RunTests(new List<int> { 3 });
+                Assert.False(tm.HasCancelledTests);
+                Assert.Equal("Tx", Settings.GetInstance().CurrentConnnection);
+                Assert.Equal("Differential", Config.GetInstance().GetVariable("svProbe"));
+                Assert.True(reporter.GetReportedTest(3).TrialSummary.Pass);
+            }
+            finally
+            {
+                RemoteAppUtils.IsRemote = false;
+                RemoteTestUtils.RemoteUserConnectionPromptAction = before;
+            }
+        }
+
+        [Fact]
+        public void AnAbortedTestIsSkippedAndEndsTheRunIfTheRunManagerSaysSo()
+        {
+            TestList list; ComplianceReporter reporter; Checked selected;
+            TestManager tm = MakeManager(TestDirs.Fresh("services-abort"), out list, out reporter, out selected);
+            bool before = RunMgr.I.StopRunOnTestAbort;
+            try
+            {
+                RunMgr.I.StopRunOnTestAbort = true;
+                tm.RunTests(new List<int> { 4, 1 });
+                Assert.True(tm.SkippedTestTracker.HasEntries);
+                Assert.Null(reporter.GetReportedTest(1));
+
+                RunMgr.I.StopRunOnTestAbort = false;
+                tm.RunTests(new List<int> { 4, 1 });
+                Assert.True(tm.SkippedTestTracker.HasEntries);
+                Assert.True(reporter.GetReportedTest(1).TrialSummary.Pass);
+                Assert.Null(reporter.GetReportedTest(4));
+            }
+            finally
+            {
+                RunMgr.I.StopRunOnTestAbort = before;
             }
         }
 
