@@ -86,6 +86,13 @@ namespace ZenriVio.Tests
             Assert.False(reporter.GetReportedTest(2).TrialSummary.Pass);
             Assert.Equal(Test.TestState.FAIL, list.GetTest(2).State);
             Assert.Equal("2E-06", IOManager.I.Scope.Query(":TIMebase:RANGe?").Trim());
+
+            string csv = Path.Combine(Settings.GetInstance().ProjectDir, "results.csv");
+            tm.ExportToCsvFile(csv);
+            string[] rows = File.ReadAllLines(csv);
+            Assert.Equal("Test ID,Test Name,Trial,Actual Value,Margin,Result", rows[0]);
+            Assert.Contains(rows, r => r.StartsWith("1,Timebase range,1,2.000,") && r.EndsWith(",Pass"));
+            Assert.Contains(rows, r => r.StartsWith("2,Rise time,1,20.000,") && r.EndsWith(",Fail"));
         }
 
         [Fact]
