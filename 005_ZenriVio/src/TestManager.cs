@@ -519,8 +519,10 @@ namespace ZenriVio
 		/// <summary>
 		/// A test starts in the physical connection its header names (StartingConfigTag, a tag of
 		/// connections.xml). If another one is in place, the user is shown the connection's
-		/// instructions (or the remote setting answers): Next makes it current, Ignore goes on
-		/// without it, Cancel stops the run. A step can ask for the same check again.
+		/// instructions: Next makes it current, Ignore goes on without it, Cancel stops the run.
+		/// In a remote run the remote setting answers instead: continue takes the connection,
+		/// quit cancels this test and goes on with the next, abort stops the run. A step can ask
+		/// for the same check again.
 		/// </summary>
 		private void mVerifyConnection(Test test)
 		{
@@ -540,6 +542,7 @@ namespace ZenriVio
 						Settings.GetInstance().CurrentConnnection = connection.Tag;
 						return;
 					case CustomPromptAction.UserQuit:
+						throw new Test.UserCancelledTestException(test, test.Header.Name, true);
 					case CustomPromptAction.Abort:
 						mStop();
 						throw new Test.UserCancelledTestException(test, test.Header.Name);

@@ -128,11 +128,16 @@ namespace ZenriVio.Tests
             try
             {
                 Settings.GetInstance().CurrentConnnection = "UNKNOWN";
-                RemoteTestUtils.RemoteUserConnectionPromptAction = CustomPromptAction.UserQuit;
+                RemoteTestUtils.RemoteUserConnectionPromptAction = CustomPromptAction.Abort;
                 tm.RunTests(new List<int> { 3, 1 });
                 Assert.True(tm.HasCancelledTests);
                 Assert.Null(reporter.GetReportedTest(3));
                 Assert.Null(reporter.GetReportedTest(1));
+
+                RemoteTestUtils.RemoteUserConnectionPromptAction = CustomPromptAction.UserQuit;
+                tm.RunTests(new List<int> { 3, 1 });
+                Assert.Null(reporter.GetReportedTest(3));
+                Assert.True(reporter.GetReportedTest(1).TrialSummary.Pass);
 
                 RemoteTestUtils.RemoteUserConnectionPromptAction = CustomPromptAction.UserContinue;
                 tm.RunTests(new List<int> { 3 });
