@@ -109,6 +109,9 @@ namespace TestStepLib
             foreach (Control button in Controls)
             {
                 button.Location = location;
+                // Mono sizes an AutoSize button only once it is shown: give it its size here so
+                // that it doesn't cover the next one.
+                button.Size = button.PreferredSize;
                 if (mOrientation == OrientationType.Horizontal)
                     location.X += button.PreferredSize.Width + 4;
                 else
