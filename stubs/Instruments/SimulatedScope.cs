@@ -1,22 +1,27 @@
 // Stand-in for a real-time oscilloscope behind the SICL I/O library (see Sicl.cs): keeps its
 // timebase, channel, acquisition, trigger and waveform settings, and answers :WAVeform:DATA?
-// and the preamble/scaling queries by sampling its SimulatedSignal with those settings.
+// and the preamble/scaling queries by sampling its SimulatedSignal with those settings. The
+// signal is described in the file that the setting SimulatedSignalFile names (read again at each
+// acquisition when the file changed); SimulatedScopeAnalysis.cs holds the measurements.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
 
 namespace AgtAppUtilClass.Simulation
 {
     /// <summary>A simulated 4-channel oscilloscope.</summary>
-    public class SimulatedScope : SimulatedInstrument
+    public partial class SimulatedScope : SimulatedInstrument
     {
         public const double MAX_SAMPLE_RATE = 40e9;
         public const long MAX_POINTS = 2000000;
         private const double DIVISIONS_Y = 8, DIVISIONS_X = 10;
         private const int WORD_SCREEN_CODES = 30720, BYTE_SCREEN_CODES = 120;
 
-        private readonly SimulatedSignal mSignal = new SimulatedSignal();
+        private SimulatedSignal mSignal = new SimulatedSignal();
+        private string mSignalFile;
+        private DateTime mSignalFileTime;
         private bool mRunning = true;
         private bool mTriggered;
 
@@ -48,14 +53,34 @@ namespace AgtAppUtilClass.Simulation
             Define(":TRIGger:EDGE:SOURce", SettingKind.Keyword, "CHAN1", "CHAN1", "CHAN2", "CHAN3", "CHAN4", "AUX", "LINE");
             Define(":TRIGger:EDGE:SLOPe", SettingKind.Keyword, "POS", "POSitive", "NEGative", "EITHer");
             Define(":TRIGger:SWEep", SettingKind.Keyword, "TRIG", "AUTO", "TRIGgered", "SINGle");
-            Define(":WAVeform:SOURce", SettingKind.Keyword, "CHAN1", "CHAN1", "CHAN2", "CHAN3", "CHAN4");
+            Define(":WAVeform:SOURce", SettingKind.Keyword, "CHAN1", "CHAN1", "CHAN2", "CHAN3", "CHAN4", "FUNC1", "FUNC2", "FUNC3", "FUNC4", "WMEM4", "MTRend");
             Define(":WAVeform:FORMat", SettingKind.Keyword, "ASC", "ASCii", "BYTE", "WORD");
             Define(":WAVeform:BYTeorder", SettingKind.Keyword, "MSBF", "MSBFirst", "LSBFirst");
             Define(":WAVeform:VIEW", SettingKind.Keyword, "MAIN", "MAIN", "ALL", "WINDow");
         }
 
         /// <summary>The signals at the inputs.</summary>
-        public SimulatedSignal Signal { get { return mSignal; } }
+        public SimulatedSignal Signal { get { return mSignal; } set { mSignal = value; mSignalFile = null; } }
+
+        /// <summary>
+        /// Reads the signal description again when the setting SimulatedSignalFile (or the
+        /// environment variable of that name) names a new or changed file; links the pulse generator.
+        /// </summary>
+        private void mRefreshSignal()
+        {
+            string file = TestStepLib.Settings.GetInstance().GetSetting("SimulatedSignalFile");
+            if (file.Length == 0) file = Environment.GetEnvironmentVariable("SimulatedSignalFile") ?? "";
+            if (file.Length > 0 && File.Exists(file) && (file != mSignalFile || File.GetLastWriteTimeUtc(file) != mSignalFileTime))
+            {
+                int seed = mSignal.Seed;
+                mSignal = SimulatedSignal.Load(file);
+                mSignal.Seed = seed;
+                mSignalFile = file;
+                mSignalFileTime = File.GetLastWriteTimeUtc(file);
+                mDefinitions++;
+            }
+            mSignal.Generator = SimulatedBench.Open(mSignal.GeneratorAddress) as SimulatedPulseGenerator;
+        }
 
         /// <summary>The scope runs the application frame.</summary>
         public override int FrameVersion { get { return 1; } }
@@ -67,24 +92,50 @@ namespace AgtAppUtilClass.Simulation
         {
             base.Reset();
             mRunning = true;
+            mStore.Clear();
+            mFunctions.Clear();
+            mMeasurements.Clear();
+            mHistogram.Clear();
+            mMaskWaveforms = 0;
+            mDefinitions++;
         }
 
         protected override byte[] Execute(string header, bool query, string args)
         {
             switch (header)
             {
-                case "RUN": mRunning = true; mTriggered = true; return null;
-                case "STOP": mRunning = false; return null;
+                case "RUN":
                 case "SING":
-                case "DIG": mRunning = false; mTriggered = true; return null;
-                case "CDIS":
-                case "AUT": return null;
+                case "DIG":
+                    mRunning = header == "RUN";
+                    mAcquire();
+                    mTriggered = mTriggerFound();
+                    return null;
+                case "STOP": mRunning = false; return null;
+                case "CDIS": mClearDisplay(); return null;
+                case "AUT":
+                case "AUT:VERT": mAutoscale(args); return null;
                 case "SYST:PRES": Reset(); return null;
                 case "TER":
                     if (!query) return Undefined();
                     bool ter = mTriggered;
                     mTriggered = false;
-                    return Text(ter ? "1" : "0");
+                    return Text(ter ? "+1" : "+0");
+                case "MEAS:CLE":
+                case "MEAS:SCR": mMeasurements.Clear(); return null;
+                case "MEAS:TVOL": return query ? Text(mTvolt(args)) : Undefined();
+                case "MEAS:RES": return query ? Text(mResults()) : Undefined();
+                case "MEAS:RJDJ:ALL": return query ? Text(mRjDj()) : Undefined();
+                case "MEAS:HIST:MAX":
+                case "MEAS:HIST:MIN":
+                case "MEAS:HIST:MEAN":
+                case "MEAS:HIST:STDD":
+                case "MEAS:HIST:HITS":
+                case "MEAS:HIST:MODE": return query ? Text(mHistogramResult(header.Substring(10))) : Undefined();
+                case "HIST:MODE": if (query) return Text(mStoreValue(header, "OFF")); break;
+                case "MTES:COUN:WAV": return query ? Text(mMaskWaveforms.ToString(CultureInfo.InvariantCulture)) : Undefined();
+                case "MTES:STAR": mMaskWaveforms = 0; break;
+                case "MARK:XDEL": return query ? Text(mNumber(mStoreNumber("MARK:X2P", 0) - mStoreNumber("MARK:X1P", 0))) : Undefined();
                 case "ATER": return query ? Text("0") : Undefined();
                 case "ACQ:SRAT":
                     if (query || !(args.Trim().ToUpperInvariant() == "AUTO" || args.Trim().ToUpperInvariant() == "MAX")) break;
@@ -113,6 +164,30 @@ namespace AgtAppUtilClass.Simulation
                 string scale = header.Substring(0, header.Length - 4) + "SCAL";
                 if (query) return Text(mNumber(GetNumber(scale) * DIVISIONS_Y));
                 return mSetDerived(scale, args, DIVISIONS_Y);
+            }
+            if (header.StartsWith("MEAS:") && sLabels.ContainsKey(header.Substring(5)))
+            {
+                string kind = header.Substring(5);
+                if (!query)
+                {
+                    mAddMeasurement(kind, args);
+                    return null;
+                }
+                string[] sources = args.Split(',');
+                string second = sources.Length > 1 && kind == "DELT" ? sources[1] : null;
+                return Text(mResult(mMeasure(kind, sources[0].Trim().Length == 0 ? "CHAN1" : sources[0], second)));
+            }
+            string[] parts = header.Split(':');
+            if (!query && parts.Length == 2 && parts[0].StartsWith("FUNC") && parts[0].Length == 5
+                && Array.IndexOf(new string[] { "SUBT", "ADD", "MULT", "DIV", "COMM", "LOWP", "FFTM", "MATL", "SQU" }, parts[1]) >= 0)
+            {
+                mFunctions[parts[0][4] - '0'] = new string[] { parts[1], args };
+                mDefinitions++;
+            }
+            byte[] stored;
+            if (!mSettings.ContainsKey(header) && header != "TRIG:LEV" && mStoreSetting(header, query, args, out stored))
+            {
+                return stored;
             }
             return base.Execute(header, query, args);
         }
@@ -177,8 +252,9 @@ namespace AgtAppUtilClass.Simulation
         /// <summary>The waveform record of the current :WAVeform:SOURce under the current settings.</summary>
         private class Record
         {
-            public int Channel;
+            public string Source;
             public long Points;
+            public double[] Samples;
             public double XIncrement, XOrigin, YIncrement, YOrigin;
             public int ScreenCodes;
         }
@@ -186,7 +262,7 @@ namespace AgtAppUtilClass.Simulation
         private Record mRecord()
         {
             Record r = new Record();
-            r.Channel = ((string)Get(":WAV:SOUR"))[4] - '0';
+            r.Source = (string)Get(":WAV:SOUR");
             double sampleRate = GetNumber(":ACQ:SRAT");
             double range = GetNumber(":TIM:SCAL") * DIVISIONS_X;
             r.XIncrement = 1.0 / sampleRate;
@@ -196,11 +272,22 @@ namespace AgtAppUtilClass.Simulation
             double position = GetNumber(":TIM:POS");
             double span = r.Points * r.XIncrement;
             r.XOrigin = reference == "LEFT" ? position : reference == "RIGH" ? position - span : position - span / 2;
-            string ch = ":CHAN" + r.Channel;
             string format = (string)Get(":WAV:FORM");
             r.ScreenCodes = format == "BYTE" ? BYTE_SCREEN_CODES : WORD_SCREEN_CODES;
-            r.YIncrement = format == "ASC" ? 0 : GetNumber(ch + ":SCAL") * DIVISIONS_Y / (2 * r.ScreenCodes);
-            r.YOrigin = GetNumber(ch + ":OFFS");
+            r.Samples = mSamples(r.Source, r.XOrigin, r.XIncrement, (int)r.Points);
+            if (r.Source.StartsWith("CHAN"))
+            {
+                r.YIncrement = GetNumber(":" + r.Source + ":SCAL") * DIVISIONS_Y / (2 * r.ScreenCodes);
+                r.YOrigin = GetNumber(":" + r.Source + ":OFFS");
+            }
+            else
+            {
+                // A function's vertical scale follows its data (as in its automatic vertical mode).
+                double max = r.Samples.Length == 0 ? 1 : mMax(r.Samples), min = r.Samples.Length == 0 ? -1 : mMin(r.Samples);
+                r.YIncrement = Math.Max(1e-12, (max - min) * 1.25) / (2 * r.ScreenCodes);
+                r.YOrigin = (max + min) / 2;
+            }
+            if (format == "ASC") r.YIncrement = 0;
             return r;
         }
 
@@ -226,7 +313,7 @@ namespace AgtAppUtilClass.Simulation
                 for (long i = 0; i < r.Points; i++)
                 {
                     if (i > 0) sb.Append(',');
-                    sb.Append(mNumber(mSignal.Voltage(r.Channel, r.XOrigin + i * r.XIncrement)));
+                    sb.Append(mNumber(r.Samples[i]));
                 }
                 return Text(sb.ToString());
             }
@@ -235,7 +322,7 @@ namespace AgtAppUtilClass.Simulation
             byte[] data = new byte[r.Points * (word ? 2 : 1)];
             for (long i = 0; i < r.Points; i++)
             {
-                double v = mSignal.Voltage(r.Channel, r.XOrigin + i * r.XIncrement);
+                double v = r.Samples[i];
                 long code = (long)Math.Round((v - r.YOrigin) / r.YIncrement);
                 code = Math.Max(-r.ScreenCodes, Math.Min(r.ScreenCodes, code));
                 if (!word)
@@ -248,6 +335,54 @@ namespace AgtAppUtilClass.Simulation
                 data[2 * i + 1] = lsbFirst ? hi : lo;
             }
             return Block(data);
+        }
+
+        #endregion
+
+        #region Autoscale and trigger
+
+        /// <summary>A channel over a trigger period (at least the screen and 100 UI), four samples a UI.</summary>
+        private double[] mSpanSamples(string channel)
+        {
+            double left, dt;
+            int n;
+            mScreen(out left, out dt, out n);
+            double span = Math.Max(Math.Max(n * dt, mSignal.TriggerPeriodNow), 100 / mSignal.BitRate);
+            int count = (int)Math.Min(MAX_SCREEN_SAMPLES, span * 4 * mSignal.BitRate);
+            return mSamples(channel, 0, span / count, count);
+        }
+
+        /// <summary>:AUToscale[:VERTical ch]: each channel with a signal gets a scale and offset that fit it.</summary>
+        private void mAutoscale(string args)
+        {
+            mRefreshSignal();
+            for (int n = 1; n <= 4; n++)
+            {
+                string ch = "CHAN" + n;
+                if (args.Trim().Length > 0 && NodeForm(args) != ch) continue;
+                double[] y = mSpanSamples(ch);
+                double max = mMax(y), min = mMin(y);
+                if (max - min < 1e-3) continue;
+                Set(":" + ch + ":DISP", true);
+                SetFromText(mSettings[ch + ":SCAL"], mNumber((max - min) / 6));
+                Set(":" + ch + ":OFFS", (max + min) / 2);
+            }
+        }
+
+        /// <summary>The trigger source crosses the trigger level on the trigger slope.</summary>
+        private bool mTriggerFound()
+        {
+            string source = (string)Get(":TRIG:EDGE:SOUR");
+            if (!source.StartsWith("CHAN")) return true;
+            double level = GetNumber(":TRIG:LEV " + source);
+            string slope = (string)Get(":TRIG:EDGE:SLOP");
+            double[] y = mSpanSamples(source);
+            for (int i = 1; i < y.Length; i++)
+            {
+                bool up = y[i - 1] < level && y[i] >= level, down = y[i - 1] > level && y[i] <= level;
+                if ((up && slope != "NEG") || (down && slope != "POS")) return true;
+            }
+            return false;
         }
 
         #endregion
