@@ -102,6 +102,7 @@ namespace AgtAppUtilClass.Simulation
 
         protected override byte[] Execute(string header, bool query, string args)
         {
+            mRefreshSignal();
             switch (header)
             {
                 case "RUN":
@@ -109,9 +110,12 @@ namespace AgtAppUtilClass.Simulation
                 case "DIG":
                     mRunning = header == "RUN";
                     mAcquire();
-                    mTriggered = mTriggerFound();
                     return null;
-                case "STOP": mRunning = false; return null;
+                case "STOP":
+                    // The last acquisition of a running scope was made with the settings of now.
+                    if (mRunning) mAcquire();
+                    mRunning = false;
+                    return null;
                 case "CDIS": mClearDisplay(); return null;
                 case "AUT":
                 case "AUT:VERT": mAutoscale(args); return null;
@@ -355,7 +359,6 @@ namespace AgtAppUtilClass.Simulation
         /// <summary>:AUToscale[:VERTical ch]: each channel with a signal gets a scale and offset that fit it.</summary>
         private void mAutoscale(string args)
         {
-            mRefreshSignal();
             for (int n = 1; n <= 4; n++)
             {
                 string ch = "CHAN" + n;
@@ -369,20 +372,34 @@ namespace AgtAppUtilClass.Simulation
             }
         }
 
-        /// <summary>The trigger source crosses the trigger level on the trigger slope.</summary>
-        private bool mTriggerFound()
+        /// <summary>
+        /// The signal's time of the trigger event: the first crossing of the trigger level on the
+        /// trigger slope by the source channel (searched over 400000 steps of 1/8 UI); NaN when none.
+        /// </summary>
+        private double mFindTrigger()
         {
             string source = (string)Get(":TRIG:EDGE:SOUR");
-            if (!source.StartsWith("CHAN")) return true;
+            if (!source.StartsWith("CHAN")) return double.NaN;
+            int ch = source[4] - '0';
             double level = GetNumber(":TRIG:LEV " + source);
+            mSignal.Sync();
             string slope = (string)Get(":TRIG:EDGE:SLOP");
-            double[] y = mSpanSamples(source);
-            for (int i = 1; i < y.Length; i++)
+            double step = 1 / (8 * mSignal.BitRate), previous = mSignal.Voltage(ch, -step);
+            for (int i = 0; i < 400000; i++)
             {
-                bool up = y[i - 1] < level && y[i] >= level, down = y[i - 1] > level && y[i] <= level;
-                if ((up && slope != "NEG") || (down && slope != "POS")) return true;
+                double t = i * step, v = mSignal.Voltage(ch, t);
+                bool up = previous < level && v >= level, down = previous > level && v <= level;
+                previous = v;
+                if (!((up && slope != "NEG") || (down && slope != "POS"))) continue;
+                double a = t - step, b = t;
+                for (int k = 0; k < 40; k++)
+                {
+                    double m = (a + b) / 2, vm = mSignal.Voltage(ch, m);
+                    if ((vm >= level) == up) b = m; else a = m;
+                }
+                return b;
             }
-            return false;
+            return double.NaN;
         }
 
         #endregion

@@ -39,6 +39,7 @@ namespace AgtAppUtilClass.Simulation
         private readonly List<double> mHistogram = new List<double>();
         private readonly Dictionary<string, double[]> mCache = new Dictionary<string, double[]>();
         private int mDefinitions, mMaskWaveforms;
+        private double mTriggerTime;
 
         private static readonly Dictionary<string, string> sLabels = new Dictionary<string, string>
         {
@@ -73,14 +74,15 @@ namespace AgtAppUtilClass.Simulation
         {
             string src = Canonical(source.Trim());
             if (src.StartsWith("FUNCTION")) src = "FUNC" + src.Substring(8);
-            string key = src + "|" + t0.ToString("R") + "|" + dt.ToString("R") + "|" + n + "|" + mSignal.Seed + "|" + mDefinitions + "|" + mSignal.Responds + "|" + mSignal.TriggerPeriodNow;
+            string key = src + "|" + t0.ToString("R") + "|" + dt.ToString("R") + "|" + n + "|" + mSignal.Seed + "|" + mTriggerTime.ToString("R") + "|" + mDefinitions + "|" + mSignal.Responds + "|" + mSignal.TriggerPeriodNow;
             double[] y;
             if (mCache.TryGetValue(key, out y)) return y;
             y = new double[n];
             if (src.StartsWith("CHAN"))
             {
                 int ch = src[4] - '0';
-                for (int i = 0; i < n; i++) y[i] = mSignal.Voltage(ch, t0 + i * dt);
+                mSignal.Sync();
+                for (int i = 0; i < n; i++) y[i] = mSignal.Voltage(ch, mTriggerTime + t0 + i * dt);
             }
             else if (src.StartsWith("FUNC"))
             {
@@ -92,7 +94,7 @@ namespace AgtAppUtilClass.Simulation
                 double h = Math.Max(dt, 100 / mSignal.BitRate);
                 for (int i = 0; i < n; i++)
                 {
-                    double t = t0 + i * dt;
+                    double t = mTriggerTime + t0 + i * dt;
                     y[i] = (mSignal.BitPosition(t + h) - mSignal.BitPosition(t - h)) / (2 * h);
                 }
             }
@@ -302,10 +304,19 @@ namespace AgtAppUtilClass.Simulation
         /// <summary>One acquisition: the statistics, histogram and mask test take in the new screen.</summary>
         private void mAcquire()
         {
-            mRefreshSignal();
             mSignal.Seed++;
+            // Time 0 of the screen is the trigger event; without one the scope shows the signal as it comes.
+            mTriggerTime = mFindTrigger();
+            mTriggered = !double.IsNaN(mTriggerTime);
+            if (!mTriggered) mTriggerTime = 0;
             foreach (Measurement m in mMeasurements) m.Add(mMeasure(m.Kind, m.Source, m.Source2));
             if (mStoreValue("MTES:STAR", null) != null) mMaskWaveforms++;
+            mTakeInHistogram();
+        }
+
+        /// <summary>The histogram takes in the current screen (waveform mode) or the newest measurement's result.</summary>
+        private void mTakeInHistogram()
+        {
             string mode = mStoreValue("HIST:MODE", "OFF");
             if (mode.StartsWith("WAV"))
             {
@@ -551,7 +562,14 @@ namespace AgtAppUtilClass.Simulation
                 reply = Text(v);
                 return true;
             }
+            if (value.Length > 0 && Array.TrueForAll(value.ToCharArray(), char.IsLetter)) value = NodeForm(value);
             mStore[key] = value;
+            if (root == "HIST")
+            {
+                // A stopped scope's histogram starts again from the waveform on screen.
+                mHistogram.Clear();
+                mTakeInHistogram();
+            }
             return true;
         }
 

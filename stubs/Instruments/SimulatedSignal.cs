@@ -98,7 +98,7 @@ namespace AgtAppUtilClass.Simulation
         {
             if (channel == TriggerChannel && Oob.Length > 0)
             {
-                double period = TriggerPeriodNow;
+                double period = mPeriod;
                 if (period <= 0) return 0.0;
                 double x = t / period - Math.Floor(t / period);
                 return x < 0.5 ? TriggerLevel : -TriggerLevel;
@@ -116,6 +116,13 @@ namespace AgtAppUtilClass.Simulation
                 if (TriggerPeriod > 0 || Generator == null) return TriggerPeriod;
                 return Generator.GetNumber(":OUTP0:DIV") / Generator.GetNumber(":FREQ");
             }
+        }
+
+        /// <summary>Takes in the pulse generator's state of now (trigger period, response) for the samples that follow.</summary>
+        public void Sync()
+        {
+            mPeriod = TriggerPeriodNow;
+            mResponds = Responds;
         }
 
         /// <summary>The bit position (in UI) at time t: the clock runs slow by the SSC modulation.</summary>
@@ -159,8 +166,8 @@ namespace AgtAppUtilClass.Simulation
         /// <summary>The level during the OOB bursts of the current trigger period, 0 (idle) elsewhere.</summary>
         private double mOobLevel(double t)
         {
-            double period = TriggerPeriodNow;
-            if (period <= 0 || !Responds) return 0.0;
+            double period = mPeriod;
+            if (period <= 0 || !mResponds) return 0.0;
             double start = Math.Floor(t / period) * period;
             foreach (double[] burst in Bursts())
             {
@@ -208,6 +215,8 @@ namespace AgtAppUtilClass.Simulation
         #endregion
 
         private List<double[]> mBursts;
+        private double mPeriod;
+        private bool mResponds;
 
         private double mBit(long index)
         {
