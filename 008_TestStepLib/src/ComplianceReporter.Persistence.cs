@@ -62,6 +62,22 @@ namespace TestStepLib
             mReportHeader = reportHeader;
         }
 
+        private CustomDeviceDescription mDeviceDescription;
+
+        public ComplianceReporter(TestList testList, Evaluator evaluator, ReportHeader reportHeader, CustomDeviceDescription deviceDescription)
+            : this(testList, evaluator, reportHeader)
+        {
+            SetDeviceDescription(deviceDescription);
+        }
+
+        /// <summary>
+        /// The set-up panel whose report header groups (the device description) head the report.
+        /// </summary>
+        public void SetDeviceDescription(CustomDeviceDescription deviceDescription)
+        {
+            mDeviceDescription = deviceDescription;
+        }
+
         #region View filters and storage limits
         /// <summary>Details are stored for this many extreme trials of a test.</summary>
         public static int MaxTrialsToStoreDetails
@@ -177,7 +193,7 @@ namespace TestStepLib
 
         private static IEnumerable<ReportedTestTrialItem> mExtraItems(ReportedTestTrial trial)
         {
-            return trial.ReportedTestTrialItems.Where(i => !(i is ReportedTestTrialComplianceItem) && !i.HasImage);
+            return trial.ReportedTestTrialItems.Where(i => !(i is ReportedTestTrialComplianceItem));
         }
 
         /// <summary>Called when a test finished a trial: records it and updates the report.</summary>
@@ -291,10 +307,21 @@ namespace TestStepLib
         {
             string projectDir = Settings.GetInstance().ProjectDir;
             Directory.CreateDirectory(projectDir);
+            // the results were tested against the active limit set
+            if (!string.IsNullOrEmpty(Settings.LimitSetName))
+                mLimitSetName = Settings.LimitSetName;
             foreach (ReportedTest rt in mAllReportedTests())
             {
                 rt.PreSerialize();
                 rt.UpdateTrialSummaryTables();
+            }
+            ReportHeader.ReportHeaderGroup[] groups = mDeviceDescription == null ? null : mDeviceDescription.GetReportHeaderGroups();
+            if (groups != null && mReportHeader != null)
+            {
+                foreach (ReportHeader.ReportHeaderGroup group in groups)
+                    foreach (ReportHeader.ReportHeaderItem item in group.ReportHeaderItems)
+                        if (item != null)
+                            mReportHeader.AddHeader(group.GroupName, item.Name, item.Value);
             }
             XmlSerializer xs = new XmlSerializer(typeof(ComplianceReporter));
             using (StreamWriter sw = new StreamWriter(Path.Combine(projectDir, REPORT_DATA_FILE)))

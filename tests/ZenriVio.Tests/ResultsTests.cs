@@ -10,8 +10,8 @@ using Xunit;
 namespace ZenriVio.Tests
 {
     /// <summary>Results of tests run from tests.xml: report.dat, the HTML report, trials.</summary>
-    [Collection("Settings")]
-    public class ResultsTests
+    [Collection("TestStepLib singletons")]
+    public class ResultsTests : System.IDisposable
     {
         const string TestsXml = @"<?xml version=""1.0""?>
 <Tests xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"">
@@ -21,10 +21,14 @@ namespace ZenriVio.Tests
   <Test><Header><Name>Swing</Name><ID>2</ID></Header><Steps>
     <Step xsi:type=""ComplianceStep""><ActualDescriptor>Swing</ActualDescriptor><ActualValue>rvSwing</ActualValue><Units>V</Units>
       <PassLimits><Type>RANGE_INCLUSIVE</Type><Min>0</Min><Max>10</Max></PassLimits></Step></Steps></Test>
+  <Test><Header><Name>Eye</Name><ID>3</ID></Header><Steps>
+    <Step xsi:type=""ComplianceStep""><ActualDescriptor>Eye Height</ActualDescriptor><ActualValue>rvEye</ActualValue><Units>V</Units>
+      <PassLimits><Type>MIN_INCLUSIVE</Type><Min>0.1</Min></PassLimits><NeedImage>true</NeedImage></Step></Steps></Test>
 </Tests>";
 
         readonly TestList mTests;
         readonly ComplianceReporter mReporter;
+        readonly string mOldDataDir = Settings.GetInstance().ApplicationDataDir;
 
         public ResultsTests()
         {
@@ -39,11 +43,20 @@ namespace ZenriVio.Tests
             mReporter.CoreResultsManager = new CoreResultsManager();
             mReporter.CoreResultsManager.PersistenceDirectory = s.ProjectDir;
             mTests.SetComplianceReport(mReporter);
+            SiclDevices.ReadFromFile(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "devices.xml"));
+            foreach (Test t in mTests.Tests)
+                t.ReportNewImage += (o, e) => mReporter.ReportImage(e.compliancestep, e.test, e.compliancestep.ImageCaption, e.CircleRedPoints);
             // as the main window joins them
             mTests.NewResult += (o, e) => mReporter.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
             ComplianceReporter.MaxTrialsToStoreDetails = ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE;
             ComplianceReporter.SetDefaultViewFilterExtremeNTrials(ComplianceReporter.NUM_EXTREME_TRIALS_TO_STORE);
             ComplianceReporter.TrialOrderingScheme = ReportedTestTrialContainer.ResultSortingScheme.EXTREME_FIRST;
+        }
+
+        public void Dispose()
+        {
+            Settings.GetInstance().ApplicationDataDir = mOldDataDir;
+            Settings.GetInstance().UpdatePathSettings();
         }
 
         /// <summary>Runs one more trial of a test with the given measured value.</summary>
@@ -157,6 +170,49 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void AScopeImageOfATrialIsShownInTheReportAndDeletedWithTheTrial()
+        {
+            RunTrial(3, "rvEye", 0.25);
+            RunTrial(3, "rvEye", 0.2);
+            RunTrial(3, "rvEye", 0.3);
+            string files = Settings.GetInstance().ReportFilesDir;
+            Assert.True(File.Exists(Path.Combine(files, "3_0_image1.png")));
+            Assert.True(File.Exists(Path.Combine(files, "3_1_image1.png")));
+            string html = File.ReadAllText(Settings.GetInstance().GetReportFile());
+            Assert.Contains("<img src=\"report_files/3_2_image1.png\"", html);
+
+            mReporter.DeleteTrials(new List<TestIdTrialNumPair> { new TestIdTrialNumPair(3, 0) });
+            Assert.False(File.Exists(Path.Combine(files, "3_0_image1.png")));
+            Assert.True(File.Exists(Path.Combine(files, "3_1_image1.png")));
+            // the second trial is now trial 0, with its file
+            mReporter.DeleteTrials(new List<TestIdTrialNumPair> { new TestIdTrialNumPair(3, 0) });
+            Assert.False(File.Exists(Path.Combine(files, "3_1_image1.png")));
+            Assert.True(File.Exists(Path.Combine(files, "3_2_image1.png")));
+        }
+
+        [Fact]
+        public void AnExportedReportFindsItsFilesBesideIt()
+        {
+            Settings s = Settings.GetInstance();
+            mReporter.CopyDistribFiles(s.ReportFilesDir);
+            RunTrial(3, "rvEye", 0.25);
+            string target = TestDirs.Fresh("results-export");
+
+            // as the main window exports a report into one folder
+            File.Copy(s.GetReportFile(), Path.Combine(target, "bench.html"));
+            ComplianceReporter.RemoveRelativePathsInReport(Path.Combine(target, "bench.html"));
+            foreach (string name in ComplianceReporter.GetNamesOfReportFilesToExport())
+                File.Copy(Path.Combine(s.ReportFilesDir, name), Path.Combine(target, name));
+
+            string html = File.ReadAllText(Path.Combine(target, "bench.html"));
+            Assert.Contains("href=\"report.css\"", html);
+            Assert.Contains("<img src=\"3_0_image1.png\"", html);
+            Assert.Contains("href=\"#test3\"", html);
+            Assert.True(File.Exists(Path.Combine(target, "report.css")));
+            Assert.True(File.Exists(Path.Combine(target, "3_0_image1.png")));
+        }
+
+        [Fact]
         public void AReportDatWithoutTrialsIsUpgradedToTheCurrentDataFormat()
         {
             string file = Path.Combine(Settings.GetInstance().ProjectDir, ComplianceReporter.REPORT_DATA_FILE);
@@ -169,6 +225,11 @@ namespace ZenriVio.Tests
     <Passed>false</Passed><Margin>-25.0</Margin><DoubleMargin>-25</DoubleMargin></ComplianceResult></Results>
 </ReportedTest></ReportedTests></ComplianceReporter>");
 
+            string message = "";
+            Assert.Equal(TestStepLib.Transforms.DataFormatConverter.Characteristic.Stale,
+                TestStepLib.Transforms.DataFormatConverter.GetDataCharacteristicsFromFile("app", Settings.GetInstance().ProjectDir, ref message));
+            Assert.Contains("current data format", message);
+
             ReportedTest swing = Reload().GetReportedTest(2);
 
             Assert.Equal(1, swing.TrialSummary.NumTrials);
@@ -177,6 +238,8 @@ namespace ZenriVio.Tests
             Assert.Equal(-25, swing.TrialSummary.DoubleMargin);
             Assert.Equal("Swing", swing.TestDescription.TestName);
             Assert.Contains("<DataFormat>3</DataFormat>", File.ReadAllText(file));
+            Assert.Equal(TestStepLib.Transforms.DataFormatConverter.Characteristic.CurrentFormat,
+                TestStepLib.Transforms.DataFormatConverter.GetDataCharacteristicsFromFile("app", Settings.GetInstance().ProjectDir, ref message));
         }
     }
 }
