@@ -90,12 +90,12 @@ namespace AgtAppUtilClass.Simulation
             }
             else if (src.StartsWith("MTR") || src.StartsWith("WMEM"))
             {
-                // The jitter trend: the data rate recovered from the signal's bit clock over each UI-smoothing window.
+                // The jitter trend of the unit interval: the bit clock's period, smoothed over 200 UI.
                 double h = Math.Max(dt, 100 / mSignal.BitRate);
                 for (int i = 0; i < n; i++)
                 {
                     double t = mTriggerTime + t0 + i * dt;
-                    y[i] = (mSignal.BitPosition(t + h) - mSignal.BitPosition(t - h)) / (2 * h);
+                    y[i] = 2 * h / (mSignal.BitPosition(t + h) - mSignal.BitPosition(t - h));
                 }
             }
             if (mCache.Count > 12) mCache.Clear();
@@ -126,6 +126,7 @@ namespace AgtAppUtilClass.Simulation
                 }
                 return y;
             }
+            if (op == "FFTM") return mSpectrum(number, args[0], t0, dt, n);
             double[] p = mSamples(args[0], t0, dt, n);
             double[] q = args.Length > 1 ? mSamples(args[1], t0, dt, n) : p;
             for (int i = 0; i < n; i++)
@@ -144,6 +145,40 @@ namespace AgtAppUtilClass.Simulation
             return y;
         }
 
+        /// <summary>
+        /// FFT magnitude (dBm into 50 ohm) of the source's screen (at most 65536 samples, Hann
+        /// window) over the function's span around its centre frequency, spread over n points.
+        /// </summary>
+        private double[] mSpectrum(int number, string source, double t0, double dt, int n)
+        {
+            double left, step;
+            int count;
+            mScreen(out left, out step, out count);
+            double[] x = mSamples(source, left, step, Math.Min(count, 65536));
+            double nyquist = 0.5 / step;
+            double centre = mStoreNumber("FUNC" + number + ":FFT:FREQ", nyquist / 2), span = mStoreNumber("FUNC" + number + ":HOR:RANG", nyquist);
+            int bins = Math.Min(n, 512);
+            double[] dbm = new double[bins];
+            double weights = 0;
+            for (int i = 0; i < x.Length; i++) weights += 0.5 - 0.5 * Math.Cos(2 * Math.PI * i / x.Length);
+            for (int k = 0; k < bins; k++)
+            {
+                double f = centre - span / 2 + span * k / Math.Max(1, bins - 1), w = 2 * Math.PI * f * step;
+                double re = 0, im = 0;
+                for (int i = 0; i < x.Length; i++)
+                {
+                    double v = x[i] * (0.5 - 0.5 * Math.Cos(2 * Math.PI * i / x.Length));
+                    re += v * Math.Cos(w * i);
+                    im -= v * Math.Sin(w * i);
+                }
+                double amplitude = 2 * Math.Sqrt(re * re + im * im) / weights;
+                dbm[k] = 10 * Math.Log10(Math.Max(1e-20, amplitude * amplitude / 2 / 50 / 1e-3));
+            }
+            double[] y = new double[n];
+            for (int i = 0; i < n; i++) y[i] = dbm[(int)((long)i * bins / n)];
+            return y;
+        }
+
         #endregion
 
         #region Measurements
@@ -157,7 +192,7 @@ namespace AgtAppUtilClass.Simulation
             double max = mMax(y), min = mMin(y);
             top = max;
             bas = min;
-            if (max - min < 1e-9) return false;
+            if (max - min <= 1e-6 * Math.Max(Math.Abs(max), Math.Abs(min))) return false;
             int[] bins = new int[256];
             foreach (double v in y) bins[Math.Min(255, (int)((v - min) / (max - min) * 256))]++;
             int hi = 128, lo = 0;

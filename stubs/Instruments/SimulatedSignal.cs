@@ -34,6 +34,8 @@ namespace AgtAppUtilClass.Simulation
         public double PJFrequency = 5e6;
         /// <summary>Duty-cycle distortion in seconds: rising edges late by DCD/2, falling edges early by DCD/2.</summary>
         public double DCD = 0;
+        /// <summary>Intra-pair skew in seconds: the negative leg lags the positive one (common-mode content at the edges).</summary>
+        public double Skew = 0;
         /// <summary>Spread-spectrum clocking: deviation in ppm (negative: down-spread) and modulation frequency (triangle).</summary>
         public double SSCDeviation = 0;
         public double SSCFrequency = 33e3;
@@ -104,6 +106,7 @@ namespace AgtAppUtilClass.Simulation
                 return x < 0.5 ? TriggerLevel : -TriggerLevel;
             }
             if (channel != PosChannel && channel != NegChannel) return 0.0;
+            if (channel == NegChannel) t -= Skew;
             double level = Oob.Length > 0 ? mOobLevel(t) : Level(t);
             return channel == PosChannel ? CommonMode + Amplitude * level : CommonMode - Amplitude * level;
         }
