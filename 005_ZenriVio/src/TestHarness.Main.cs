@@ -32,13 +32,15 @@ namespace ZenriVio
 				SplashScreen splash = new SplashScreen();
 				splash.Show();
 				splash.Update();
-				TestHarness testHarness = new TestHarness(splash, args);
-				if (testHarness.mGenerateDocsOnly)
+				using (TestHarness testHarness = new TestHarness(splash, args))
 				{
-					splash.Close();
-					return;
+					if (testHarness.mGenerateDocsOnly)
+					{
+						splash.Close();
+						return;
+					}
+					Application.Run(testHarness);
 				}
-				Application.Run(testHarness);
 			}
 		}
 

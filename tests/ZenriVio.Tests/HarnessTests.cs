@@ -16,6 +16,55 @@ namespace ZenriVio.Tests
     public class HarnessTests
     {
         /// <summary>
+        /// The window joins the program's singletons (settings, run manager, ...) for the process's
+        /// life, as the program does: each test starts it in an application domain of its own.
+        /// </summary>
+        static void InOwnDomain(string dir, string body)
+        {
+            AppDomain domain = AppDomain.CreateDomain(Path.GetFileName(dir), null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("dir", dir);
+                domain.SetData("body", body);
+                domain.DoCallBack(RunBody);
+                string failure = (string)domain.GetData("failure");
+                if (failure != null)
+                    throw new Xunit.Sdk.XunitException(failure);
+            }
+            finally
+            {
+                try
+                {
+                    AppDomain.Unload(domain);
+                }
+                catch (CannotUnloadAppDomainException)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the named test body in this domain; its failure goes back as text.
+        /// </summary>
+        static void RunBody()
+        {
+            AppDomain domain = AppDomain.CurrentDomain;
+            try
+            {
+                typeof(HarnessTests).GetMethod((string)domain.GetData("body"), BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                domain.SetData("failure", e.InnerException.ToString());
+            }
+        }
+
+        static string Dir
+        {
+            get { return (string)AppDomain.CurrentDomain.GetData("dir"); }
+        }
+
+        /// <summary>
         /// The development layout the program takes from app= and sl=: the plug-in in the support
         /// folder, its data (tests.xml, testgroups.xml, ...) in the application data folder.
         /// </summary>
@@ -45,7 +94,12 @@ namespace ZenriVio.Tests
         [Fact]
         public void DocsStartWritesTestAndConfigInfoOfTheLoadedApp()
         {
-            string dir = TestDirs.Fresh("Harness-Docs");
+            InOwnDomain(TestDirs.Fresh("Harness-Docs"), "DocsStart");
+        }
+
+        static void DocsStart()
+        {
+            string dir = Dir;
             Call(typeof(TestHarness), "Main", new object[] { AppLayout(dir, "docs=true") });
 
             string data = Path.Combine(dir, "distrib_CSIDL_COMMON_APPDATA");
@@ -60,7 +114,12 @@ namespace ZenriVio.Tests
         [Fact]
         public void ProjectSavedAndReopenedKeepsItsResults()
         {
-            string dir = TestDirs.Fresh("Harness-Project");
+            InOwnDomain(TestDirs.Fresh("Harness-Project"), "SaveAndReopen");
+        }
+
+        static void SaveAndReopen()
+        {
+            string dir = Dir;
             string[] args = AppLayout(dir);
             // One test that needs no instrument, in a group of its own.
             string config = Path.Combine(dir, "distrib_CSIDL_COMMON_APPDATA", "app");
@@ -73,9 +132,6 @@ namespace ZenriVio.Tests
                 "<TestGroup><LongName>Tests</LongName><Tests><TestID>10111</TestID></Tests></TestGroup>");
             File.Delete(Path.Combine(config, "connections.xml"));
 
-            bool[] shown = { UserMsg.ShowInformationDialogs, UserMsg.ShowWarningDialogs, UserMsg.ShowErrorDialogs };
-            // The window takes the app's storage limits (statics); other tests keep theirs.
-            int[] limits = { ComplianceReporter.MaxTrialsToStoreDetails, ComplianceReporter.MaxTrialsToStoreFiles };
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
             SplashScreen splash = new SplashScreen();
             TestHarness window = new TestHarness(splash, args);
@@ -107,11 +163,6 @@ namespace ZenriVio.Tests
             {
                 window.ExitApp(true, false);
                 window.Dispose();
-                UserMsg.ShowInformationDialogs = shown[0];
-                UserMsg.ShowWarningDialogs = shown[1];
-                UserMsg.ShowErrorDialogs = shown[2];
-                ComplianceReporter.MaxTrialsToStoreDetails = limits[0];
-                ComplianceReporter.MaxTrialsToStoreFiles = limits[1];
             }
         }
     }
