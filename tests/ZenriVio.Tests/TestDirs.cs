@@ -19,9 +19,12 @@ namespace ZenriVio.Tests
         public static string Fresh(string name)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            // One root per test process: test runs of other work trees on this machine use their own.
-            string dir = Path.Combine(Path.GetTempPath(), "zenrivio-tests", System.Diagnostics.Process.GetCurrentProcess().Id.ToString(), name);
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            // One root per test process, and a new folder each call: files a test leaves open or
+            // still being written can't clash with the next.
+            string root = Path.Combine(Path.GetTempPath(), "zenrivio-tests", System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+            string dir = Path.Combine(root, name);
+            for (int n = 2; Directory.Exists(dir); n++)
+                dir = Path.Combine(root, name + "-" + n);
             Directory.CreateDirectory(dir);
             return dir;
         }
