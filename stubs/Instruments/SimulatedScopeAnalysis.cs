@@ -117,7 +117,8 @@ namespace AgtAppUtilClass.Simulation
                 if (op == "LOWP" && args.Length > 1) TryParseNumber(args[1], out bandwidth);
                 double tau = 1 / (2 * Math.PI * bandwidth);
                 int warm = (int)Math.Min(n, Math.Ceiling(10 * tau / dt));
-                double[] x = mSamples(args[0], t0 - warm * dt, dt, n + warm);
+                // :FUNCn:MATLab <udf>,<source>
+                double[] x = mSamples(args[op == "MATL" && args.Length > 1 ? 1 : 0], t0 - warm * dt, dt, n + warm);
                 double a = 1 - Math.Exp(-dt / tau), v = x[0];
                 for (int i = 0; i < x.Length; i++)
                 {
@@ -423,7 +424,8 @@ namespace AgtAppUtilClass.Simulation
             Measurement m = new Measurement();
             m.Kind = kind;
             m.Source = sources[0].Trim().Length == 0 ? "CHAN1" : sources[0].Trim();
-            m.Source2 = sources.Length > 1 && !NodeForm(sources[1]).StartsWith("RIS") && !NodeForm(sources[1]).StartsWith("FALL") ? sources[1].Trim() : null;
+            string second = sources.Length > 1 ? NodeForm(sources[1]) : "";
+            m.Source2 = second.StartsWith("CHAN") || second.StartsWith("FUNC") || second.StartsWith("WMEM") ? sources[1].Trim() : null;
             m.Label = sLabels[kind] + "(" + mTag(m.Source) + (m.Source2 == null ? "" : "-" + mTag(m.Source2)) + ")";
             mMeasurements.RemoveAll(delegate(Measurement x) { return x.Label == m.Label; });
             mMeasurements.Insert(0, m);
