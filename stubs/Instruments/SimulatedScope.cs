@@ -82,6 +82,12 @@ namespace AgtAppUtilClass.Simulation
                 mSignalFileTime = File.GetLastWriteTimeUtc(file);
                 mDefinitions++;
             }
+            else if (file.Length == 0 && mSignalFile != null)
+            {
+                mSignal = new SimulatedSignal();
+                mSignalFile = null;
+                mDefinitions++;
+            }
             mSignal.Generator = SimulatedBench.Open(mSignal.GeneratorAddress) as SimulatedPulseGenerator;
         }
 

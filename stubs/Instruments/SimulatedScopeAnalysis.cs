@@ -582,7 +582,8 @@ namespace AgtAppUtilClass.Simulation
         {
             reply = null;
             string root = header.Split(':')[0];
-            if (Array.IndexOf(new string[] { "FUNC", "MEAS", "HIST", "MARK", "MTES", "DISP", "WMEM", "ISC", "DISK", "ACQ", "CHAN", "TRIG", "TIM" }, root.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9')) < 0)
+            if (Array.IndexOf(new string[] { "FUNC", "MEAS", "HIST", "MARK", "MTES", "DISP", "WMEM", "ISC", "DISK" }, root.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9')) < 0
+                && header != "ACQ:AVER" && header != "ACQ:AVER:COUN")
                 return false;
             string key = header;
             string value = args.Trim();

@@ -22,11 +22,11 @@ namespace AgtAppUtilClass.Simulation
         /// <summary>The repeated bit pattern: bits ("0011") or a name (HFTP, MFTP, LFTP, LBP, PRBS7).</summary>
         public string Pattern = "HFTP";
         /// <summary>Single-ended amplitude of each leg in volts (a 1 is +Amplitude): the differential swing is 4 × Amplitude peak to peak.</summary>
-        public double Amplitude = 0.125;
+        public double Amplitude = 0.25;
         /// <summary>Common-mode voltage of both legs.</summary>
         public double CommonMode = 0.0;
         /// <summary>20-80 % edge time in seconds.</summary>
-        public double EdgeTime = 60e-12;
+        public double EdgeTime = 100e-12;
         /// <summary>Random jitter, rms seconds.</summary>
         public double RJ = 0;
         /// <summary>Periodic (deterministic) jitter, peak to peak seconds, sinusoidal at PJFrequency.</summary>
@@ -62,7 +62,7 @@ namespace AgtAppUtilClass.Simulation
 
         private static readonly Dictionary<string, string> sPatterns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "HFTP", "01" }, { "MFTP", "0011" }, { "LFTP", "01111000111000011100" },
+            { "HFTP", "10" }, { "MFTP", "0011" }, { "LFTP", "01111000111000011100" },
             { "LBP", "11111000001111100000110011001100" }, { "PRBS7", mPrbs7() }
         };
 

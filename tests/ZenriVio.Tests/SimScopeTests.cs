@@ -13,8 +13,13 @@ namespace ZenriVio.Tests
     /// the test describes in the file named by the setting SimulatedSignalFile.
     /// </summary>
     [Collection("UserMsg")]
-    public class SimScopeTests
+    public class SimScopeTests : IDisposable
     {
+        public void Dispose()
+        {
+            Settings.GetInstance().SetSetting("SimulatedSignalFile", "");
+        }
+
         static readonly string sAppData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData");
 
         static void Describe(string name, string signal)
@@ -33,7 +38,7 @@ namespace ZenriVio.Tests
         [InlineData(0.25, Test.TestState.FAIL)]
         public void Gen3iMaximumAmplitudeIsMeasuredOnTheDescribedSignal(double legAmplitude, Test.TestState state)
         {
-            Describe("simscope-vdiff", "BitRate = 6e9\nPattern = LFTP\nAmplitude = " + legAmplitude + "\n");
+            Describe("simscope-vdiff", "BitRate = 6e9\nPattern = LFTP\nEdgeTime = 40e-12\nAmplitude = " + legAmplitude + "\n");
             Config.GetInstance().SetVariable("Generation", "Gen III");
             XmlTestCache.Instance.ClearCache();
             XmlTestCache.Instance.AddStepAssembly(typeof(SATA6GDeviceDescription).Assembly);
