@@ -33,13 +33,7 @@ namespace ZenriVio.Tests
             }
             finally
             {
-                try
-                {
-                    AppDomain.Unload(domain);
-                }
-                catch (CannotUnloadAppDomainException)
-                {
-                }
+                // The domain stays loaded: unloading one that ran a window can crash Mono's runtime.
             }
         }
 
