@@ -91,11 +91,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
         /// </summary>
         public string PatternLengthMode()
         {
-            if (cfgVar.GetVariable("Jitter_PatternMode") == "Arbitrary")
-            {
-                return cfgVar.GetVariable("Jitter_PatternMode") + ",-3,11";
-            }
-            return "AUTO";
+            // The rule stands in the RJ step.
+            return new Cust_TXJitterRJ().PatternLengthMode();
         }
         #endregion
 
