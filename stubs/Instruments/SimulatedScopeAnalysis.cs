@@ -363,10 +363,19 @@ namespace AgtAppUtilClass.Simulation
                 double t1 = mStoreNumber("HIST:WIND:LLIM", left), t2 = mStoreNumber("HIST:WIND:RLIM", left + n * dt);
                 double v1 = mStoreNumber("HIST:WIND:BLIM", double.MinValue), v2 = mStoreNumber("HIST:WIND:TLIM", double.MaxValue);
                 bool vertical = mStoreValue("HIST:AXIS", "VERT").StartsWith("VERT");
+                // A window narrower than a sample takes the samples within half a sample of it.
+                double widen = Math.Max(0, dt - Math.Abs(t2 - t1)) / 2;
+                // Folded (:MTESt:FOLDing ON), time is counted from the centre of each bit: the eye.
+                bool folded = mStoreValue("MTES:FOLD", "OFF") == "ON";
                 for (int i = 0; i < n; i++)
                 {
                     double t = left + i * dt;
-                    if (t >= Math.Min(t1, t2) && t <= Math.Max(t1, t2) && y[i] >= Math.Min(v1, v2) && y[i] <= Math.Max(v1, v2))
+                    if (folded)
+                    {
+                        double position = mSignal.BitPosition(mTriggerTime + t);
+                        t = (position - Math.Floor(position) - 0.5) / mSignal.BitRate;
+                    }
+                    if (t >= Math.Min(t1, t2) - widen && t <= Math.Max(t1, t2) + widen && y[i] >= Math.Min(v1, v2) && y[i] <= Math.Max(v1, v2))
                         mHistogram.Add(vertical ? y[i] : t);
                 }
             }
@@ -462,11 +471,21 @@ namespace AgtAppUtilClass.Simulation
         /// </summary>
         private string mRjDj()
         {
+            // The analysis takes the whole acquisition, which may reach beyond the screen.
             string source = mStoreValue("MEAS:RJDJ:SOUR", "CHAN1");
-            double[] y = mScreenSamples(source);
             double left, dt;
             int n;
             mScreen(out left, out dt, out n);
+            object points = Get(":ACQ:POIN");
+            if (points is long && (long)points > n)
+            {
+                n = (int)Math.Min(MAX_SCREEN_SAMPLES, (long)points);
+                dt = 1 / GetNumber(":ACQ:SRAT");
+                string reference = (string)Get(":TIM:REF");
+                double position = GetNumber(":TIM:POS");
+                left = reference == "LEFT" ? position : reference == "RIGH" ? position - n * dt : position - n * dt / 2;
+            }
+            double[] y = mSamples(source, left, dt, n);
             double top, bas;
             if (!mTopBase(y, out top, out bas)) return mJitterReply(double.NaN, 0, 0, 0, 0);
             List<bool> rising = new List<bool>();
@@ -482,21 +501,23 @@ namespace AgtAppUtilClass.Simulation
                 x[i] = edges[i] - k * ui;
             }
             double[] tie = mDetrend(x, 200);
+            // The recovered clock has settled once a whole window of edges lies either side.
+            int first = count > 480 ? 200 : 0, last = count - first;
             double sumR = 0, sumF = 0;
             int nR = 0, nF = 0;
-            for (int i = 0; i < count; i++) { if (rising[i]) { sumR += tie[i]; nR++; } else { sumF += tie[i]; nF++; } }
+            for (int i = first; i < last; i++) { if (rising[i]) { sumR += tie[i]; nR++; } else { sumF += tie[i]; nF++; } }
             double dcd = nR > 0 && nF > 0 ? Math.Abs(sumR / nR - sumF / nF) : 0;
             for (int i = 0; i < count; i++) tie[i] -= rising[i] ? sumR / Math.Max(1, nR) : sumF / Math.Max(1, nF);
             double[] random = mDetrend(tie, 8);
             double squares = 0, pjMax = double.MinValue, pjMin = double.MaxValue;
-            for (int i = 0; i < count; i++)
+            for (int i = first; i < last; i++)
             {
                 squares += random[i] * random[i];
                 double d = tie[i] - random[i];
                 pjMax = Math.Max(pjMax, d);
                 pjMin = Math.Min(pjMin, d);
             }
-            double rj = Math.Sqrt(squares / count);
+            double rj = Math.Sqrt(squares / (last - first));
             double pj = pjMax - pjMin;
             return mJitterReply(rj, pj, dcd, pj + dcd, ui);
         }

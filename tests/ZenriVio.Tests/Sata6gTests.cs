@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Agilent.Velmevio.Apps.SATA6G;
 using TestStepLib;
 using TestStepLib.Objects;
@@ -101,6 +102,38 @@ namespace ZenriVio.Tests
 
             Config.GetInstance().SetVariable("OOBResTestBurstTol", "10");
             Assert.True(new OOBBurst(2, 0, 115e-9, "COMINIT", 4).VerifyOOBBurst());
+        }
+
+        [Fact]
+        public void PulseGeneratorCalibrationIsReadFromTheRegistryAndInterpolated()
+        {
+            const string key = @"SOFTWARE\Agilent\Infiniium Apps\SATA\PulsegenCal";
+            Registry.CurrentUser.DeleteSubKeyTree(key, false);
+            try
+            {
+                // As the calibration process leaves it: scope amplitude -> generator amplitude.
+                using (RegistryKey cal = Registry.CurrentUser.CreateSubKey(key)) cal.SetValue("PulsegenCalStatus", "Success");
+                using (RegistryKey target = Registry.CurrentUser.CreateSubKey(key + @"\Target"))
+                {
+                    target.SetValue("0.05", "0.1");
+                    target.SetValue("0.075", "0.15");
+                }
+                Cust_Statics.LoadRegistryPulsegenCalibrationToConfigVarStatic();
+                Assert.Equal("Success", Config.GetInstance().GetVariable("PulsegenCalibrationStatus"));
+                // The 200 mV target of the Vthresh tests is missing.
+                Assert.False(Cust_Statics.VerifyVthreshAllTargetValueExistStatic(Evaluator.Instance, null, "Disable"));
+
+                using (RegistryKey target = Registry.CurrentUser.CreateSubKey(key + @"\Target")) target.SetValue("0.2", "0.5");
+                Cust_Statics.LoadRegistryPulsegenCalibrationToConfigVarStatic();
+                Assert.True(Cust_Statics.VerifyVthreshAllTargetValueExistStatic(Evaluator.Instance, null, "Disable"));
+                Assert.Equal(0.15, Cust_Statics.PulsegenCalValuesExtraction(Evaluator.Instance, null, "0.075"), 6);
+                Assert.Equal(0.22, Cust_Statics.PulsegenCalValuesExtraction(Evaluator.Instance, null, "0.1"), 6);
+                Assert.Equal(0, Cust_Statics.PulsegenCalValuesExtraction(Evaluator.Instance, null, "0.3"));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(key, false);
+            }
         }
 
         [Fact]

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Agilent.Velmevio.Apps.SATA6G;
 using AgtAppUtilClass;
 using TestStepLib;
+using TestStepLib.Objects;
 using TestStepLib.Steps;
 using Xunit;
+using ZenriVio.Events;
 
 namespace ZenriVio.Tests
 {
@@ -33,6 +36,34 @@ namespace ZenriVio.Tests
             Config.GetInstance().SetVariable("DutTxNeg", "CHAN3");
         }
 
+        /// <summary>
+        /// Runs a test of the plug-in's tests.xml through TestManager, wired to the report as the
+        /// main window wires it, and returns the test.
+        /// </summary>
+        static Test RunThroughTestManager(int id, out ReportedTest reported)
+        {
+            // The configuration the program starts with: userconfig.xml's defaults, then the plug-in's start-up.
+            UserConfigs configs = (UserConfigs)Utils.GetObjectFromFile(typeof(UserConfigs), Path.Combine(sAppData, "app"), "userconfig.xml");
+            configs.Validate();
+            foreach (OneOfNCombo combo in configs.Configs) combo.SetupCtrl();
+            new AppEvents().OnAppStartup();
+            XmlTestCache.Instance.ClearCache();
+            XmlTestCache.Instance.AddStepAssembly(typeof(SATA6GDeviceDescription).Assembly);
+            TestList list = new TestList(Path.Combine(sAppData, "app", "tests.xml"), Evaluator.Instance);
+            ComplianceReporter reporter = new ComplianceReporter(list, Evaluator.Instance, new ReportHeader());
+            list.SetComplianceReport(reporter);
+            list.NewResult += (s, e) => reporter.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
+            TestManager manager = new TestManager(reporter, new TestTree(Path.Combine(sAppData, "app", "testgroups.xml"), list), null, null, null,
+                Evaluator.Instance, new ConnectionDefs(new ConnectionDefinition[0]), list, null, null, new AppEventConnector());
+            manager.ReportNewImage += (s, e) => reporter.ReportImage(e.compliancestep, e.test, e.compliancestep.ImageCaption, e.CircleRedPoints);
+
+            manager.RunTests(new List<int> { id });
+
+            Assert.False(manager.SkippedTestTracker.HasEntries, manager.SkippedTestTracker.Message);
+            reported = reporter.GetReportedTest(id);
+            return list.GetTest(id);
+        }
+
         [Theory]
         [InlineData(0.2, Test.TestState.PASS)]
         [InlineData(0.25, Test.TestState.FAIL)]
@@ -40,22 +71,31 @@ namespace ZenriVio.Tests
         {
             Describe("simscope-vdiff", "BitRate = 6e9\nPattern = LFTP\nEdgeTime = 40e-12\nAmplitude = " + legAmplitude + "\n");
             Config.GetInstance().SetVariable("Generation", "Gen III");
-            XmlTestCache.Instance.ClearCache();
-            XmlTestCache.Instance.AddStepAssembly(typeof(SATA6GDeviceDescription).Assembly);
-            Test test = new TestList(Path.Combine(sAppData, "app", "tests.xml"), Evaluator.Instance).GetTest(20125);
 
-            test.Reset();
-            test.StartTest();
-            bool last = false;
-            for (TestStep step = test.CurrentStep(); !last; step = test.NextStep(ref last))
-            {
-                step.PerformStep();
-            }
-            test.EndTest();
+            ReportedTest reported;
+            Test test = RunThroughTestManager(20125, out reported);
 
             // The differential swing is four times a leg's amplitude; the limit is 900 mV.
             Assert.Equal(4 * legAmplitude, Evaluator.Instance.GetVar("VdiffTX_Max_Gen3i"), 2);
             Assert.Equal(state, test.State);
+            Assert.Equal(state == Test.TestState.PASS, reported.TrialSummary.Pass);
+        }
+
+        [Theory]
+        [InlineData(20115, "Gen III", "BitRate = 6e9\nAmplitude = 0.15\nEdgeTime = 40e-12", true)]
+        [InlineData(20115, "Gen III", "BitRate = 6e9\nAmplitude = 0.05\nEdgeTime = 40e-12", false)]
+        [InlineData(20911, "Gen I", "Pattern = LBP\nRJ = 1e-12\nSSCDeviation = -5000", true)]
+        [InlineData(20911, "Gen I", "Pattern = LBP\nRJ = 3e-11", false)]
+        public void EyeHeightAndJitterAreMeasuredOnTheDescribedSignal(int id, string generation, string signal, bool pass)
+        {
+            Describe("simscope-" + id, signal + "\n");
+            Config.GetInstance().SetVariable("Generation", generation);
+
+            ReportedTest reported;
+            Test test = RunThroughTestManager(id, out reported);
+
+            Assert.Equal(pass ? Test.TestState.PASS : Test.TestState.FAIL, test.State);
+            Assert.Equal(pass, reported.TrialSummary.Pass);
         }
 
         [Theory]
