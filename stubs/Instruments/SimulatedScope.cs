@@ -289,6 +289,15 @@ namespace AgtAppUtilClass.Simulation
             string format = (string)Get(":WAV:FORM");
             r.ScreenCodes = format == "BYTE" ? BYTE_SCREEN_CODES : WORD_SCREEN_CODES;
             r.Samples = mSamples(r.Source, r.XOrigin, r.XIncrement, (int)r.Points);
+            string[] function;
+            string source = NodeForm(r.Source);
+            if (source.StartsWith("FUNC") && mFunctions.TryGetValue(source[source.Length - 1] - '0', out function) && function[0] == "FFTM")
+            {
+                // A spectrum's points run over frequency.
+                double frequencies;
+                mSpectrumAxis(source[source.Length - 1] - '0', out r.XOrigin, out frequencies);
+                r.XIncrement = frequencies / Math.Max(1, r.Points - 1);
+            }
             if (r.Source.StartsWith("CHAN"))
             {
                 r.YIncrement = GetNumber(":" + r.Source + ":SCAL") * DIVISIONS_Y / (2 * r.ScreenCodes);

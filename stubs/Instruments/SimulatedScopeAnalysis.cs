@@ -152,12 +152,12 @@ namespace AgtAppUtilClass.Simulation
         /// </summary>
         private double[] mSpectrum(int number, string source, double t0, double dt, int n)
         {
-            double left, step;
+            double left, step, first, span;
             int count;
             mScreen(out left, out step, out count);
             double[] x = mSamples(source, left, step, Math.Min(count, 65536));
-            double nyquist = 0.5 / step;
-            double centre = mStoreNumber("FUNC" + number + ":FFT:FREQ", nyquist / 2), span = mStoreNumber("FUNC" + number + ":HOR:RANG", nyquist);
+            mSpectrumAxis(number, out first, out span);
+            double centre = first + span / 2;
             int bins = Math.Min(n, 512);
             double[] dbm = new double[bins];
             double weights = 0;
@@ -178,6 +178,17 @@ namespace AgtAppUtilClass.Simulation
             double[] y = new double[n];
             for (int i = 0; i < n; i++) y[i] = dbm[(int)((long)i * bins / n)];
             return y;
+        }
+
+        /// <summary>The frequencies a spectrum function spans: its span around its centre frequency.</summary>
+        private void mSpectrumAxis(int number, out double first, out double span)
+        {
+            double left, step;
+            int count;
+            mScreen(out left, out step, out count);
+            double nyquist = 0.5 / step;
+            span = mStoreNumber("FUNC" + number + ":HOR:RANG", nyquist);
+            first = mStoreNumber("FUNC" + number + ":FFT:FREQ", nyquist / 2) - span / 2;
         }
 
         #endregion
