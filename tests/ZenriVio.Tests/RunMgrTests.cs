@@ -134,6 +134,24 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void CfgComboKeepsItsPromptOutOfConfigButPersistsTypedText()
+        {
+            using (PersistentCfgCombo combo = new PersistentCfgCombo { ConfigVar = "DeviceIdentifier", DefaultChoiceIndex = -1, Text = "(Select or Type)" })
+            {
+                Config.GetInstance().SetVariable("DeviceIdentifier", "");
+                combo.SyncWithPersistedValue(true);
+
+                // Leaving the untouched control changes nothing, so the project stays unchanged.
+                combo.PersistSetting();
+                Assert.Equal("", Config.GetInstance().GetVariable("DeviceIdentifier"));
+
+                combo.Text = "Drive 7";
+                combo.PersistSetting();
+                Assert.Equal("Drive 7", Config.GetInstance().GetVariable("DeviceIdentifier"));
+            }
+        }
+
+        [Fact]
         public void CustomTypesFindsThePlugInAndItsAppInfo()
         {
             string dir = TestDirs.Fresh("plugin");

@@ -15,6 +15,8 @@ namespace TestStepLib.Objects
         private string mConfigVar;
         private string mReportFieldName;
         private bool mSyncing;
+        // The text shown before a value is chosen or typed, such as "(Select or Type)".
+        private string mPrompt;
 
         public event EventHandler ResetConnection;
 
@@ -78,7 +80,7 @@ namespace TestStepLib.Objects
             if (DesignMode || mSyncing)
                 return;
             string old = Config.GetInstance().GetVariable(ConfigVar);
-            if (old == Text)
+            if (old == Text || (string.IsNullOrEmpty(old) && Text == mPrompt))
                 return;
             Config.GetInstance().SetVariable(ConfigVar, Text);
             if (ResetConnectionOnChange && ResetConnection != null)
@@ -93,7 +95,11 @@ namespace TestStepLib.Objects
             if (string.IsNullOrEmpty(value) && DefaultChoiceIndex >= 0 && DefaultChoiceIndex < mChoices.Length)
                 value = mChoices[DefaultChoiceIndex];
             if (string.IsNullOrEmpty(value))
+            {
+                if (mPrompt == null)
+                    mPrompt = Text;
                 return;
+            }
             mSyncing = true;
             try
             {
