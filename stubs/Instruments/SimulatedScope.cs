@@ -282,20 +282,18 @@ namespace AgtAppUtilClass.Simulation
             r.XIncrement = 1.0 / sampleRate;
             object points = Get(":ACQ:POIN");
             r.Points = points is long ? (long)points : Math.Max(16, Math.Min(MAX_POINTS, (long)Math.Round(range * sampleRate)));
-            string reference = (string)Get(":TIM:REF");
-            double position = GetNumber(":TIM:POS");
-            double span = r.Points * r.XIncrement;
-            r.XOrigin = reference == "LEFT" ? position : reference == "RIGH" ? position - span : position - span / 2;
+            r.XOrigin = mLeftEdge(r.Points * r.XIncrement);
             string format = (string)Get(":WAV:FORM");
             r.ScreenCodes = format == "BYTE" ? BYTE_SCREEN_CODES : WORD_SCREEN_CODES;
             r.Samples = mSamples(r.Source, r.XOrigin, r.XIncrement, (int)r.Points);
             string[] function;
             string source = NodeForm(r.Source);
-            if (source.StartsWith("FUNC") && mFunctions.TryGetValue(source[source.Length - 1] - '0', out function) && function[0] == "FFTM")
+            int number = source[source.Length - 1] - '0';
+            if (source.StartsWith("FUNC") && mFunctions.TryGetValue(number, out function) && function[0] == "FFTM")
             {
                 // A spectrum's points run over frequency.
                 double frequencies;
-                mSpectrumAxis(source[source.Length - 1] - '0', out r.XOrigin, out frequencies);
+                mSpectrumAxis(number, out r.XOrigin, out frequencies);
                 r.XIncrement = frequencies / Math.Max(1, r.Points - 1);
             }
             if (r.Source.StartsWith("CHAN"))
@@ -366,9 +364,7 @@ namespace AgtAppUtilClass.Simulation
             const int W = 640, H = 480;
             Color[] colors = { Color.Yellow, Color.LimeGreen, Color.DodgerBlue, Color.HotPink };
             double range = GetNumber(":TIM:SCAL") * DIVISIONS_X;
-            string reference = (string)Get(":TIM:REF");
-            double position = GetNumber(":TIM:POS");
-            double start = reference == "LEFT" ? position : reference == "RIGH" ? position - range : position - range / 2;
+            double start = mLeftEdge(range);
             using (Bitmap bmp = new Bitmap(W, H))
             using (Graphics g = Graphics.FromImage(bmp))
             {

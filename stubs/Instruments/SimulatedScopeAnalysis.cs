@@ -50,13 +50,19 @@ namespace AgtAppUtilClass.Simulation
 
         #region Sources
 
+        /// <summary>The left edge of a span of time placed by the timebase reference and position.</summary>
+        private double mLeftEdge(double span)
+        {
+            string reference = (string)Get(":TIM:REF");
+            double position = GetNumber(":TIM:POS");
+            return reference == "LEFT" ? position : reference == "RIGH" ? position - span : position - span / 2;
+        }
+
         /// <summary>The screen: left edge, sample interval and number of samples.</summary>
         private void mScreen(out double left, out double dt, out int n)
         {
             double range = GetNumber(":TIM:SCAL") * DIVISIONS_X;
-            string reference = (string)Get(":TIM:REF");
-            double position = GetNumber(":TIM:POS");
-            left = reference == "LEFT" ? position : reference == "RIGH" ? position - range : position - range / 2;
+            left = mLeftEdge(range);
             n = (int)Math.Max(16, Math.Min(MAX_SCREEN_SAMPLES, Math.Round(range * GetNumber(":ACQ:SRAT"))));
             dt = range / n;
         }
@@ -492,9 +498,7 @@ namespace AgtAppUtilClass.Simulation
             {
                 n = (int)Math.Min(MAX_SCREEN_SAMPLES, (long)points);
                 dt = 1 / GetNumber(":ACQ:SRAT");
-                string reference = (string)Get(":TIM:REF");
-                double position = GetNumber(":TIM:POS");
-                left = reference == "LEFT" ? position : reference == "RIGH" ? position - n * dt : position - n * dt / 2;
+                left = mLeftEdge(n * dt);
             }
             double[] y = mSamples(source, left, dt, n);
             double top, bas;

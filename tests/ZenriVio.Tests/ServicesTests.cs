@@ -53,17 +53,28 @@ namespace ZenriVio.Tests
             Settings.GetInstance().ApplicationDataDir = dir;
             Settings.GetInstance().UpdatePathSettings();
             SiclDevices.ReadFromFile(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "devices.xml"));
+            selected = new Checked();
+            ConnectionDefinition tx = new ConnectionDefinition { Tag = "Tx", LongUserName = "Transmitter", ConfigVars = "svProbe=Differential" };
+            return WireManager(dir, selected, new ConnectionDefs(new[] { tx }), out list, out reporter);
+        }
+
+        /// <summary>
+        /// A TestManager on the tests.xml and testgroups.xml in dir, wired to its report as the
+        /// main window wires it (TestHarness.Test_NewResult, Test_ReportNewImage).
+        /// </summary>
+        internal static TestManager WireManager(string dir, ISelectedTestIdsProvider selected, ConnectionDefs connections,
+            out TestList list, out ComplianceReporter reporter)
+        {
             XmlTestCache.Instance.ClearCache();
             list = new TestList(Path.Combine(dir, "tests.xml"), Evaluator.Instance);
             ComplianceReporter r = new ComplianceReporter(list, Evaluator.Instance, new ReportHeader());
             reporter = r;
             list.SetComplianceReport(r);
-            // As the main window does (TestHarness.Test_NewResult).
             list.NewResult += (s, e) => r.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
-            TestTree tree = new TestTree(Path.Combine(dir, "testgroups.xml"), list);
-            selected = new Checked();
-            ConnectionDefinition tx = new ConnectionDefinition { Tag = "Tx", LongUserName = "Transmitter", ConfigVars = "svProbe=Differential" };
-            return new TestManager(r, tree, null, selected, null, Evaluator.Instance, new ConnectionDefs(new[] { tx }), list, null, null, new AppEventConnector());
+            TestManager manager = new TestManager(r, new TestTree(Path.Combine(dir, "testgroups.xml"), list), null, selected, null,
+                Evaluator.Instance, connections, list, null, null, new AppEventConnector());
+            manager.ReportNewImage += (s, e) => r.ReportImage(e.compliancestep, e.test, e.compliancestep.ImageCaption, e.CircleRedPoints);
+            return manager;
         }
 
         [Fact]

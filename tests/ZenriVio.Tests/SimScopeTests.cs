@@ -7,7 +7,6 @@ using TestStepLib;
 using TestStepLib.Objects;
 using TestStepLib.Steps;
 using Xunit;
-using ZenriVio.Events;
 
 namespace ZenriVio.Tests
 {
@@ -47,15 +46,10 @@ namespace ZenriVio.Tests
             configs.Validate();
             foreach (OneOfNCombo combo in configs.Configs) combo.SetupCtrl();
             new AppEvents().OnAppStartup();
-            XmlTestCache.Instance.ClearCache();
             XmlTestCache.Instance.AddStepAssembly(typeof(SATA6GDeviceDescription).Assembly);
-            TestList list = new TestList(Path.Combine(sAppData, "app", "tests.xml"), Evaluator.Instance);
-            ComplianceReporter reporter = new ComplianceReporter(list, Evaluator.Instance, new ReportHeader());
-            list.SetComplianceReport(reporter);
-            list.NewResult += (s, e) => reporter.AddItem(e.compliancestep, e.test, e.result, e.AppendTrialResults);
-            TestManager manager = new TestManager(reporter, new TestTree(Path.Combine(sAppData, "app", "testgroups.xml"), list), null, null, null,
-                Evaluator.Instance, new ConnectionDefs(new ConnectionDefinition[0]), list, null, null, new AppEventConnector());
-            manager.ReportNewImage += (s, e) => reporter.ReportImage(e.compliancestep, e.test, e.compliancestep.ImageCaption, e.CircleRedPoints);
+            TestList list;
+            ComplianceReporter reporter;
+            TestManager manager = ServicesTests.WireManager(Path.Combine(sAppData, "app"), null, new ConnectionDefs(new ConnectionDefinition[0]), out list, out reporter);
 
             manager.RunTests(new List<int> { id });
 
