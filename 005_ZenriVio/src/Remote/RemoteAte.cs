@@ -4473,3 +4473,31 @@ namespace ZenriVio.Remote
        
     }
 }
+
+namespace ZenriVio
+{
+    using System;
+    using System.Reflection;
+    using System.Runtime.ExceptionServices;
+
+    public partial class TestHarness
+    {
+        /// <summary>
+        /// Runs a call on the window's thread, as every RemoteAte member does. Mono's Control.Invoke
+        /// wraps what the call throws in a TargetInvocationException, where .NET throws the call's own
+        /// exception; this throws the call's own exception, so that a remote client receives it.
+        /// </summary>
+        public new object Invoke(Delegate method, params object[] args)
+        {
+            try
+            {
+                return base.Invoke(method, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+    }
+}
