@@ -355,6 +355,7 @@ namespace ZenriVio
 
 		public void SaveAs(string path)
 		{
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
 			{
 				new XmlSerializer(typeof(TestLimitSet)).Serialize(fs, mLimitSet);

@@ -157,6 +157,7 @@ namespace ZenriVio
             
             mUpdateTestDefinitionLimits(testLimitsToActivate);
             mActiveLimitSet = testLimitsToActivate;
+            lblActiveLimitSet.Text = ActiveLimitSetInfo.Name;
             Dirty = true;
             TestStepLib.Settings.LimitSetName = mActiveLimitSet.Name;
             string pathToCopy = Path.Combine(TestStepLib.Settings.GetInstance().ProjectDir, LimitModel.ACTIVE_LIMITSET_STANDARD_FILENAME);

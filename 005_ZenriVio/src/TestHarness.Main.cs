@@ -106,7 +106,16 @@ namespace ZenriVio
 				DefaultConfigs(true);
 				mCustomDeviceDescription.RefreshControlsFromSettings();
 				ConfigureReadOnlyMode(ProjectAccess.ReadAndWrite);
-				mActivateDefaultLimitSet();
+				try
+				{
+					mActivateDefaultLimitSet();
+				}
+				catch (ArgumentException e)
+				{
+					// A layout without the official limit set starts with none active.
+					UserMsg.WriteToLog(e.Message);
+				}
+				lblActiveLimitSet.Text = ActiveLimitSetInfo.Name;
 				SaveScratchPadProject(string.Empty);
 			}
 			finally

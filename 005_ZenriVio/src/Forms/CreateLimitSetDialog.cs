@@ -200,30 +200,30 @@ namespace ZenriVio.Forms
                             txtMax.Text = mSelectedTestLimit.PassLimits.Max;
                         break;
                     }
-                case ComplianceLimits.LimitsType.GreaterThan:
+                case ComplianceLimits.LimitsType.LessThan:
+                case ComplianceLimits.LimitsType.AbsMax:
                     {
                         lblMinCaption.Enabled = false;
                         txtMin.Text = NA;
                         txtMin.Enabled = false;
                         break;
                     }
-                case ComplianceLimits.LimitsType.LessThan:
-                case ComplianceLimits.LimitsType.AbsMax:
+                case ComplianceLimits.LimitsType.GreaterThan:
                     {
                         lblMaxCaption.Enabled = false;
                         txtMax.Text = NA;
                         txtMax.Enabled = false;
                         break;
                     }
-                case ComplianceLimits.LimitsType.GreaterThanOrEquals:
+                case ComplianceLimits.LimitsType.LessThanOrEquals:
+                case ComplianceLimits.LimitsType.AbsMaxOrEquals:
                     {
                         lblMinCaption.Enabled = false;
                         txtMin.Text = NA;
                         txtMin.Enabled = false;
                         break;
                     }
-                case ComplianceLimits.LimitsType.LessThanOrEquals:
-                case ComplianceLimits.LimitsType.AbsMaxOrEquals:
+                case ComplianceLimits.LimitsType.GreaterThanOrEquals:
                     {
                         lblMaxCaption.Enabled = false;
                         txtMax.Text = NA;

@@ -15,7 +15,13 @@ namespace TestStepLib.Objects
         public string Units = string.Empty;
         public string PrecisionLevel = string.Empty;
 
-        public TestLimit() { }
+        /// <summary>
+        /// A new limit (the editor's blank one) has pass limits to show and edit.
+        /// </summary>
+        public TestLimit()
+        {
+            PassLimits = new ComplianceLimits();
+        }
 
         /// <summary>
         /// Named, with test ids and pass limits.
