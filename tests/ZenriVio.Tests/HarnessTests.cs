@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Agilent.Velmevio.AppFW.Remote;
 using Agilent.Velmevio.Apps.SATA6G;
 using AgtAppUtilClass;
 using TestStepLib;
+using TestStepLib.Objects;
+using TestStepLib.Steps;
 using Xunit;
 
 namespace ZenriVio.Tests
@@ -152,6 +156,82 @@ namespace ZenriVio.Tests
                 Assert.Equal("5.000", result.TrialSummary.SummaryActualValue);
                 Assert.True(result.TrialSummary.Pass);
                 Assert.Equal(new[] { 10111 }, window.SelectedTestIDs);
+            }
+            finally
+            {
+                window.ExitApp(true, false);
+                window.Dispose();
+            }
+        }
+
+        [Fact]
+        public void LimitSetMadeInTheEditorJudgesARerun()
+        {
+            InOwnDomain(TestDirs.Fresh("Harness-Limits"), "MakeAndActivateLimitSet");
+        }
+
+        static void MakeAndActivateLimitSet()
+        {
+            string dir = Dir;
+            string[] args = AppLayout(dir);
+            // Two tests that need no instrument, 5 and 6, both within [0 to 10].
+            string config = Path.Combine(dir, "distrib_CSIDL_COMMON_APPDATA", "app");
+            string step = "<Step xsi:type=\"ComplianceStep\"><ActualDescriptor>Value</ActualDescriptor><ActualValue>stValue</ActualValue>" +
+                "<PassLimits><Type>RANGE_INCLUSIVE</Type><Max>10</Max><Min>0</Min></PassLimits></Step></Steps></Test>";
+            File.WriteAllText(Path.Combine(config, "tests.xml"), "<Tests xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
+                "<Test><Header><Name>Sum</Name><ID>10111</ID></Header><Steps><Step xsi:type=\"ComputeStep\"><StepDescriptor>stValue = 2 + 3</StepDescriptor></Step>" + step +
+                "<Test><Header><Name>Product</Name><ID>10121</ID></Header><Steps><Step xsi:type=\"ComputeStep\"><StepDescriptor>stValue = 2 * 3</StepDescriptor></Step>" + step +
+                "</Tests>");
+            File.WriteAllText(Path.Combine(config, "testgroups.xml"),
+                "<TestGroup><LongName>Tests</LongName><Tests><TestID>10111</TestID><TestID>10121</TestID></Tests></TestGroup>");
+            File.Delete(Path.Combine(config, "connections.xml"));
+
+            UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
+            TestHarness window = new TestHarness(new SplashScreen(), args);
+            try
+            {
+                window.Show();
+                List<int> both = new List<int> { 10111, 10121 };
+                window.SelectTests(both);
+                window.RunSelectedTests();
+                Assert.True(window.ComplianceReporter.GetReportedTest(10121).TrialSummary.Pass);
+
+                // The editor's model as CreateLimitSetDialog drives it: a limit per test, one
+                // limit's maximum changed, the two combined with its limits, then split again.
+                LimitModel model = new LimitModel("Load", window);
+                model.LimitSet.Name = "Tighter";
+                foreach (string[] test in new[] { new[] { "Sum", "10111" }, new[] { "Product", "10121" } })
+                {
+                    TestLimit limit = new TestLimit { Name = test[0], ID = test[1] };
+                    limit.PassLimits.Type = ComplianceLimits.LimitsType.Range;
+                    limit.PassLimits.Min = "0";
+                    limit.PassLimits.Max = "10";
+                    model.LimitSet.TestLimits.Add(limit);
+                }
+                TestLimit sum = model.LimitSet.TestLimits[0];
+                string reason = string.Empty;
+                Assert.False(model.AreLimitsValid("0", "n/a", null, sum, ref reason));
+                Assert.True(model.AreLimitsValid("0", "5.5", null, sum, ref reason));
+                sum.PassLimits.Max = "5.5";
+                model.UpdateTestLimit(sum);
+                model.CombineTestLimits(new List<TestLimit>(model.LimitSet.TestLimits), sum, "Both", string.Empty);
+                Assert.Equal("10111,10121", model.LimitSet.TestLimits[0].ID);
+                model.SplitTestLimit(model.LimitSet.TestLimits[0], new List<string> { "Sum", "Product" },
+                    new List<string> { string.Empty, string.Empty }, new List<string> { "10111", "10121" });
+                Assert.True(model.IsOkayToSave(ref reason), reason);
+                model.SaveAs(Path.Combine(dir, "limits", "Tighter.lim"));
+
+                ActivateLimitSetOptions options = new ActivateLimitSetOptions { Type = LimitSetType.FILE, Path = Path.Combine(dir, "limits"), Name = "Tighter.lim" };
+                options.DeleteConflictingResults = true;
+                window.ActivateLimitSet(options);
+                Assert.Equal("Tighter", ((System.Windows.Forms.Label)typeof(TestHarness).GetField("lblActiveLimitSet",
+                    BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Text);
+                Assert.Empty(window.ComplianceReporter.ReportedTests);
+
+                window.SelectTests(both);
+                window.RunSelectedTests();
+                Assert.True(window.ComplianceReporter.GetReportedTest(10111).TrialSummary.Pass);
+                Assert.False(window.ComplianceReporter.GetReportedTest(10121).TrialSummary.Pass);
             }
             finally
             {
