@@ -36,11 +36,13 @@ namespace ZenriVio
 			{
 				picAppImage.Image = null;
 			}
+			Application.DoEvents();
 		}
 
 		public void UpdateAppName(string text)
 		{
 			lblProgress.Text = text;
+			Application.DoEvents();
 		}
 
 		protected override void Dispose(bool disposing)

@@ -52,7 +52,7 @@ namespace ZenriVio
 
 		private void mnuViewPreferences_Click(object sender, System.EventArgs e)
 		{
-			ShowPreferences(frmPreferences.ePreferenceTab.MESSAGES);
+			ShowPreferences(frmPreferences.ePreferenceTab.SAVE_LOAD);
 		}
 		#endregion
 
@@ -482,7 +482,7 @@ namespace ZenriVio
 			else if (button == btnDeleteSelectedResults)
 				mnuDeleteResult_Click(sender, e);
 			else if (button == btnPreferences)
-				ShowPreferences(frmPreferences.ePreferenceTab.MESSAGES);
+				ShowPreferences(frmPreferences.ePreferenceTab.SAVE_LOAD);
 			else if (button == btnBack)
 				mStepTab(-1);
 			else if (button == btnForward)

@@ -611,10 +611,6 @@ namespace ZenriVio
 					continue;
 				}
 				string value = item.ActualText == null ? item.ActualValue : item.ActualText;
-				if (!string.IsNullOrEmpty(item.Units) && item.ActualText == null)
-				{
-					value += " " + item.Units;
-				}
 				lstResultDetails.Items.Add(new ListViewItem(new string[] { item.ActualDescriptor, value }));
 			}
 			lstResultDetails.EndUpdate();

@@ -31,7 +31,7 @@ namespace ZenriVio
 				Application.EnableVisualStyles();
 				SplashScreen splash = new SplashScreen();
 				splash.Show();
-				splash.Update();
+				Application.DoEvents();
 				using (TestHarness testHarness = new TestHarness(splash, args))
 				{
 					if (testHarness.mGenerateDocsOnly)

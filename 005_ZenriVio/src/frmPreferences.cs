@@ -154,7 +154,7 @@ namespace ZenriVio
             tabctlTabs.TabPages.Clear();
 
             // add our pre-existing tabs
-            foreach (System.Windows.Forms.TabPage obj in tabctlFixedTabs.TabPages)
+            foreach (System.Windows.Forms.TabPage obj in new System.Collections.ArrayList(tabctlFixedTabs.TabPages))
             {
                 // Adding a TabPage to another TabControl moves it there, so the fixed pages end up
                 // in tabctlTabs in the order they were added to tabctlFixedTabs.

@@ -277,7 +277,10 @@ namespace TestStepLib
             ClearResults(true);
         }
 
-        /// <summary>Deletes every result and its files; with updateReport the empty report is written.</summary>
+        /// <summary>
+        /// Deletes every result and its files; with updateReport the emptied report is written. With
+        /// no result, as at start, the project's report (a crashed session's, to restore) is left.
+        /// </summary>
         public void ClearResults(bool updateReport)
         {
             List<ReportedTest> tests = mAllReportedTests().ToList();
@@ -296,7 +299,7 @@ namespace TestStepLib
                 if (ResultDeleted != null)
                     ResultDeleted(this, new ResultEventArgs(test, rt));
             }
-            if (updateReport)
+            if (updateReport && tests.Count > 0)
                 SaveReport();
         }
         #endregion

@@ -67,6 +67,7 @@ namespace TestStepLib
         private List<string> mCompatibleLongAppNames = new List<string>();
         private bool mReadOnly;
         private bool mTestHarnessLoaded;
+        private bool mProjectSettingsLoaded;
         private AutoRecoveryType mAutoRecoveryDataMode = AutoRecoveryType.AfterTrialPopulated;
 
         /// <summary>
@@ -184,11 +185,12 @@ namespace TestStepLib
         }
 
         /// <summary>
-        /// Writes the configuration variables into the project directory, once it exists.
+        /// Writes the configuration variables into the project directory, once it exists and its
+        /// saved ones have been read: until then they are the last session's, which a restore reads.
         /// </summary>
         private void mSaveProjectSettings()
         {
-            if (!Directory.Exists(ProjectDir))
+            if (!mProjectSettingsLoaded || !Directory.Exists(ProjectDir))
             {
                 return;
             }
@@ -209,6 +211,7 @@ namespace TestStepLib
         /// </summary>
         internal void LoadProjectSettings()
         {
+            mProjectSettingsLoaded = true;
             foreach (Setting s in GetSettings())
             {
                 if (s.Name.StartsWith(CFG_PREFIX, StringComparison.Ordinal))

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Agilent.Velmevio.Apps.SATA6G;
 using AgtAppUtilClass;
 using TestStepLib;
@@ -111,11 +112,13 @@ namespace ZenriVio.Tests
             InOwnDomain(TestDirs.Fresh("Harness-Project"), "SaveAndReopen");
         }
 
-        static void SaveAndReopen()
+        /// <summary>
+        /// The development layout with one test that needs no instrument (10111: 2 + 3 within 0..10),
+        /// in a group of its own, and no connection to make.
+        /// </summary>
+        static string[] SumTestLayout(string dir)
         {
-            string dir = Dir;
             string[] args = AppLayout(dir);
-            // One test that needs no instrument, in a group of its own.
             string config = Path.Combine(dir, "distrib_CSIDL_COMMON_APPDATA", "app");
             File.WriteAllText(Path.Combine(config, "tests.xml"),
                 "<Tests xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Test><Header><Name>Sum</Name><ID>10111</ID></Header><Steps>" +
@@ -125,7 +128,13 @@ namespace ZenriVio.Tests
             File.WriteAllText(Path.Combine(config, "testgroups.xml"),
                 "<TestGroup><LongName>Tests</LongName><Tests><TestID>10111</TestID></Tests></TestGroup>");
             File.Delete(Path.Combine(config, "connections.xml"));
+            return args;
+        }
 
+        static void SaveAndReopen()
+        {
+            string dir = Dir;
+            string[] args = SumTestLayout(dir);
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
             SplashScreen splash = new SplashScreen();
             TestHarness window = new TestHarness(splash, args);
@@ -152,6 +161,80 @@ namespace ZenriVio.Tests
                 Assert.Equal("5.000", result.TrialSummary.SummaryActualValue);
                 Assert.True(result.TrialSummary.Pass);
                 Assert.Equal(new[] { 10111 }, window.SelectedTestIDs);
+            }
+            finally
+            {
+                window.ExitApp(true, false);
+                window.Dispose();
+            }
+        }
+
+        [Fact]
+        public void UnsavedResultsAndConfigurationComeBackWhenRestoredAfterACrash()
+        {
+            string dir = TestDirs.Fresh("Harness-Crash");
+            InOwnDomain(dir, "RunAndEndWithoutSaving");
+            InOwnDomain(dir, "RestoreAfterCrash");
+        }
+
+        static void RunAndEndWithoutSaving()
+        {
+            UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
+            TestHarness window = new TestHarness(new SplashScreen(), SumTestLayout(Dir));
+            window.Show();
+            Config.GetInstance().SetVariable("TxVdiff_SampleSize", "500");
+            window.SelectTests(new System.Collections.Generic.List<int> { 10111 });
+            window.RunSelectedTests();
+            // The session ends here as if the program were killed: nothing is saved or closed.
+        }
+
+        static void RestoreAfterCrash()
+        {
+            // "Restore recovered data?" takes its default answer, Yes.
+            UserMsg.RemoteSuppressAllMessages = true;
+            TestHarness window = new TestHarness(new SplashScreen(), new[] { "app=" + Dir, "sl=" + Path.Combine(Dir, "sl") });
+            try
+            {
+                window.Show();
+                Assert.Equal("5.000", window.ComplianceReporter.GetReportedTest(10111).TrialSummary.SummaryActualValue);
+                Assert.Equal("500", Config.GetInstance().GetVariable("TxVdiff_SampleSize"));
+            }
+            finally
+            {
+                window.ExitApp(true, false);
+                window.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ViewPreferencesOpensTheDialog()
+        {
+            InOwnDomain(TestDirs.Fresh("Harness-Prefs"), "OpenPreferences");
+        }
+
+        static void OpenPreferences()
+        {
+            UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
+            TestHarness window = new TestHarness(new SplashScreen(), AppLayout(Dir));
+            try
+            {
+                window.Show();
+                // The dialog is modal: a timer closes it once it is shown.
+                bool shown = false;
+                Timer close = new Timer { Interval = 200 };
+                close.Tick += delegate
+                {
+                    Form form = Application.OpenForms["frmPreferences"];
+                    if (form != null && form.Visible)
+                    {
+                        shown = true;
+                        form.Close();
+                    }
+                };
+                close.Start();
+                Call(window, "mnuViewPreferences_Click", window, EventArgs.Empty);
+                close.Stop();
+                Assert.True(shown);
             }
             finally
             {

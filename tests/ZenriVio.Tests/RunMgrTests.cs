@@ -69,7 +69,7 @@ namespace ZenriVio.Tests
             Assert.Equal(3, mRun(runner, true, true, false, true));
             Assert.True(RunMgr.I.RunEvent.EventDefined);
             Assert.Equal("Fail,None", RunMgr.I.RunEvent.ToString());
-            Assert.StartsWith("Run event 'Fail' occurred in run 3", RunMgr.I.CompletionStatusMessage);
+            Assert.Equal("Run event 'Fail' occurred in run 3: a test failed.", RunMgr.I.CompletionStatusMessage);
         }
 
         [Fact]

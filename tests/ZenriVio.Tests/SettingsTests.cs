@@ -51,6 +51,7 @@ namespace ZenriVio.Tests
                 s.UpdatePathSettings();
                 Directory.CreateDirectory(s.ProjectDir);
                 Config cfg = Config.GetInstance();
+                cfg.InitializeProjectVariables();   // the project's variables are read before they change
                 int configChanged = 0;
                 cfg.ConfigChanged += (o, e) => configChanged++;
                 cfg.SetVariable("stRate", "Gen II");
