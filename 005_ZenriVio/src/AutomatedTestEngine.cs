@@ -376,15 +376,15 @@ namespace ZenriVio
         }
 
         /// <summary>
-        /// True only when some ID in testIDs, as compared by Utils.DifferenceList, is not in the
-        /// current allowed set. A null argument gives false.
+        /// True when testIDs is another set than the applied filter's, or no filter is applied
+        /// (an empty list is a filter that allows nothing). A null argument gives false.
         /// </summary>
         public bool IsFilterDifferent(int[] testIDs)
         {
             if (testIDs != null)
             {
                 List<int> list = Utils.DifferenceList(new List<int>(testIDs), new List<int>(mAllowedTests));
-                return list.Count > 0;
+                return list.Count > 0 || testIDs.Length != mAllowedTests.Length || !mApplyTestFilter;
             }
             return false;
         }
@@ -400,7 +400,7 @@ namespace ZenriVio
             {
                 return false;
             }
-            if (Allowed == null || Allowed.Length == 0)
+            if (Allowed == null)
             {
                 mApplyTestFilter = false; // No point in running tests we are keeping
             }

@@ -714,10 +714,45 @@ namespace ZenriVio
 			}
 		}
 
+		/// <summary>
+		/// The panel's test filter: the tree offers only the tests it allows (none for an empty
+		/// one), checks exactly those when the panel asks, and its root shows the filter. When
+		/// checked tests would go, the user may refuse the new set-up (Cancel).
+		/// </summary>
 		private void mCustomDeviceDescription_TestFilterChanged(object sender, TestFilterChangedEventArgs e)
 		{
-			mTestViewer.SetTestFilter(e.Filter);
-			UpdateButtons();
+			if (mInTestFilterChanged || mTestTree == null)
+			{
+				return;
+			}
+			mInTestFilterChanged = true;
+			try
+			{
+				List<int> allowed = new List<int>(e.Filter.AllowedTests);
+				List<int> checkedIds = mTestViewer.GetCheckedTestList();
+				if (e.AskUser && !mLoadingProject && Utils.DifferenceList(checkedIds, allowed).Count > 0
+					&& UserMsg.Ask(this, "This set-up does not offer all of the checked tests; they will be unchecked. Change the set-up?",
+						"Change Set Up?", MessageBoxButtons.YesNo, MessageBoxDefaultButton.Button1) == DialogResult.No)
+				{
+					e.Cancel = true;
+					return;
+				}
+				mTestTree.SetTestFilter(e.Filter.AllowedTests, true);
+				mTestViewer.SetTestFilter(e.Filter);
+				mTestViewer.Init();
+				if (tvctlTests.Nodes.Count > 0)
+				{
+					mExpandTree(tvctlTests.Nodes[0], mAppInfo.FullyExpandedTestTreeLevels);
+				}
+				mTestViewer.CheckTestList(e.SelectAllowedTests ? allowed : checkedIds);
+				mUpdateTestAvailability(false);
+				UpdateTreeNodes();
+				UpdateButtons();
+			}
+			finally
+			{
+				mInTestFilterChanged = false;
+			}
 		}
 
 		private void mCreateAndConnectAppEvents()

@@ -156,7 +156,7 @@ namespace ZenriVio
 		}
 
 		/// <summary>
-		/// The tests the user can run: shown in the tree and available.
+		/// The tests the user can run: shown in the tree, allowed by the test filter and available.
 		/// </summary>
 		public List<Test> AvailableTests
 		{
@@ -166,7 +166,7 @@ namespace ZenriVio
 				foreach (int id in mTestTree.GetDisplayableTestIds())
 				{
 					Test test = mTestList.GetTest(id);
-					if (test != null && test.Available)
+					if (test != null && !test.Filtered && test.Available)
 					{
 						tests.Add(test);
 					}

@@ -442,7 +442,7 @@ namespace ZenriVio
 
                 if (g != null)
                 {
-                    text = g.LongName;
+                    text = node.Parent == null ? mRootText(g) : g.LongName;
                     if (unavailableCount > 0)
                     {
                         string text2 = "All";
@@ -775,6 +775,29 @@ namespace ZenriVio
         }
 
         /// <summary>
+        /// The top node's label: the group's name and the filter status, which reads "N Tests"
+        /// when the filter has no status string.
+        /// </summary>
+        private string mRootText(TestGroup g)
+        {
+            string filterText = "";
+            if (mTestFilter != null && mTestFilter.FilterStatusString != null)
+            {
+                filterText = mTestFilter.FilterStatusString;
+            }
+            else if (mTestFilter != null)
+            {
+                filterText = mTestFilter.AllowedTests.Length + " Tests";
+            }
+            
+            if (filterText == string.Empty)
+            {
+                return g.LongName;
+            }
+            return g.LongName + " (Tree Filter: " + filterText + ")";
+        }
+
+        /// <summary>
         /// Only the top node (no parent) has its label changed to show the filter status. The text
         /// reads "N Tests" when the filter has no status string.
         /// </summary>
@@ -785,24 +808,7 @@ namespace ZenriVio
                 TestGroup g = root.Tag as TestGroup;
                 if (g != null)
                 {
-                    string filterText = "";
-                    if (mTestFilter != null && mTestFilter.FilterStatusString != null)
-                    {
-                        filterText = mTestFilter.FilterStatusString;
-                    }
-                    else if (mTestFilter != null)
-                    {
-                        filterText = mTestFilter.AllowedTests.Length + " Tests";
-                    }
-                    
-                    if (filterText == string.Empty)
-                    {
-                        root.Text = g.LongName;
-                    }
-                    else
-                    {
-                        root.Text = g.LongName + " (Tree Filter: " + filterText + ")";
-                    }
+                    root.Text = mRootText(g);
                 }
             }
             // Refreshes each child's image, then recurses, so every node below root is updated

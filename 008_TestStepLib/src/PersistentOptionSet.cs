@@ -244,7 +244,9 @@ namespace TestStepLib
                 index = DefaultChoiceIndex;
             if (index >= 0 && index < mChoices.Length)
             {
-                mSelectedIndex = index;
+                // A change of a shown choice goes through ChoiceChanged, as a check box's does, so
+                // that the panel follows it (e.g. its test filter).
+                mSelect(index, mSelectedIndex >= 0);
                 mShowSelection();
                 PersistSetting();
             }

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
+using Agilent.Velmevio.AppFW.Remote.Exceptions;
 using Agilent.Velmevio.Apps.SATA6G;
 using AgtAppUtilClass;
 using TestStepLib;
@@ -85,6 +89,60 @@ namespace ZenriVio.Tests
             return m.Invoke(target is Type ? null : target, args);
         }
 
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        [Fact]
+        public void SetUpFilterOffersNoTestUnlicensedAndTheCombinationsTestsBehindTheCheck()
+        {
+            InOwnDomain(TestDirs.Fresh("Harness-Filter"), "SetUpFilter");
+        }
+
+        static void SetUpFilter()
+        {
+            UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
+            TestHarness window = new TestHarness(new SplashScreen(), AppLayout(Dir));
+            try
+            {
+                window.Show();
+                // The simulated scope lists no SATA option: the panel's empty filter offers nothing.
+                Assert.Equal("NONE", Globals.licenseType);
+                TreeView tree = (TreeView)Field(window, "tvctlTests");
+                Assert.Empty(tree.Nodes);
+                Assert.Empty(window.AvailableTests);
+                Assert.Throws<TestNotAvailableException>(() => window.SelectTests(new List<int> { 10111 }));
+
+                // Behind the check, as it leaves a scope with the SATA 6G option; the user picks
+                // Drive / Gen I / i (Drive and i are the defaults).
+                Globals.licenseType = "SATA6G";
+                Control panel = (Control)Field(window, "mCustomDeviceDescription");
+                Sata6gTests.Choose(panel, "Generation", "Gen II");
+                int[] genII = { 10121, 10221, 20113, 20122, 20213, 20223, 20311, 20321, 20411, 20511, 20611, 20612, 21111, 21112, 21211, 21212 };
+                Assert.Equal(genII, window.AvailableTests.Select(t => t.ID).OrderBy(id => id));
+                UserMsg.RemoteSuppressAllMessages = true;   // the user agrees to uncheck the Gen II tests
+                Sata6gTests.Choose(panel, "Generation", "Gen I");
+                int[] genI = { 10111, 10211, 20111, 20121, 20211, 20221, 20311, 20321, 20911, 20912, 21011, 21012 };
+                Assert.Equal(genI, window.AvailableTests.Select(t => t.ID).OrderBy(id => id));
+                Assert.Equal(genI, window.SelectedTestIDs.OrderBy(id => id));
+                Assert.EndsWith("(Tree Filter: Drive,Gen Ii (12 Tests))", tree.Nodes[0].Text);
+
+                // Refused, the set-up keeps its choice and the tree its tests.
+                UserMsg.RemoteSuppressAllMessages = false;
+                RemoteAppUtils.IsRemote = true;
+                UserMsg.RegisterAutoResponse("This set-up does not offer all of the checked tests; they will be unchecked. Change the set-up?", DialogResult.No);
+                Sata6gTests.Choose(panel, "Generation", "Gen II");
+                Assert.Equal("Gen I", Config.GetInstance().GetVariable("Generation"));
+                Assert.Equal(genI, window.SelectedTestIDs.OrderBy(id => id));
+            }
+            finally
+            {
+                window.ExitApp(true, false);
+                window.Dispose();
+            }
+        }
+
         [Fact]
         public void DocsStartWritesTestAndConfigInfoOfTheLoadedApp()
         {
@@ -129,6 +187,7 @@ namespace ZenriVio.Tests
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
             SplashScreen splash = new SplashScreen();
             TestHarness window = new TestHarness(splash, args);
+            Globals.licenseType = "SATA6G";   // behind the licence check: Drive / Gen I / i offers test 10111
             try
             {
                 window.Show();

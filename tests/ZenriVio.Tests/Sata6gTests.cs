@@ -25,7 +25,7 @@ namespace ZenriVio.Tests
         /// <summary>
         /// Clicks the radio button of a choice of the panel's option set, as the user does.
         /// </summary>
-        static void Choose(Control panel, string configVar, string value)
+        internal static void Choose(Control panel, string configVar, string value)
         {
             PersistentOptionSet set = All(panel).OfType<PersistentOptionSet>().Single(o => o.ConfigVar == configVar);
             set.Controls.OfType<RadioButton>().Single(b => b.Text == value).Checked = true;

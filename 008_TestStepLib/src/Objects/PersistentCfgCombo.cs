@@ -98,7 +98,7 @@ namespace TestStepLib.Objects
             {
                 if (mPrompt == null)
                     mPrompt = Text;
-                return;
+                value = mPrompt;
             }
             mSyncing = true;
             try

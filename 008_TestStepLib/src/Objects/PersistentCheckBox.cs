@@ -183,9 +183,9 @@ namespace TestStepLib.Objects
                         mDefaultValue = Checked ? "1.0" : "0.0";
                     }
 
-                    bool val = Checked;
-                    // val starts as the current state, so if the config variable holds nothing
-                    // usable the box keeps its current state.
+                    bool val = mDefaultValue == "1.0";
+                    // val starts as the default, so if the config variable holds nothing usable
+                    // (a new project) the box shows its default.
                     Config.GetInstance().GetVariable(this.ConfigVar, ref val);
                     this.Checked = val;
                 }
