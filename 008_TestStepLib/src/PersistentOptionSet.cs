@@ -22,6 +22,7 @@ namespace TestStepLib
         private string mReportFieldName;
         private OrientationType mOrientation = OrientationType.Horizontal;
         private int mSelectedIndex = -1;
+        private int mDefaultChoiceIndex;
         private int mSuppressEvents;
 
         /// <summary>
@@ -58,8 +59,23 @@ namespace TestStepLib
         [Category("Framework Settings")]
         public string[] EnumChoiceMap { get; set; }
 
+        /// <summary>
+        /// The choice taken when Config holds none; it is shown until the first sync.
+        /// </summary>
         [Category("Framework Settings")]
-        public int DefaultChoiceIndex { get; set; }
+        public int DefaultChoiceIndex
+        {
+            get { return mDefaultChoiceIndex; }
+            set
+            {
+                mDefaultChoiceIndex = value;
+                if (mSelectedIndex < 0 && value < mChoices.Length)
+                {
+                    mSelectedIndex = value;
+                    mShowSelection();
+                }
+            }
+        }
 
         [Category("Framework Settings")]
         public string ConfigVar

@@ -128,6 +128,12 @@ namespace ZenriVio.Tests
                 Assert.Equal(genI, window.SelectedTestIDs.OrderBy(id => id));
                 Assert.EndsWith("(Tree Filter: Drive,Gen Ii (12 Tests))", tree.Nodes[0].Text);
 
+                // A new project's set-up (Drive, the default) is what the tree follows.
+                Sata6gTests.Choose(panel, "DeviceType", "Host");
+                window.CreateNewDevice(true);
+                Assert.EndsWith("(Tree Filter: Drive,Gen Ii (12 Tests))", tree.Nodes[0].Text);
+                Assert.Equal(genI, window.AvailableTests.Select(t => t.ID).OrderBy(id => id));
+
                 // Refused, the set-up keeps its choice and the tree its tests.
                 UserMsg.RemoteSuppressAllMessages = false;
                 RemoteAppUtils.IsRemote = true;
