@@ -22,6 +22,7 @@ namespace TestStepLib
         private string mReportFieldName;
         private OrientationType mOrientation = OrientationType.Horizontal;
         private int mSelectedIndex = -1;
+        private int mDefaultChoiceIndex;
         private int mSuppressEvents;
 
         /// <summary>
@@ -58,8 +59,23 @@ namespace TestStepLib
         [Category("Framework Settings")]
         public string[] EnumChoiceMap { get; set; }
 
+        /// <summary>
+        /// The choice taken when Config holds none; it is shown until the first sync.
+        /// </summary>
         [Category("Framework Settings")]
-        public int DefaultChoiceIndex { get; set; }
+        public int DefaultChoiceIndex
+        {
+            get { return mDefaultChoiceIndex; }
+            set
+            {
+                mDefaultChoiceIndex = value;
+                if (mSelectedIndex < 0 && value < mChoices.Length)
+                {
+                    mSelectedIndex = value;
+                    mShowSelection();
+                }
+            }
+        }
 
         [Category("Framework Settings")]
         public string ConfigVar
@@ -244,7 +260,9 @@ namespace TestStepLib
                 index = DefaultChoiceIndex;
             if (index >= 0 && index < mChoices.Length)
             {
-                mSelectedIndex = index;
+                // A change of a shown choice goes through ChoiceChanged, as a check box's does, so
+                // that the panel follows it (e.g. its test filter).
+                mSelect(index, mSelectedIndex >= 0);
                 mShowSelection();
                 PersistSetting();
             }

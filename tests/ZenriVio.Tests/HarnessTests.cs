@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Agilent.Velmevio.AppFW.Remote;
+using Agilent.Velmevio.AppFW.Remote.Exceptions;
 using Agilent.Velmevio.Apps.SATA6G;
 using AgtAppUtilClass;
 using TestStepLib;
@@ -90,6 +92,66 @@ namespace ZenriVio.Tests
             return m.Invoke(target is Type ? null : target, args);
         }
 
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        [Fact]
+        public void SetUpFilterOffersNoTestUnlicensedAndTheCombinationsTestsBehindTheCheck()
+        {
+            InOwnDomain(TestDirs.Fresh("Harness-Filter"), "SetUpFilter");
+        }
+
+        static void SetUpFilter()
+        {
+            UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
+            TestHarness window = new TestHarness(new SplashScreen(), AppLayout(Dir));
+            try
+            {
+                window.Show();
+                // The simulated scope lists no SATA option: the panel's empty filter offers nothing.
+                Assert.Equal("NONE", Globals.licenseType);
+                TreeView tree = (TreeView)Field(window, "tvctlTests");
+                Assert.Empty(tree.Nodes);
+                Assert.Empty(window.AvailableTests);
+                Assert.Throws<TestNotAvailableException>(() => window.SelectTests(new List<int> { 10111 }));
+
+                // Behind the check, as it leaves a scope with the SATA 6G option; the user picks
+                // Drive / Gen I / i (Drive and i are the defaults).
+                Globals.licenseType = "SATA6G";
+                Control panel = (Control)Field(window, "mCustomDeviceDescription");
+                Sata6gTests.Choose(panel, "Generation", "Gen II");
+                int[] genII = { 10121, 10221, 20113, 20122, 20213, 20223, 20311, 20321, 20411, 20511, 20611, 20612, 21111, 21112, 21211, 21212 };
+                Assert.Equal(genII, window.AvailableTests.Select(t => t.ID).OrderBy(id => id));
+                UserMsg.RemoteSuppressAllMessages = true;   // the user agrees to uncheck the Gen II tests
+                Sata6gTests.Choose(panel, "Generation", "Gen I");
+                int[] genI = { 10111, 10211, 20111, 20121, 20211, 20221, 20311, 20321, 20911, 20912, 21011, 21012 };
+                Assert.Equal(genI, window.AvailableTests.Select(t => t.ID).OrderBy(id => id));
+                Assert.Equal(genI, window.SelectedTestIDs.OrderBy(id => id));
+                Assert.EndsWith("(Tree Filter: Drive,Gen Ii (12 Tests))", tree.Nodes[0].Text);
+
+                // A new project's set-up (Drive, the default) is what the tree follows.
+                Sata6gTests.Choose(panel, "DeviceType", "Host");
+                window.CreateNewDevice(true);
+                Assert.EndsWith("(Tree Filter: Drive,Gen Ii (12 Tests))", tree.Nodes[0].Text);
+                Assert.Equal(genI, window.AvailableTests.Select(t => t.ID).OrderBy(id => id));
+
+                // Refused, the set-up keeps its choice and the tree its tests.
+                UserMsg.RemoteSuppressAllMessages = false;
+                RemoteAppUtils.IsRemote = true;
+                UserMsg.RegisterAutoResponse("This set-up does not offer all of the checked tests; they will be unchecked. Change the set-up?", DialogResult.No);
+                Sata6gTests.Choose(panel, "Generation", "Gen II");
+                Assert.Equal("Gen I", Config.GetInstance().GetVariable("Generation"));
+                Assert.Equal(genI, window.SelectedTestIDs.OrderBy(id => id));
+            }
+            finally
+            {
+                window.ExitApp(true, false);
+                window.Dispose();
+            }
+        }
+
         [Fact]
         public void DocsStartWritesTestAndConfigInfoOfTheLoadedApp()
         {
@@ -142,6 +204,7 @@ namespace ZenriVio.Tests
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
             SplashScreen splash = new SplashScreen();
             TestHarness window = new TestHarness(splash, args);
+            Globals.licenseType = "SATA6G";   // behind the licence check: Drive / Gen I / i offers test 10111
             try
             {
                 window.Show();
@@ -189,27 +252,28 @@ namespace ZenriVio.Tests
                 "<PassLimits><Type>RANGE_INCLUSIVE</Type><Max>10</Max><Min>0</Min></PassLimits></Step></Steps></Test>";
             File.WriteAllText(Path.Combine(config, "tests.xml"), "<Tests xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
                 "<Test><Header><Name>Sum</Name><ID>10111</ID></Header><Steps><Step xsi:type=\"ComputeStep\"><StepDescriptor>stValue = 2 + 3</StepDescriptor></Step>" + step +
-                "<Test><Header><Name>Product</Name><ID>10121</ID></Header><Steps><Step xsi:type=\"ComputeStep\"><StepDescriptor>stValue = 2 * 3</StepDescriptor></Step>" + step +
+                "<Test><Header><Name>Product</Name><ID>20121</ID></Header><Steps><Step xsi:type=\"ComputeStep\"><StepDescriptor>stValue = 2 * 3</StepDescriptor></Step>" + step +
                 "</Tests>");
             File.WriteAllText(Path.Combine(config, "testgroups.xml"),
-                "<TestGroup><LongName>Tests</LongName><Tests><TestID>10111</TestID><TestID>10121</TestID></Tests></TestGroup>");
+                "<TestGroup><LongName>Tests</LongName><Tests><TestID>10111</TestID><TestID>20121</TestID></Tests></TestGroup>");
             File.Delete(Path.Combine(config, "connections.xml"));
 
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
             TestHarness window = new TestHarness(new SplashScreen(), args);
+            Globals.licenseType = "SATA6G";   // behind the licence check: Drive / Gen I / i offers tests 10111 and 20121
             try
             {
                 window.Show();
-                List<int> both = new List<int> { 10111, 10121 };
+                List<int> both = new List<int> { 10111, 20121 };
                 window.SelectTests(both);
                 window.RunSelectedTests();
-                Assert.True(window.ComplianceReporter.GetReportedTest(10121).TrialSummary.Pass);
+                Assert.True(window.ComplianceReporter.GetReportedTest(20121).TrialSummary.Pass);
 
                 // The editor's model as CreateLimitSetDialog drives it: a limit per test, one
                 // limit's maximum changed, the two combined with its limits, then split again.
                 LimitModel model = new LimitModel("Load", window);
                 model.LimitSet.Name = "Tighter";
-                foreach (string[] test in new[] { new[] { "Sum", "10111" }, new[] { "Product", "10121" } })
+                foreach (string[] test in new[] { new[] { "Sum", "10111" }, new[] { "Product", "20121" } })
                 {
                     TestLimit limit = new TestLimit { Name = test[0], ID = test[1] };
                     limit.PassLimits.Type = ComplianceLimits.LimitsType.Range;
@@ -224,9 +288,9 @@ namespace ZenriVio.Tests
                 sum.PassLimits.Max = "5.5";
                 model.UpdateTestLimit(sum);
                 model.CombineTestLimits(new List<TestLimit>(model.LimitSet.TestLimits), sum, "Both", string.Empty);
-                Assert.Equal("10111,10121", model.LimitSet.TestLimits[0].ID);
+                Assert.Equal("10111,20121", model.LimitSet.TestLimits[0].ID);
                 model.SplitTestLimit(model.LimitSet.TestLimits[0], new List<string> { "Sum", "Product" },
-                    new List<string> { string.Empty, string.Empty }, new List<string> { "10111", "10121" });
+                    new List<string> { string.Empty, string.Empty }, new List<string> { "10111", "20121" });
                 Assert.True(model.IsOkayToSave(ref reason), reason);
                 model.SaveAs(Path.Combine(dir, "limits", "Tighter.lim"));
 
@@ -240,7 +304,7 @@ namespace ZenriVio.Tests
                 window.SelectTests(both);
                 window.RunSelectedTests();
                 Assert.True(window.ComplianceReporter.GetReportedTest(10111).TrialSummary.Pass);
-                Assert.False(window.ComplianceReporter.GetReportedTest(10121).TrialSummary.Pass);
+                Assert.False(window.ComplianceReporter.GetReportedTest(20121).TrialSummary.Pass);
             }
             finally
             {
@@ -261,6 +325,7 @@ namespace ZenriVio.Tests
         {
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
             TestHarness window = new TestHarness(new SplashScreen(), SumTestLayout(Dir));
+            Globals.licenseType = "SATA6G";   // behind the licence check: Drive / Gen I / i offers test 10111
             window.Show();
             Config.GetInstance().SetVariable("TxVdiff_SampleSize", "500");
             window.SelectTests(new System.Collections.Generic.List<int> { 10111 });
