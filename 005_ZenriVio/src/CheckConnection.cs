@@ -80,7 +80,7 @@ namespace ZenriVio
 				mConnection.SetConfigVariables();
 				string ForObject = mEvaluator.SubstituteVars(mConnection.HtmlInstructions);
 				labelTop.Text = "A change in the physical connection or setup is required.  Please follow the instructions below to setup for (" + mConnection.LongUserName + "):";
-				mWebReport.SetReport(Utils.GetFile(s.ApplicationDataDir, ForObject));
+				mWebReport.SetReport(Utils.GetFile(s.ConnectivityHelpDir, ForObject));
 				chkCompletedInstructions.Text = "I have completed these instructions";
 				// The label grows to fit the connection name, and the top panel follows its
 				// height.

@@ -398,9 +398,12 @@ namespace TestStepLib
             return ApplicationDataDir;
         }
 
+        /// <summary>
+        /// The connection instructions (connections.xml's HtmlInstructions); a relative folder lies under GetTestConfigDir().
+        /// </summary>
         public string ConnectivityHelpDir
         {
-            get { return GetSetting("ConnectivityHelpDir"); }
+            get { return Path.Combine(GetTestConfigDir(), GetSetting("ConnectivityHelpDir")); }
             set { SetSetting("ConnectivityHelpDir", value); }
         }
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Text;
 using AgtAppUtilClass.Simulation;
 
@@ -20,6 +21,7 @@ namespace AgtAppUtilClass
         public delegate void ErrorCallback(int err, string msg);
 
         /// <summary>An I/O failure; ActionHistory lists the session's last actions.</summary>
+        [Serializable]
         public class SiclIOException : Exception
         {
             private readonly string mActionHistory = "";
@@ -35,10 +37,22 @@ namespace AgtAppUtilClass
                 mActionHistory = actionHistory;
             }
 
+            protected SiclIOException(SerializationInfo info, StreamingContext context) : base(info, context)
+            {
+                mActionHistory = info.GetString("ActionHistory");
+            }
+
+            public override void GetObjectData(SerializationInfo info, StreamingContext context)
+            {
+                base.GetObjectData(info, context);
+                info.AddValue("ActionHistory", mActionHistory);
+            }
+
             public string ActionHistory { get { return mActionHistory; } }
         }
 
         /// <summary>A read that got no reply within the timeout.</summary>
+        [Serializable]
         public class SiclIOTimeoutException : SiclIOException
         {
             public SiclIOTimeoutException(string message)
@@ -48,6 +62,10 @@ namespace AgtAppUtilClass
 
             public SiclIOTimeoutException(string message, string actionHistory)
                 : base(message, actionHistory)
+            {
+            }
+
+            protected SiclIOTimeoutException(SerializationInfo info, StreamingContext context) : base(info, context)
             {
             }
         }

@@ -7,9 +7,10 @@ using System.Text.RegularExpressions;
 namespace AgtAppUtilClass.Simulation
 {
     /// <summary>
-    /// The simulated instruments by address. A LAN, HiSLIP, USB or local-host address reaches a
-    /// simulated scope, a GPIB address a simulated pulse generator; one instrument per address,
-    /// keeping its state between sessions. Other addresses reach nothing.
+    /// The simulated instruments by address. A USB or local-host address, or a LAN or HiSLIP
+    /// address of this machine (127.x.x.x, localhost or its host name), reaches a simulated scope,
+    /// a GPIB address a simulated pulse generator; one instrument per address, keeping its state
+    /// between sessions. Other addresses, another host's among them, reach nothing.
     /// </summary>
     public static class SimulatedBench
     {
@@ -18,7 +19,11 @@ namespace AgtAppUtilClass.Simulation
 
         private static readonly Dictionary<string, SimulatedInstrument> sInstruments = new Dictionary<string, SimulatedInstrument>();
         private static readonly Regex reGpib = new Regex(@"^(gpib|hpib)(\d*)\s*,\s*(\d+)$", RegexOptions.IgnoreCase);
-        private static readonly Regex reScope = new Regex(@"^(lan|tcpip|hislip|usb|localhost|inst|127\.)", RegexOptions.IgnoreCase);
+        /// <summary>The address of the scope that VISA discovery lists on this machine.</summary>
+        public const string LOCAL_SCOPE_ADDRESS = "lan[127.0.0.1]:inst0";
+
+        private static readonly Regex reScope = new Regex(@"^(usb|localhost|inst|127\.)|^(lan|tcpip|hislip)\w*\[(localhost|127\.[\d.]+|"
+            + Regex.Escape(System.Net.Dns.GetHostName()) + @")\]", RegexOptions.IgnoreCase);
 
         static SimulatedBench()
         {

@@ -106,6 +106,46 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void ConnectTabListsTheConnectionsOfTheCheckedTestsAndTheFirstOnesInstructions()
+        {
+            InOwnDomain(TestDirs.Fresh("Harness-Connect"), "ConnectTab");
+        }
+
+        static void ConnectTab()
+        {
+            string dir = Dir;
+            string[] args = AppLayout(dir);
+            // Two tests that start in different connections of the plug-in's connections.xml.
+            string data = Path.Combine(dir, "distrib_CSIDL_COMMON_APPDATA");
+            File.WriteAllText(Path.Combine(data, "app", "tests.xml"),
+                "<Tests><Test><Header><Name>Tx</Name><ID>10111</ID><StartingConfigTag>DUT_Tx_Connection</StartingConfigTag></Header><Steps /></Test>" +
+                "<Test><Header><Name>OOB</Name><ID>20111</ID><StartingConfigTag>DUT_FERT_Connection</StartingConfigTag></Header><Steps /></Test></Tests>");
+            File.WriteAllText(Path.Combine(data, "app", "testgroups.xml"),
+                "<TestGroup><LongName>Tests</LongName><Tests><TestID>10111</TestID><TestID>20111</TestID></Tests></TestGroup>");
+            string help = Directory.CreateDirectory(Path.Combine(data, "help")).FullName;
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "help", "DUT_Tx_Connection.html"), Path.Combine(help, "DUT_Tx_Connection.html"));
+
+            UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
+            TestHarness window = new TestHarness(new SplashScreen(), args);
+            Globals.licenseType = "SATA6G";   // behind the licence check: Drive / Gen I / i offers tests 10111 and 20111
+            Func<object, string, object> field = (o, name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+            try
+            {
+                window.Show();
+                window.SelectTests(new System.Collections.Generic.List<int> { 10111, 20111 });
+
+                Assert.Equal("2 Different physical configurations are required", ((System.Windows.Forms.Label)field(window, "lblNumPhysicalConnections")).Text);
+                Assert.Equal("Instructions For: DUT transmitter to the oscilloscope", ((System.Windows.Forms.Label)field(window, "lblFirstConnection")).Text);
+                Assert.Equal(Path.Combine(help, "DUT_Tx_Connection.html"), field(field(window, "mWebConnectHTML"), "mReportFile"));
+            }
+            finally
+            {
+                window.ExitApp(true, false);
+                window.Dispose();
+            }
+        }
+
+        [Fact]
         public void ProjectSavedAndReopenedKeepsItsResults()
         {
             InOwnDomain(TestDirs.Fresh("Harness-Project"), "SaveAndReopen");

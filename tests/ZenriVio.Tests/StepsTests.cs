@@ -112,6 +112,19 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void FileConnectOffersTheSimulatedScopeAndAnotherHostReachesNothing()
+        {
+            SiclDevices.ReadFromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "app", "devices.xml"));
+
+            // The list File > Connect to Scope's chooser offers (IOManager.ChooseExternalDevice).
+            System.Collections.Generic.List<AgtAppUtilClass.Visa.ExternalDeviceInfo> devices = IOManager.FindExternalDevices();
+            Assert.Contains(devices, d => d.SiclAddress == "lan[127.0.0.1]:inst0" && d.Identity.Contains(",DSO"));
+            Assert.Contains(devices, d => d.SiclAddress == "gpib0,10");
+
+            Assert.Throws<AgtAppUtilClass.Sicl.SiclIOException>(() => IOManager.I.GetConnection("somedevice", "lan[10.99.0.1]:inst0"));
+        }
+
+        [Fact]
         public void TheAddressTheScopeWasConnectedAtComesBackFromTheUserPrefs()
         {
             IOManager.I.GetConnection("scope", "lan[127.0.0.2]:inst0");
