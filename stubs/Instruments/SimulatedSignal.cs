@@ -67,17 +67,18 @@ namespace AgtAppUtilClass.Simulation
         };
 
         /// <summary>
-        /// Reads a description: one "Name = value" a line for the public fields above; blank lines
-        /// and lines starting with '#' are skipped.
+        /// Reads a description: one "Name = value" a line for the public fields above; text from '#'
+        /// to the end of a line is a comment, and blank lines are skipped.
         /// </summary>
         public static SimulatedSignal Load(string file)
         {
             SimulatedSignal s = new SimulatedSignal();
             foreach (string raw in File.ReadAllLines(file))
             {
-                string line = raw.Trim();
+                int hash = raw.IndexOf('#');
+                string line = (hash < 0 ? raw : raw.Substring(0, hash)).Trim();
                 int eq = line.IndexOf('=');
-                if (line.Length == 0 || line.StartsWith("#") || eq < 0) continue;
+                if (eq < 0) continue;
                 FieldInfo f = typeof(SimulatedSignal).GetField(line.Substring(0, eq).Trim(), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                 if (f == null || f.FieldType == typeof(SimulatedPulseGenerator)) throw new FormatException(file + ": unknown signal property in '" + line + "'");
                 f.SetValue(s, Convert.ChangeType(line.Substring(eq + 1).Trim(), f.FieldType, CultureInfo.InvariantCulture));
