@@ -190,7 +190,10 @@ namespace Agilent.SA.Graph.DrawEngine
 			return 1;
 		}
 
-		/// <summary>Line from the current position to (x, y), the end point excluded as in GDI.</summary>
+		/// <summary>
+		/// Line from the current position to (x, y), the end point excluded as in GDI; a one-pixel
+		/// step sets its start pixel (libgdiplus draws nothing for a zero-length line).
+		/// </summary>
 		internal static int LineTo(int hdc, int x, int y)
 		{
 			GdiDC dc = DC(hdc);
@@ -201,7 +204,10 @@ namespace Agilent.SA.Graph.DrawEngine
 				else if (pen.Width <= 1 && (dc.curX == x || dc.curY == y))
 				{
 					int dx = Math.Sign(x - dc.curX), dy = Math.Sign(y - dc.curY);
-					dc.g.DrawLine(pen, dc.curX, dc.curY, x - dx, y - dy);
+					if (x - dx == dc.curX && y - dy == dc.curY)
+						using (SolidBrush brush = new SolidBrush(pen.Color)) dc.g.FillRectangle(brush, dc.curX, dc.curY, 1, 1);
+					else
+						dc.g.DrawLine(pen, dc.curX, dc.curY, x - dx, y - dy);
 				}
 				else
 					dc.g.DrawLine(pen, dc.curX, dc.curY, x, y);
