@@ -112,6 +112,7 @@ namespace AgtAppUtilClass.Simulation
         protected override byte[] Execute(string header, bool query, string args)
         {
             mRefreshSignal();
+            mAcquireWhileRunning();
             switch (header)
             {
                 case "RUN":

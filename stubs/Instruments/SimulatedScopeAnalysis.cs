@@ -13,6 +13,8 @@ namespace AgtAppUtilClass.Simulation
         /// <summary>The scope's "no result" value.</summary>
         public const string NO_RESULT = "9.99999E+37";
         private const int MAX_SCREEN_SAMPLES = 2000000;
+        /// <summary>Acquisitions a second of a running scope.</summary>
+        public const double ACQUISITIONS_PER_SECOND = 10;
 
         /// <summary>A measurement on the statistics list and its accumulated results.</summary>
         private class Measurement
@@ -40,6 +42,7 @@ namespace AgtAppUtilClass.Simulation
         private readonly Dictionary<string, double[]> mCache = new Dictionary<string, double[]>();
         private int mDefinitions, mMaskWaveforms;
         private double mTriggerTime;
+        private DateTime mLastAcquisition = DateTime.UtcNow;
 
         private static readonly Dictionary<string, string> sLabels = new Dictionary<string, string>
         {
@@ -261,7 +264,7 @@ namespace AgtAppUtilClass.Simulation
         }
 
         /// <summary>A measurement of the current screen; NaN when it has no result.</summary>
-        private double mMeasure(string kind, string source, string source2)
+        private double mMeasure(string kind, string source, string source2, List<double> each = null)
         {
             double[] y = mScreenSamples(source);
             double left, dt;
@@ -310,7 +313,11 @@ namespace AgtAppUtilClass.Simulation
                     {
                         foreach (double b in kind == "RIS" ? highs : lows)
                         {
-                            if (b > a && b - a < 0.5 / mSignal.BitRate) { sum += b - a; count++; break; }
+                            if (!(b > a && b - a < 0.5 / mSignal.BitRate)) continue;
+                            sum += b - a;
+                            count++;
+                            if (each != null) each.Add(b - a);
+                            break;
                         }
                     }
                     return count == 0 ? double.NaN : sum / count;
@@ -354,6 +361,18 @@ namespace AgtAppUtilClass.Simulation
 
         #region Acquisition
 
+        /// <summary>
+        /// A running scope acquires ACQUISITIONS_PER_SECOND times a second: a command first takes in
+        /// the acquisitions due since the last one (at most a second's worth; time spent computing
+        /// them does not count).
+        /// </summary>
+        private void mAcquireWhileRunning()
+        {
+            if (!mRunning) return;
+            double due = Math.Min(1, (DateTime.UtcNow - mLastAcquisition).TotalSeconds) * ACQUISITIONS_PER_SECOND;
+            for (int i = 0; i < (int)due; i++) mAcquire();
+        }
+
         /// <summary>One acquisition: the statistics, histogram and mask test take in the new screen.</summary>
         private void mAcquire()
         {
@@ -365,9 +384,10 @@ namespace AgtAppUtilClass.Simulation
             foreach (Measurement m in mMeasurements) m.Add(mMeasure(m.Kind, m.Source, m.Source2));
             if (mStoreValue("MTES:STAR", null) != null) mMaskWaveforms++;
             mTakeInHistogram();
+            mLastAcquisition = DateTime.UtcNow;
         }
 
-        /// <summary>The histogram takes in the current screen (waveform mode) or the newest measurement's result.</summary>
+        /// <summary>The histogram takes in the current screen (waveform mode) or the newest measurement's results.</summary>
         private void mTakeInHistogram()
         {
             string mode = mStoreValue("HIST:MODE", "OFF");
@@ -398,7 +418,12 @@ namespace AgtAppUtilClass.Simulation
             }
             else if (mode.StartsWith("MEAS") && mMeasurements.Count > 0 && !double.IsNaN(mMeasurements[0].Current))
             {
-                mHistogram.Add(mMeasurements[0].Current);
+                // Each edge that the newest measurement measures in the acquisition is a hit (rise and fall times).
+                Measurement m = mMeasurements[0];
+                List<double> each = new List<double>();
+                mMeasure(m.Kind, m.Source, m.Source2, each);
+                if (each.Count == 0) each.Add(m.Current);
+                mHistogram.AddRange(each);
             }
         }
 
