@@ -22,6 +22,8 @@ namespace AgtAppUtilClass.Simulation
             public string Kind, Source, Source2, Label;
             public double Current = double.NaN, Min, Max, Sum, SumSquares;
             public int Count;
+            /// <summary>The newest acquisition's value at each edge (rise and fall times).</summary>
+            public readonly List<double> Each = new List<double>();
 
             public void Add(double v)
             {
@@ -381,7 +383,11 @@ namespace AgtAppUtilClass.Simulation
             mTriggerTime = mFindTrigger();
             mTriggered = !double.IsNaN(mTriggerTime);
             if (!mTriggered) mTriggerTime = 0;
-            foreach (Measurement m in mMeasurements) m.Add(mMeasure(m.Kind, m.Source, m.Source2));
+            foreach (Measurement m in mMeasurements)
+            {
+                m.Each.Clear();
+                m.Add(mMeasure(m.Kind, m.Source, m.Source2, m.Each));
+            }
             if (mStoreValue("MTES:STAR", null) != null) mMaskWaveforms++;
             mTakeInHistogram();
             mLastAcquisition = DateTime.UtcNow;
@@ -420,10 +426,8 @@ namespace AgtAppUtilClass.Simulation
             {
                 // Each edge that the newest measurement measures in the acquisition is a hit (rise and fall times).
                 Measurement m = mMeasurements[0];
-                List<double> each = new List<double>();
-                mMeasure(m.Kind, m.Source, m.Source2, each);
-                if (each.Count == 0) each.Add(m.Current);
-                mHistogram.AddRange(each);
+                if (m.Each.Count == 0) mHistogram.Add(m.Current);
+                else mHistogram.AddRange(m.Each);
             }
         }
 
