@@ -323,6 +323,7 @@ namespace ZenriVio
 					if (mWebConnectHTML != null && !string.IsNullOrEmpty(mFirstConnection.HtmlInstructions))
 					{
 						mWebConnectHTML.SetReport(Path.Combine(Settings.GetInstance().ConnectivityHelpDir, mFirstConnection.HtmlInstructions));
+						mWebConnectHTML.NavigateToReport();
 					}
 				}
 				else

@@ -278,8 +278,9 @@ namespace TestStepLib
         }
 
         /// <summary>
-        /// Deletes every result and its files; with updateReport the emptied report is written. With
-        /// no result, as at start, the project's report (a crashed session's, to restore) is left.
+        /// Deletes every result and its files; with updateReport the emptied report and core results
+        /// are written. With no result, as at start, the project's report and core results (a crashed
+        /// session's, to restore) are left on disk; DoLoadReport reads both again.
         /// </summary>
         public void ClearResults(bool updateReport)
         {
@@ -287,7 +288,7 @@ namespace TestStepLib
             mClearReportedTests();
             AteFileManager.Instance.DeleteAllFiles();
             if (mCoreResultsManager != null)
-                mCoreResultsManager.Clear();
+                mCoreResultsManager.Clear(updateReport && tests.Count > 0);
             foreach (ReportedTest rt in tests)
             {
                 Test test = rt.GetTest();
@@ -342,6 +343,8 @@ namespace TestStepLib
         public void DoLoadReport(string applicationName, string reportFile, bool bringUpToDate)
         {
             mClearReportedTests();
+            if (mCoreResultsManager != null)
+                mCoreResultsManager.PersistenceDirectory = Path.GetDirectoryName(reportFile);
             if (!File.Exists(reportFile))
                 return;
             if (bringUpToDate)

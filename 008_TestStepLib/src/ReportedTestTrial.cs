@@ -141,10 +141,11 @@ namespace TestStepLib
             }
         }
 
+        /// <summary>The summary has a margin: its row is a compliance row, as the trial table decides.</summary>
         [XmlIgnore]
         public bool SummaryIsNumeric
         {
-            get { ReportedTestTrialItem i = mSummaryItem; return i != null && i.ActualValue != null && i.IsNumeric(); }
+            get { return SummaryDoubleMargin != double.MaxValue; }
         }
 
         /// <summary>The trial passes when every compliance row passed.</summary>

@@ -44,6 +44,10 @@ namespace AgtAppUtilClass
             }
         }
 
-        public ExternalDeviceInfo SelectedDevice { get { return mList.SelectedItem as ExternalDeviceInfo; } }
+        /// <summary>The device picked with OK; a dialog closed otherwise picks one with an empty address.</summary>
+        public ExternalDeviceInfo SelectedDevice
+        {
+            get { return DialogResult == DialogResult.OK ? mList.SelectedItem as ExternalDeviceInfo : new ExternalDeviceInfo(string.Empty, string.Empty); }
+        }
     }
 }

@@ -60,10 +60,10 @@ namespace AgtAppUtilClass
             return useEngineering ? FormatSci(value) : value.ToString("G4");
         }
 
-        /// <summary>A margin for the report, 4 significant digits.</summary>
+        /// <summary>A margin for the report: a plain number of 4 significant digits, e.g. "0.2667".</summary>
         public static string FormatMargin(double margin)
         {
-            return FormatSci(margin);
+            return margin.ToString("G4");
         }
 
         /// <summary>The XML name of an enum value (its XmlEnum name, else its own name).</summary>

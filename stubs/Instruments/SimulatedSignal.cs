@@ -157,8 +157,9 @@ namespace AgtAppUtilClass.Simulation
             long bit = (long)Math.Floor(position);
             double inBit = position - bit;
             double current = mBit(bit), previous = mBit(bit - 1), next = mBit(bit + 1);
-            // Each edge sits on a bit boundary, moved by its jitter; 1.1 scales tanh so 20-80 % takes EdgeTime.
-            double k = 1.1 / (EdgeTime * BitRate);
+            // Each edge sits on a bit boundary, moved by its jitter; 20-80 % of a tanh edge spans
+            // 2 atanh(0.6) = ln 4, so k makes it take EdgeTime.
+            double k = Math.Log(4) / (EdgeTime * BitRate);
             double level = current;
             if (previous != current) level += (previous - current) * 0.5 * (1 - Math.Tanh(k * (inBit - EdgeOffset(bit, current > 0))));
             if (next != current) level += (next - current) * 0.5 * (1 + Math.Tanh(k * (inBit - 1 - EdgeOffset(bit + 1, next > 0))));

@@ -213,7 +213,7 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
-        public void ProjectSavedAndReopenedKeepsItsResults()
+        public void ProjectSavedAndReopenedKeepsItsResultsAndOffersItsTrialsForDeletion()
         {
             InOwnDomain(TestDirs.Fresh("Harness-Project"), "SaveAndReopen");
         }
@@ -251,6 +251,8 @@ namespace ZenriVio.Tests
                 window.SelectTests(new System.Collections.Generic.List<int> { 10111 });
                 window.RunSelectedTests();
                 Assert.Equal("5.000", window.ComplianceReporter.GetReportedTest(10111).TrialSummary.SummaryActualValue);
+                RemoteTestUtils.ExistingResultsAction = ExistingResultsAction.KeepBoth;
+                window.RunSelectedTests();
 
                 string projects = Path.Combine(dir, "projects");
                 Settings.GetInstance().UserProjectBaseDir = projects;
@@ -268,6 +270,39 @@ namespace ZenriVio.Tests
                 Assert.Equal("5.000", result.TrialSummary.SummaryActualValue);
                 Assert.True(result.TrialSummary.Pass);
                 Assert.Equal(new[] { 10111 }, window.SelectedTestIDs);
+
+                // Delete One Trial offers the opened project's two trials; trial 2 is picked and
+                // confirmed. Any other prompt is closed, which deletes nothing.
+                RemoteAppUtils.IsRemote = true;
+                UserMsg.RegisterAutoResponse("Delete the following results:\n\nSum, Trial 2\n\nConfirm?", DialogResult.OK);
+                int offered = -1;
+                Timer pick = new Timer { Interval = 200 };
+                pick.Tick += delegate
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != window && f.Visible).ToList())
+                    {
+                        ListView trials = form is DeleteTrialDialog ? (ListView)Field(form, "lstTrials") : null;
+                        if (trials == null)
+                        {
+                            form.Close();
+                            continue;
+                        }
+                        offered = trials.Items.Count;
+                        if (offered == 2)
+                        {
+                            trials.Items[1].Checked = true;
+                            Call(form, "btnOK_Click", form, EventArgs.Empty);
+                        }
+                        else
+                            form.Close();
+                    }
+                };
+                pick.Start();
+                ((ListView)Field(window, "lstResults")).Items[0].Selected = true;
+                Call(window, "mDeleteAnyTrial", window, EventArgs.Empty);
+                pick.Stop();
+                Assert.Equal(2, offered);
+                Assert.Equal(1L, window.ComplianceReporter.GetReportedTest(10111).ReportedTestTrials.NumTrials);
             }
             finally
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using TestStepLib;
 using TestStepLib.Steps;
 using Xunit;
@@ -122,6 +123,25 @@ namespace ZenriVio.Tests
             Assert.Contains(devices, d => d.SiclAddress == "gpib0,10");
 
             Assert.Throws<AgtAppUtilClass.Sicl.SiclIOException>(() => IOManager.I.GetConnection("somedevice", "lan[10.99.0.1]:inst0"));
+        }
+
+        [Fact]
+        public void AChooserClosedWithoutOkConnectsNothing()
+        {
+            SiclDevices.ReadFromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "app", "devices.xml"));
+            // Closed as a remote client's ConnectAppToInstrument closes it, or by its close box.
+            System.Windows.Forms.Timer close = new System.Windows.Forms.Timer { Interval = 200 };
+            bool shown = false;
+            close.Tick += delegate
+            {
+                shown |= System.Windows.Forms.Application.OpenForms.OfType<AgtAppUtilClass.ChooseDeviceDialog>().Any();
+                IOManager.I.CloseChooseExternalDeviceDialog();
+            };
+            close.Start();
+            string address = IOManager.I.ChooseExternalDevice();
+            close.Stop();
+            Assert.True(shown);
+            Assert.Equal(string.Empty, address);
         }
 
         [Fact]

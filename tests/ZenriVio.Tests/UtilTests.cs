@@ -159,6 +159,8 @@ namespace ZenriVio.Tests
             Assert.Equal("150p", Utils.FormatSci(1.5e-10, -12));
             Assert.Equal("1.23m", Utils.FormatSci(0.0012345, "1E-5"));
             Assert.Equal("12.345e+3", Utils.FormatSci(false, 12345, 3));
+            // A margin (%) is a plain number.
+            Assert.Equal("0.2667", Utils.FormatMargin(0.26667));
             Assert.Equal(-3, Utils.GetPrecisionDigits(Utils.GetStandardPrecisionText(-3)));
         }
 

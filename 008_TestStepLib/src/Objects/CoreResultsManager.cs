@@ -132,10 +132,12 @@ namespace TestStepLib.Objects
             mSave();
         }
 
-        internal void Clear()
+        /// <summary>Forgets every result; with save, coreresults.dat is emptied too.</summary>
+        internal void Clear(bool save)
         {
             mResults.Clear();
-            mSave();
+            if (save)
+                mSave();
         }
 
         private string mFile

@@ -129,8 +129,11 @@ namespace TestStepLib.Objects
             PersistSetting();
         }
 
+        /// <summary>The report header row of the value; none when ReportFieldName was set to null.</summary>
         public ReportHeader.ReportHeaderItem GetHeaderItem()
         {
+            if (mReportFieldName == null)
+                return null;
             return new ReportHeader.ReportHeaderItem(ReportFieldName, Text);
         }
     }

@@ -63,13 +63,6 @@ namespace AgtAppUtilClass.Utilities
             }
             return options;
         }
-
-        /// <summary>A folder of the user's home for profiles that run on a PC.</summary>
-        protected static string HomeDir(string appDir, string kind)
-        {
-            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            return Path.Combine(Path.Combine(Path.Combine(home, "ZenriVio"), Path.GetFileName(appDir.TrimEnd(Path.DirectorySeparatorChar))), kind);
-        }
     }
 
     /// <summary>An Infiniium oscilloscope: the program runs on the scope.</summary>
@@ -89,8 +82,6 @@ namespace AgtAppUtilClass.Utilities
         public override bool SupportsLocalHost { get { return false; } }
         public override bool CheckConnectionTriggers { get { return false; } }
         public override bool HasColorGrade { get { return false; } }
-        public override string GetApplicationDataDir(string appDir) { return HomeDir(appDir, "AppData"); }
-        public override string GetCommonDocumentsDir(string appDir) { return HomeDir(appDir, "Documents"); }
     }
 
     /// <summary>A DCA sampling scope, driven from a PC.</summary>
@@ -104,8 +95,6 @@ namespace AgtAppUtilClass.Utilities
         public override bool SupportsLocalHost { get { return false; } }
         public override bool CheckConnectionTriggers { get { return false; } }
         public override bool CanInvertScreenShots { get { return false; } }
-        public override string GetApplicationDataDir(string appDir) { return HomeDir(appDir, "AppData"); }
-        public override string GetCommonDocumentsDir(string appDir) { return HomeDir(appDir, "Documents"); }
     }
 
     /// <summary>A PC with no instrument: no SCPI, no scope checks.</summary>
@@ -123,7 +112,5 @@ namespace AgtAppUtilClass.Utilities
         public override bool CanInvertScreenShots { get { return false; } }
         public override bool HasColorGrade { get { return false; } }
         public override bool RemoteInterfaceRequiresLicense { get { return false; } }
-        public override string GetApplicationDataDir(string appDir) { return HomeDir(appDir, "AppData"); }
-        public override string GetCommonDocumentsDir(string appDir) { return HomeDir(appDir, "Documents"); }
     }
 }
