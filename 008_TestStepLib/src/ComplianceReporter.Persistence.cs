@@ -285,10 +285,11 @@ namespace TestStepLib
         public void ClearResults(bool updateReport)
         {
             List<ReportedTest> tests = mAllReportedTests().ToList();
+            bool writeFiles = updateReport && tests.Count > 0;
             mClearReportedTests();
             AteFileManager.Instance.DeleteAllFiles();
             if (mCoreResultsManager != null)
-                mCoreResultsManager.Clear(updateReport && tests.Count > 0);
+                mCoreResultsManager.Clear(writeFiles);
             foreach (ReportedTest rt in tests)
             {
                 Test test = rt.GetTest();
@@ -300,7 +301,7 @@ namespace TestStepLib
                 if (ResultDeleted != null)
                     ResultDeleted(this, new ResultEventArgs(test, rt));
             }
-            if (updateReport && tests.Count > 0)
+            if (writeFiles)
                 SaveReport();
         }
         #endregion

@@ -282,13 +282,9 @@ namespace ZenriVio.Tests
                     foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != window && f.Visible).ToList())
                     {
                         ListView trials = form is DeleteTrialDialog ? (ListView)Field(form, "lstTrials") : null;
-                        if (trials == null)
-                        {
-                            form.Close();
-                            continue;
-                        }
-                        offered = trials.Items.Count;
-                        if (offered == 2)
+                        if (trials != null)
+                            offered = trials.Items.Count;
+                        if (trials != null && offered == 2)
                         {
                             trials.Items[1].Checked = true;
                             Call(form, "btnOK_Click", form, EventArgs.Empty);
