@@ -345,7 +345,7 @@ public class InternalSettingsMgr : IInternalSettings
 	}
 
 	/// <summary>
-	/// Only int and bool are converted. Parse failures (format, overflow, null) become a BAD_TYPE
+	/// int and bool are parsed; other types use Convert.ChangeType. Conversion failures become a BAD_TYPE
 	/// message in errorMessage instead of an exception.
 	/// </summary>
 	private bool mSetProperty(PropertyInfo propertyInfo, Object propertyOwner, string propertyValue, ref string errorMessage)
@@ -354,7 +354,7 @@ public class InternalSettingsMgr : IInternalSettings
 		Object convertedValue = new Object();
 		Type desiredType = propertyInfo.PropertyType;
 
-		// Assumes all properties are ints and boolean.
+		// ints and booleans are parsed directly; other types are converted from the string.
 		if (desiredType == typeof(int))
 		{
 			try
@@ -371,6 +371,17 @@ public class InternalSettingsMgr : IInternalSettings
 			try
 			{
 				convertedValue = bool.Parse(propertyValue);
+			}
+			catch (Exception)
+			{
+				success = false;
+			}
+		}
+		else
+		{
+			try
+			{
+				convertedValue = Convert.ChangeType(propertyValue, desiredType);
 			}
 			catch (Exception)
 			{

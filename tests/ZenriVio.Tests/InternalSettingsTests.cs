@@ -26,5 +26,19 @@ namespace ZenriVio.Tests
             Assert.Single(mgr.ActiveSettings);
             Assert.Equal("TraceTestStepFlow", mgr.ActiveSettings[0].Name);
         }
+
+        public static string Station { get; set; }
+
+        [Fact]
+        public void AnAppSettingOfAPluginsOwnTypeIsConvertedFromItsText()
+        {
+            string dir = TestDirs.Fresh("config-txt-app");
+            File.WriteAllLines(Path.Combine(dir, "config.txt"), new[] { "Station bench2" });
+            InternalSettingsMgr mgr = new InternalSettingsMgr();
+            mgr.AddProperty("Station", typeof(InternalSettingsTests), "Station");
+            mgr.ProcessAppSettings(dir);
+
+            Assert.Equal("bench2", Station);
+        }
     }
 }
