@@ -105,9 +105,10 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             catch (Exception ex)
             {
-                // A query failure is only logged; pass stays at its current value, so probes not
-                // yet checked are not reported.
+                // A query failure is logged and fails the step, since probes not
+                // yet checked cannot be confirmed.
                 AppDebug.DoException(ex, "Error Performing CheckProbeType.");
+                pass = false;
             }
             finally
             {
