@@ -221,8 +221,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
 			InitializeDisplay();
 
 			// Steps along the capture one trigger pulse at a time until the timebase position
-			// reaches 2 ms.
-			while (screenOffset < .002)
+			// reaches 2 ms or the fixed array capacity is used up.
+			while (screenOffset < .002 && totalTriggerEdgeCounter < triggerPulse.Length)
 			{
 				oobSignalCounterOnScreen = 0;			
 
