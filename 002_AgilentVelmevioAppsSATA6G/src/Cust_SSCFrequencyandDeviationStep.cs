@@ -48,13 +48,13 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 			ParseUserConfigVars();
 			SSCDisplaySetup();
 
-			// The mode is compared in lowercase. A value in any other case runs neither branch and
+			// The mode is compared ignoring case. Any other value runs neither branch and
 			// goes straight to result calculation.
-			if(SSCAutoManual == "auto")
+			if(string.Equals(SSCAutoManual, "auto", StringComparison.OrdinalIgnoreCase))
 			{
 				RepeatAutoSSCAcquisitions();
 			}
-			else if(SSCAutoManual == "manual")
+			else if(string.Equals(SSCAutoManual, "manual", StringComparison.OrdinalIgnoreCase))
 			{
 				ManualSSCMeasurement();
 			}
@@ -486,12 +486,14 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 					{
 						z = 1;
 						vminVmaxPass = true;
+						break;
 					}
 				}
 				else
 				{
 					z = 1;
 					vminVmaxPass = true;
+					break;
 				}
 
 				if (z > 2)
