@@ -110,11 +110,11 @@ namespace Agilent.Velmevio.Apps.SATA6G
       // The top window spans vertical +2 to 0 and the bottom window 0 to -2, so each histogram
       // sees only one rail; histogramLeft and histogramRight are still 0.0 here from
       // InitializeVars.
-      Cust_Statics.HistogramSetup("WAVEFORMS", "VERTICAL", 3, cfgVar.GetVariable("DutTxPos"), 2, 0, histogramLeft, histogramRight);
+      Cust_Statics.HistogramSetup("WAVEFORMS", "VERTICAL", 3, "FUNCTION2", 2, 0, histogramLeft, histogramRight);
       eyeTop_Mean = ScopeIO.QueryDouble(":measure:histogram:mean?");
       eyeTop_StdDev = ScopeIO.QueryDouble(":measure:histogram:STDDev?");
       TakeScreenShot("EyeTop", "EyeTop_Image", "EyeTop_Image");
-      Cust_Statics.HistogramSetup("WAVEFORMS", "VERTICAL", 3, cfgVar.GetVariable("DutTxPos"), 0, -2, histogramLeft, histogramRight);
+      Cust_Statics.HistogramSetup("WAVEFORMS", "VERTICAL", 3, "FUNCTION2", 0, -2, histogramLeft, histogramRight);
       eyeBottom_Mean = ScopeIO.QueryDouble(":measure:histogram:mean?");
       eyeBottom_StdDev = ScopeIO.QueryDouble(":measure:histogram:STDDev?");
       TakeScreenShot("EyeBottom", "EyeBottom_Image", "EyeBottom_Image");
