@@ -126,7 +126,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                         sCurrent = Convert.ToDouble(sMode[6]);
                     }
                     // A no-result reading resets the count to 0. More than 10 of these in a row
-                    // end the loop without an error.
+                    // end the loop with an error.
                     if (sCurrent == 9.99999e+037)
                     {
                         sCurrent = 0;
@@ -134,6 +134,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                         if (ErrorCount > 10)
                         {
                             userCancel = true;
+                            throw new Exception("Scope failed to acquire required waveform !");
                         }
                     }
                     else if (sElapsed < sCurrent)
