@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 namespace Agilent.Velmevio.Apps.Util.VSAPlot
 {
@@ -115,7 +116,7 @@ namespace Agilent.Velmevio.Apps.Util.VSAPlot
 				// print out the data
 				for (int i = 0; i < column1.Length; i++)
 				{
-					stream.WriteLine(column1[i] + "," + column2[i]);
+					stream.WriteLine(column1[i].ToString(CultureInfo.InvariantCulture) + "," + column2[i].ToString(CultureInfo.InvariantCulture));
 				}
 
 				result = true;
@@ -161,8 +162,8 @@ namespace Agilent.Velmevio.Apps.Util.VSAPlot
 
 						// Each line contributes two values, so the result is the rows' pairs
 						// flattened in order: x0, y0, x1, y1 and so on.
-						list.Add(Double.Parse(actualdata[0]));
-						list.Add(Double.Parse(actualdata[1]));
+						list.Add(Double.Parse(actualdata[0], CultureInfo.InvariantCulture));
+						list.Add(Double.Parse(actualdata[1], CultureInfo.InvariantCulture));
 					}
 
 					value = list.ToArray();
