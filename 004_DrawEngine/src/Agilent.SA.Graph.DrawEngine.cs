@@ -450,6 +450,8 @@ internal partial class Module1
 		// last display row.
 		if (iScanDst < 0)
 		{
+			iScanSrc -= iScanDst;
+			nScans += iScanDst;
 			iScanDst = 0;
 		}
 		int rowsLeft = *(int*)((byte*)trc + 1152) - iScanDst;
