@@ -142,16 +142,16 @@ namespace Agilent.SA.Graph.DrawEngine
 			g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
 			Font font;
 			uint hfont;
-			// A zero handle falls back to the control's own Font. FreeDrawTraceEventArgs disposes
+			// A zero handle falls back to a copy of the control's own Font. FreeDrawTraceEventArgs disposes
 			// e.Font in both cases.
 			hfont = (uint)(*(int*)((byte*)trc + 16));
 			if (0 != hfont)
 			{
-				font = Module1.FontFromHandle((int)hfont) ?? base.Font;
+				font = Module1.FontFromHandle((int)hfont) ?? (Font)base.Font.Clone();
 			}
 			else
 			{
-				font = base.Font;
+				font = (Font)base.Font.Clone();
 			}
 			DrawTraceEventArgs e = new DrawTraceEventArgs(g, font, *(double*)((byte*)trc + 24), 0 != *(byte*)((byte*)trc + 866), index);
 			// This flag stays true until FreeDrawTraceEventArgs runs, so every caller must pair
