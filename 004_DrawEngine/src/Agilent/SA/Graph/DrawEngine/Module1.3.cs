@@ -318,6 +318,9 @@ namespace Agilent.SA.Graph.DrawEngine {
             // With a zero or negative step the loop below would never end, so the step must be
             // positive.
             double maxRadius = Math.Sqrt(dx * dx + dy * dy);
+            if (step <= 0d) {
+                return;
+            }
             drawLineType(trc, 0);
             aiq(trc, xCenter, yCenter, step);
             while (radius < maxRadius) {
