@@ -143,6 +143,10 @@ namespace Agilent.SA.Graph.DrawEngine
             if (*(sbyte*)((byte*)drw + 89) != 0)
             {
                 SelectClipRgn(*(int*)((byte*)trc + 56), *(int*)((byte*)drw + 92));
+                if (*(int*)((byte*)drw + 92) != 0)
+                {
+                    DeleteObject(*(int*)((byte*)drw + 92));
+                }
                 *(int*)((byte*)drw + 92) = 0;
             }
         }
