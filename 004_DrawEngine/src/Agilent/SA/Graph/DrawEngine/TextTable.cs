@@ -302,7 +302,7 @@ namespace Agilent.SA.Graph.DrawEngine
             int row = (m_szChar.Height == 0) ? -1
                 : (pix.Y - m_szChar.Height/2 - m_rcTable.Top) / m_szChar.Height;
             int column = (m_szChar.Width == 0) ? -1
-                : (pix.X - m_szChar.Height/2 - m_rcTable.Left) / m_szChar.Width;
+                : (pix.X - m_szChar.Width/2 - m_rcTable.Left) / m_szChar.Width;
             Point point = new Point(column, row);
 			m_drawMutex.ReleaseMutex();
             return point;
