@@ -96,8 +96,8 @@ internal static unsafe void yScaleInit(TraceStruct* trc) {
     double margin;
     double span;
     double top;
-    // Screen y grows downward. The top of the rectangle is the pixel origin, and the scale is
-    // positive from there.
+    // Screen y grows downward. 0x144 holds the pixel row of the lowest y value and 0x150 that of
+    // the highest, so the height is negative and the scale runs upward from the lowest row.
     int rectTop = *(int*)((int)trc + 0x144);
 
     height = *(int*)((int)trc + 0x150) - rectTop;
@@ -115,7 +115,7 @@ internal static unsafe void yScaleInit(TraceStruct* trc) {
     top = rectTop;
     *(double*)((int)trc + 0x268) = top;
     // On a paired trace, each half gets half the height, and the origin moves to the middle line.
-    // The top half then draws downward from the middle with the positive scale, and the bottom
+    // The top half then draws upward from the middle with that negative scale, and the bottom
     // half uses the negated scale.
     if (*(byte*)((int)trc + 0xBD) != 0) {
         height = height * 0.5;
@@ -176,13 +176,13 @@ internal static unsafe void scalePart(TraceStruct* trc, double* x, double* y) {
         *x = 0.0;
         return;
     }
+    // The pair test here is given the data x before it is converted to pixels.
+    double yScale = yRatioPairX(trc, *x);
     if (*(byte*)((int)trc + 0x238) != 0) {
         *x = (myLog10(*x) - *(double*)((int)trc + 0x248)) * *(double*)((int)trc + 0x240) + *(short*)((int)trc + 0x250);
     } else {
         *x = (*x - *(double*)((int)trc + 0x248)) * *(double*)((int)trc + 0x240) + *(short*)((int)trc + 0x250);
     }
-    // The pair test here is given x after it has already been converted to pixels.
-    double yScale = yRatioPairX(trc, *x);
     if (*(int*)((int)trc + 0x80) == 3) {
         *y = (myLog10(*y) - *(double*)((int)trc + 0x260)) * yScale + *(double*)((int)trc + 0x268);
     } else {
