@@ -527,7 +527,7 @@ internal unsafe partial class Module1 {
 	/// or below 1 it is 0.
 	/// </summary>
 	internal static int prevPowerOf2(double dMax) {
-		int N = 1;
+		long N = 1;
 
 		// If out of bounds
 		if (dMax > 2147483647.0 || dMax < -2147483648.0) {
@@ -540,7 +540,7 @@ internal unsafe partial class Module1 {
 			} while (N < dMax);
 		}
 
-		return (N >> 1);
+		return (int)(N >> 1);
 	}
 
 	internal static Boolean hasProcInx(TraceStruct* trc, int iData) {
@@ -589,7 +589,7 @@ internal unsafe partial class Module1 {
 
 		// Integer division gives the segment number. The index is halved first when points
 		// alternate, which matches xDeltaData.
-		if (xInx >= 0 && anyData(trc, -1) && data->isTime == false && hasProcInx(trc, -1)) {
+		if (xInx >= 0 && anyData(trc, -1) && data->isTime == false && hasProcInx(trc, iData)) {
 			if (data->unPhsRefCount) {
 				xInx = xInx / 2;
 			}
