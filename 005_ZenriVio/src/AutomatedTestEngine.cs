@@ -390,13 +390,13 @@ namespace ZenriVio
         }
 
         /// <summary>
-        /// Returns true only when a filter is applied. If IsFilterDifferent says nothing changed,
+        /// Returns true only when a filter is applied. If the same filter is already applied,
         /// it returns false with no change at all. Duplicate IDs in Allowed make Hashtable.Add
         /// throw.
         /// </summary>
         public bool SetTestFilter(int[] Allowed, bool ApplyFilter)
         {
-            if (!IsFilterDifferent(Allowed))
+            if (ApplyFilter && Allowed != null && !IsFilterDifferent(Allowed))
             {
                 return false;
             }
