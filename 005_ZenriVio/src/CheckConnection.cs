@@ -239,7 +239,14 @@ namespace ZenriVio
 			System.Threading.Thread.Sleep(500);
 			// The action buttons start disabled in the designer. They are enabled only through
 			// mUpdate, so here that happens after the reset, the waveform view and a 500 ms pause.
-			this.Invoke(mUpdate);
+			try
+			{
+				this.Invoke(mUpdate);
+			}
+			catch(Exception)
+			{
+				return;
+			}
 
 			try
 			{
