@@ -70,6 +70,8 @@ namespace ZenriVio
                             c.GetControl().Update();
                             c.GetControl().BringToFront();
                         }
+                        else
+                            c.GetControl().Visible = false;
                     n.NodeFont = mBoldFont;
                 }
             }
