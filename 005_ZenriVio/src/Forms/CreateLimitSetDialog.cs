@@ -697,14 +697,14 @@ namespace ZenriVio.Forms
             {
                 txtNominal.Text = @"1";
             }
-            // This ensures that the real-time margin computation behaves: nominal values below 1e-24 are reset to 1.
+            // This ensures that the real-time margin computation behaves: nominal values whose magnitude is below 1e-24 are reset to 1.
             try
             {
                 double enteredNominalValue = double.Parse(txtNominal.Text);
-                // Any value below 1e-24, including 0 and every negative number, is replaced by 1.
+                // Any value whose magnitude is below 1e-24, including 0, is replaced by 1.
                 // Text that does not parse is left as it is for mValidateSelectedTestLimit to
                 // reject.
-                if (enteredNominalValue < 1e-24) txtNominal.Text = "1";
+                if (Math.Abs(enteredNominalValue) < 1e-24) txtNominal.Text = "1";
             }
             catch (FormatException) { }
             bool validationSuccessful = mValidateSelectedTestLimit();
