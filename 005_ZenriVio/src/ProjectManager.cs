@@ -229,7 +229,7 @@ namespace ZenriVio
             }
             // The project file is written from mLoadedProjectInfo, so it must be set before
             // MakeProjectFile runs.
-            mLoadedProjectInfo = projectInfo;
+            LoadedProjectInfo = projectInfo;
             MakeProjectFile();
             
             mComplianceReporter.CopyDistribFiles(TestStepLib.Settings.GetInstance().ReportFilesDir);
@@ -410,7 +410,8 @@ namespace ZenriVio
                         string indexFilePath = System.IO.Path.Combine(projectSourcePath, FileIndex.PROJECT_FILE_INDEX_FILENAME);
                         if (System.IO.File.Exists(indexFilePath))
                         {
-                            System.IO.StreamReader sr = new System.IO.StreamReader(indexFilePath);
+                            using (System.IO.StreamReader sr = new System.IO.StreamReader(indexFilePath))
+                            {
                             while (!sr.EndOfStream)
                             {
                                 string sourcefilePathFileName = System.IO.Path.Combine(projectSourcePath,sr.ReadLine());
@@ -424,6 +425,7 @@ namespace ZenriVio
                                 // the project directory. File.Copy throws if the name already
                                 // exists there.
                                 System.IO.File.Copy(sourcefilePathFileName, System.IO.Path.Combine(Settings.GetInstance().ProjectDir, System.IO.Path.GetFileName(sourcefilePathFileName)));
+                            }
                             }
 
                             string reportDirProjFilePathFileName = System.IO.Path.Combine(Settings.GetInstance().ReportDir, System.IO.Path.GetFileName(projectFile));
@@ -525,6 +527,7 @@ namespace ZenriVio
                             {
                                 projectInfo.ReadOnlyReason = mMakeReadOnlyReason(READ_ONLY_REASON_DIFFERENT_LIMITS);
                                 projectInfo.ProjectAccess = ProjectAccess.ReadOnly;
+                                LoadedProjectInfo = projectInfo;
                             }
                         }
 
