@@ -2933,10 +2933,13 @@ namespace ZenriVio.Remote
                 object[] responses;
                 #region Execute command
                 elementName = elementName.Trim().ToLower();
-                // These categories answer the same as GetAllOptions. Note the spelling
-                // "runconfigsinfo": it is not "configsinfo", so it has no branch in GetAllOptions,
-                // which throws for it.
-                if (elementName == "runconfigsinfo" || elementName == "runeventactionnames" || elementName == "runrepetitionnames" || elementName=="storemodenames")
+                // The run-config-info category answers the same as the "configsinfo" category of
+                // GetAllOptions. The other categories here answer the same as GetAllOptions.
+                if (elementName == "runconfigsinfo" || elementName == "runconfiginfo")
+                {
+                    responses = mGetAllOptions(sequenceNumber, "configsinfo");
+                }
+                else if (elementName == "runeventactionnames" || elementName == "runrepetitionnames" || elementName=="storemodenames")
                 {
                     responses = mGetAllOptions(sequenceNumber, elementName);
                 }
