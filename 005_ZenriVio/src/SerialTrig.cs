@@ -158,6 +158,10 @@ namespace ZenriVio
                     {
                         tFirstTrans = float.MinValue;
                         tFirstTrans = GetTransitionTime(IO, tFirstTrans, transitions[ixTrans], mLowThresh, mHighThresh, ref curUpper, ref curUNeg, ref curLower, ref curLNeg, ref bEndOfRecord);
+                        if (bEndOfRecord)
+                        {
+                            break;
+                        }
                     }
                     ++ixTrans;
                     // A single-entry condition returns as soon as its first edge is found, without
