@@ -329,7 +329,12 @@ namespace ZenriVio
 			{
 				if (picImage.Image != null) 
 				{
-					picImage.Dispose();
+					picImage.Image = null;
+				}
+				if (Image2 != null)
+				{
+					Image2.Dispose();
+					Image2 = null;
 				}
                 TestStepLib.Settings settings = TestStepLib.Settings.GetInstance();
                 // Since mFilename is fully resolved in paths.ini file, it may not be relative to 
