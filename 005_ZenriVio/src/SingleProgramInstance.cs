@@ -55,7 +55,14 @@ namespace ZenriVio
         /// </summary>
         ~SingleProgramInstance()
         {
-            Release();
+            try
+            {
+                Release();
+            }
+            catch (ApplicationException)
+            {
+                // The finalizer thread does not own the mutex; the system frees it when the process exits.
+            }
         }
 
         // Properties
