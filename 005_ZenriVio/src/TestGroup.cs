@@ -405,9 +405,10 @@ namespace ZenriVio
         {
             this.mFireTestStateChanged(e.test, e.state);
             // The state is recomputed from the visible group owning the test up to the root. A
-            // test only in hidden groups has no map entry, so g is null here.
+            // test only in hidden groups has no map entry, so g is null and nothing is updated.
             TestGroup g = this.mGetTestGroup(e.test);
-            g.mUpdateTestGroupAndParents();
+            if (g != null)
+                g.mUpdateTestGroupAndParents();
         }
 
         public void Update()
@@ -562,7 +563,10 @@ namespace ZenriVio
             {
                 Test t = mTestList.GetTest(i);
                 if (t == null)
+                {
                     AppDebug.DoException(new Exception("Test ID " + i + " not found"), "Test Not Found");
+                    continue;
+                }
 				
                 if (!g.Hidden)
                 {
