@@ -411,7 +411,8 @@ namespace ZenriVio
 
             // Records the app version and the active limit set name in the shared settings after
             // each run.
-            TestStepLib.Config.GetInstance().AppVersion = mAppInfo.InternalAppVersionString;
+            if (mAppInfo != null)
+                TestStepLib.Config.GetInstance().AppVersion = mAppInfo.InternalAppVersionString;
             TestStepLib.Settings.LimitSetName = mActiveLimitSet.Name;
 
             UpdateTestResults();
