@@ -593,6 +593,7 @@ namespace ZenriVio
                 // while a required 7.13 against an installed 7.14 fails and triggers the warning
                 // below.
                 Utils.GoodMcrVersion = (!Utils.HostHardwareProfile.UseScpiInterface || !Utils.HostHardwareProfile.SupportsLocalHost ||
+                    mAppInfo == null ||
                     mAppInfo.GetMcrVersion(TestStepLib.IOManager.I.Scope.FrameVersion) == new Version() || 
                     mAppInfo.GetMcrVersion(TestStepLib.IOManager.I.Scope.FrameVersion) == AppInfo.GetInstalledMcrVersion());
                 // A mismatch only warns the user and startup continues.
