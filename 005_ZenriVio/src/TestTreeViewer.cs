@@ -759,9 +759,9 @@ namespace ZenriVio
 
         private static void mRecursiveGetTestIdsInAndBelowGroup(TestGroup g, ref List<int> result)
         {
-            // Assumes TestIDs and SubGroups are non-null here, unlike BuildTreeView, which checks
-            // TestIDs for null.
-            result.AddRange(g.TestIDs);
+            // Assumes SubGroups is non-null here. TestIDs may be null, as in BuildTreeView.
+            if (g.TestIDs != null)
+                result.AddRange(g.TestIDs);
             foreach (TestGroup subgroup in g.SubGroups)
             {
                 mRecursiveGetTestIdsInAndBelowGroup(subgroup, ref result);
@@ -899,8 +899,10 @@ namespace ZenriVio
         /// <returns></returns>
         public Test GetFirstSelectedTest()
         {
-            // Throws when nothing is selected, because SelectedNode is null.
+            // Returns null when nothing is selected.
             TreeNode n = mTreeView.SelectedNode;
+            if (n == null)
+                return null;
             if (n.Nodes.Count == 0)
             {
                 Test t = n.Tag as Test;
@@ -935,6 +937,8 @@ namespace ZenriVio
         public Test GetSelectedTest()
         {
             TreeNode n = mTreeView.SelectedNode;
+            if (n == null)
+                return null;
             if (n.Nodes.Count == 0)
             {
                 Test t = n.Tag as Test;
