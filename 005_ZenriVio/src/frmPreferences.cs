@@ -270,7 +270,7 @@ namespace ZenriVio
                 // decimal or bool throws from Parse.
                 ctlWarnAtPercent.Value = (decimal)Decimal.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.WarnAtSetting, ctlWarnAtPercent.Value.ToString()));
                 // Assigning the warn value first can trigger the clamp in
-                // ctlCriticalAtPercent_ValueChanged, so the pair may be adjusted as they load to
+                // ctlWarningPercentage_ValueChanged, so the pair may be adjusted as they load to
                 // keep critical no greater than warn.
                 ctlCriticalAtPercent.Value = (decimal)Decimal.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.CriticalAtSetting, ctlCriticalAtPercent.Value.ToString()));
                 chkEnableMarginHighlighting.Checked = bool.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.MarginHighlightingSetting, chkEnableMarginHighlighting.Checked.ToString()));
@@ -1254,7 +1254,7 @@ namespace ZenriVio
             0,
             0,
             0});
-            this.ctlWarnAtPercent.ValueChanged += new System.EventHandler(this.ctlWarnAtPercent_ValueChanged);
+            this.ctlWarnAtPercent.ValueChanged += new System.EventHandler(this.ctlWarningPercentage_ValueChanged);
             // 
             // label1
             // 
