@@ -244,8 +244,11 @@ namespace TestStepLib.Objects
         /// <ignore/>
         public bool IsValueValid(string value)
         {
-            // Accepts only integer text "0" or "1"; "1.0", the form this control itself writes,
-            // fails int.Parse and so returns false.
+            // Accepts the choices in RemoteChoiceList ("0.0", "1.0") and integer text "0" or "1".
+            if (Array.IndexOf(RemoteChoiceList, value) >= 0)
+            {
+                return (true);
+            }
             try
             {
                 int intVal = int.Parse(value);
