@@ -58,10 +58,11 @@ namespace TestStepLib
                 RemoteException re = inner as RemoteException;
                 if (re == null)
                 {
-                    // The cancel check uses the outer exception rather than the innermost one, so
+                    // The cancel check uses both the outer exception and the innermost one, so
                     // wrapped cancels such as UserCancelledTestWrapperException map to
                     // TestCancelledException.
-                    if (typeof(Test.UserCancelledTestException).IsAssignableFrom(e.GetType()))
+                    if (typeof(Test.UserCancelledTestException).IsAssignableFrom(e.GetType()) ||
+                        typeof(Test.UserCancelledTestException).IsAssignableFrom(inner.GetType()))
                     {
                         inner = new TestCancelledException(e.Message);
                     }
