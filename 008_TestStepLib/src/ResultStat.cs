@@ -30,6 +30,8 @@ namespace TestStepLib
 			mSum=mSumSq=0.0;
 			mMin=POS_INF;
 			mMax=NEG_INF;
+			mIncludesPositiveInfinity = false;
+			mIncludesNegativeInfinity = false;
         }
 
         /// <summary>
