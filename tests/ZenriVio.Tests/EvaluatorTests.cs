@@ -47,6 +47,14 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void AComputeStepReducesNestedAndNeighbouringFunctionCalls()
+        {
+            ComputeStep step = new ComputeStep { StepDescriptor = "evNested = min(4, max(2, 3)) + abs(-min(1, 2))", Eval = mEval };
+            Assert.True(step.PerformStep());
+            Assert.Equal(4, mEval.GetVar("evNested"));
+        }
+
+        [Fact]
         public void EachKindOfSubstitutionIsExpanded()
         {
             mEval.SetVar("evZ", 1234.5);

@@ -9,10 +9,10 @@ namespace TestStepLib.Steps
     public class ComputeStep : TestStep
     {
         private static System.Text.RegularExpressions.Regex reMin =
-        new System.Text.RegularExpressions.Regex(@"^(.*)min\((.*),(.*)\)(.*)$",
+        new System.Text.RegularExpressions.Regex(@"^(.*)min\(((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))\)(.*)$",
                                                     System.Text.RegularExpressions.RegexOptions.Compiled);
         private static System.Text.RegularExpressions.Regex reMax =
-            new System.Text.RegularExpressions.Regex(@"^(.*)max\((.*),(.*)\)(.*)$",
+            new System.Text.RegularExpressions.Regex(@"^(.*)max\(((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))\)(.*)$",
                                                         System.Text.RegularExpressions.RegexOptions.Compiled);
         private static System.Text.RegularExpressions.Regex reAssignment =
                     new System.Text.RegularExpressions.Regex(@"^\s*([0-9A-Za-z_]+)\s*=\s*(.*)$",
@@ -47,7 +47,7 @@ namespace TestStepLib.Steps
             }
 
             // The margin pattern is built on every call, unlike the static min and max patterns.
-            Regex reMargin = new Regex(@"^(.*)margin\((.*),(.*),(.*)\)(.*)$",
+            Regex reMargin = new Regex(@"^(.*)margin\(((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))\)(.*)$",
                                                           System.Text.RegularExpressions.RegexOptions.None);            
             Match MarginMatch = reMargin.Match(input);
             if (MarginMatch.Success)
