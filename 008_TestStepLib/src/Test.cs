@@ -185,10 +185,10 @@ namespace TestStepLib
                     {
                         // We must check if the value has changed.
                         object o = Config.GetInstance().GetVariable(v);
-                        // Equals is called on the current value, so a variable that now reads null
-                        // throws here. A name missing from the snapshot compares against null and
+                        // The static Equals is used, so a variable that now reads null compares
+                        // without throwing. A name missing from the snapshot compares against null and
                         // counts as changed.
-                        if (!o.Equals(mLastDependsOn[v]))
+                        if (!object.Equals(o, mLastDependsOn[v]))
                         {
                             anyChanged = true;
                             // One changed variable is enough to require a retest, so the rest are
