@@ -3058,7 +3058,7 @@ namespace ZenriVio.Remote
         /// </summary>
         private static MeasurementResult[] mGetResultsForOneTestId(int testId, int maxTrialResults)
         {
-            // See AOD150059 -- if a test is composed of a script with child test steps, the measurements generated will have the
+            // If a test is composed of a script with child test steps, the measurements generated will have the
             // step's id and not the script's id. In this scenario, we will need to search the database again to retrieve all
             // results of the script's children. 
 
@@ -3793,7 +3793,7 @@ namespace ZenriVio.Remote
                             {
                                 int rowId = int.Parse(csvCols[0]);
 
-                                // See AOD150059 -- if a test is composed of a script with child test steps, the measurements generated will have the
+                                // If a test is composed of a script with child test steps, the measurements generated will have the
                                 // step's id and not the script's id. In this scenario, we'll need to search the CSV rows for the script's
                                 // children ids, not the script's id.
                                 if (TestPlanMgr.I.CapabilityEnabled)
