@@ -68,7 +68,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
 
             ScopeIO.Timeout = 600000L;
-            Eval.SetVar(@"DigTargetMemAcqDataLength", (double)accumulatedMemoryDepth);
+            Eval.SetVar(@"DigTargetMemAcqDataLength", accumulatedMemoryDepth);
         }
     }
 }

@@ -355,7 +355,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
           DutTxDiffGapStart = oobBurst[(burstCounter - 1)].endTime;
 					DutTxDiffGapEnd = oobBurst[burstCounter].startTime;
 
-					oobGap[gapCounter] = new OOBGap(((double)gapCounter), DutTxDiffGapStart, DutTxDiffGapEnd, targetOOBResponse, oobSignalCounter, throwOOBError);
+					oobGap[gapCounter] = new OOBGap(gapCounter, DutTxDiffGapStart, DutTxDiffGapEnd, targetOOBResponse, oobSignalCounter, throwOOBError);
 					gapCounter++;
 				}
 			}

@@ -424,7 +424,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                     // bursts give five gaps, which the gapCounter < 5 check enforces.
                     DutTxDiffGapStart = oobBurst[burstCounter - 1].endTime;
                     DutTxDiffGapEnd = oobBurst[burstCounter].startTime;
-                    oobGap[gapCounter] = new OOBGap((double)gapCounter, DutTxDiffGapStart, DutTxDiffGapEnd, targetOOBResponse, currentOOBCountRespectToType, throwOOBError);
+                    oobGap[gapCounter] = new OOBGap(gapCounter, DutTxDiffGapStart, DutTxDiffGapEnd, targetOOBResponse, currentOOBCountRespectToType, throwOOBError);
                     gapCounter++;
                 }
 

@@ -108,7 +108,7 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 	{
 		CheckForCancel();
 
-		ScopeIO = (Sicl)FW.IO.Scope;
+		ScopeIO = FW.IO.Scope;
 		ScopeIO.Output(":CDISPLAY");
 		ScopeIO.Output(":MEASURE:CLEAR");
 		ScopeIO.Output(":DISPLAY:GRATicule GRID");
@@ -183,7 +183,7 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 	public void RepeatAutoSSCAcquisitions()
 	{
 		CheckForCancel();
-		ScopeIO = (Sicl)FW.IO.Scope;
+		ScopeIO = FW.IO.Scope;
 		bool bPassMeas = false;
 		double scopeSamplingRate = scopeSpecificSamplingRate;
 		double timeUiSeconds = 3.3333333333333335E-05;
@@ -349,7 +349,7 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 
 		try
 		{
-			ScopeIO = (Sicl)FW.IO.Scope;
+			ScopeIO = FW.IO.Scope;
 			long saveTimeOut = ScopeIO.Timeout;
 			// Reading all results can take long on deep records, so the timeout is raised for this
 			// query and restored afterwards. If the query throws, the restore is skipped.
@@ -442,7 +442,7 @@ public partial class Cust_SSCFrequencyAndDeviationStep : Steps.TestStep
 #region User Measure
 	private void ManualSSCMeasurement()
 	{
-		ScopeIO = (Sicl)FW.IO.Scope;
+		ScopeIO = FW.IO.Scope;
 		int z = 0;
 		double vminGlobal = 0;
 		PercentComplete = 0;

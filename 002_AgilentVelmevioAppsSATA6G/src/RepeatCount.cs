@@ -69,7 +69,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                     // The horizontal range has a 2% margin over the record length.
                     horizenRange = Convert.ToInt32(MemoryDepth_input) * SamplingTime * 1.02;
                     memoryDepth = Convert.ToInt32(MemoryDepth_input);
-                    hitspattern = (int)SamplingRequired / (Convert.ToInt32(MemoryDepth_input));
+                    hitspattern = SamplingRequired / (Convert.ToInt32(MemoryDepth_input));
                 }
                 else
                 {

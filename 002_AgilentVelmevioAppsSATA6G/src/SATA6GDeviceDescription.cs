@@ -1446,7 +1446,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
             // Several test numbers can share one header name. The names are collected once each,
             // so the message lists each test only once.
             for (int i = 0; i < mDeepMemoryTests.Length; i++) {
-                TestStepLib.Test t = ((TestStepLib.CustomAppControl)this).mTestList.GetTest(mDeepMemoryTests[i]);
+                TestStepLib.Test t = this.mTestList.GetTest(mDeepMemoryTests[i]);
                 if (!tmp.Contains(t.Header.Name)) {
                     tmp.Add(t.Header.Name);
                 }
@@ -1467,8 +1467,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
              string currOptConnection = OptConnection.GetValueString();
              string tmpIPaddr = "";
              string tmpSiclAddr = "";
-             tmpIPaddr = TestStepLib.Config.GetInstance().GetVariable(cmbIPaddr.ConfigVar as string);
-             tmpSiclAddr = TestStepLib.Config.GetInstance().GetVariable(cmbSicl.ConfigVar as string);
+             tmpIPaddr = TestStepLib.Config.GetInstance().GetVariable(cmbIPaddr.ConfigVar);
+             tmpSiclAddr = TestStepLib.Config.GetInstance().GetVariable(cmbSicl.ConfigVar);
 
              // Connection changes act only when running remotely. Locally this handler does
              // nothing.

@@ -340,12 +340,12 @@ internal partial class Module1
 		int bottom = *(int*)((byte*)trc + 356);
 		// Maps the pixel to a row counted up from the bottom edge; with bottom 199, top 0 and 100
 		// rows, y 199 gives row 0 and y 100 gives row 49.5.
-		double row = (double)(bottom - yPix) * (double)rows / (double)(bottom - *(int*)((byte*)trc + 360) + 1);
+		double row = (bottom - yPix) * (double)rows / (bottom - *(int*)((byte*)trc + 360) + 1);
 		if (row < 0.0)
 		{
 			row = 0.0;
 		}
-		double maxRow = (double)(shown - 1);
+		double maxRow = shown - 1;
 		if (row > maxRow)
 		{
 			row = maxRow;
@@ -375,12 +375,12 @@ internal partial class Module1
 		{
 			return -1;
 		}
-		double bottom = (double)(*(int*)((byte*)trc + 356));
+		double bottom = *(int*)((byte*)trc + 356);
 		int top = *(int*)((byte*)trc + 360);
 		// Returns the centre of the row. With bottom 199, top 0, 100 rows and row 0, pix is 199 -
 		// 2*0.5 + 0.5 = 198.5, truncated to 198.
-		double pix = bottom - (double)(*(int*)((byte*)trc + 356) - top + 1) / (double)rows * ((double)row + 0.5) + 0.5;
-		return (int)dblLimit(pix, (double)top, bottom);
+		double pix = bottom - (*(int*)((byte*)trc + 356) - top + 1) / (double)rows * (row + 0.5) + 0.5;
+		return (int)dblLimit(pix, top, bottom);
 	}
 
 	internal unsafe static short ScaleScanTime(TraceStruct* trc, double dTime)
@@ -462,7 +462,7 @@ internal partial class Module1
 		if (bits != null && nScans > 0)
 		{
 			// The regions may overlap, so memmove is needed rather than memcpy.
-			memmove((void*)(stride * iScanDst + bits), (void*)(stride * iScanSrc + bits), (uint)(stride * nScans));
+			memmove(stride * iScanDst + bits, stride * iScanSrc + bits, (uint)(stride * nScans));
 		}
 		// The per-row table is clamped to its own entry count, which can differ from the bitmap
 		// row count.
@@ -843,7 +843,7 @@ internal partial class Module1
 		{
 			if (!constructed)
 			{
-				delete((void*)created);
+				delete(created);
 			}
 		}
 		*(int*)b = (int)assigned;

@@ -665,13 +665,13 @@ internal partial class Module1
 		case 2:
 			// All supported scalar types begin 8 bytes into the VARIANT, and any other type
 			// returns null.
-			return (void*)((byte*)vVal + 8);
+			return (byte*)vVal + 8;
 		case 3:
-			return (void*)((byte*)vVal + 8);
+			return (byte*)vVal + 8;
 		case 4:
-			return (void*)((byte*)vVal + 8);
+			return (byte*)vVal + 8;
 		case 5:
-			return (void*)((byte*)vVal + 8);
+			return (byte*)vVal + 8;
 		default:
 			return null;
 		}

@@ -615,7 +615,7 @@ internal unsafe partial class Module1 {
 		var yDPI = default(int);
 		xDPI = GetDeviceCaps(trc->ps.hdc, LOGPIXELSX);
 		yDPI = GetDeviceCaps(trc->ps.hdc, LOGPIXELSY);
-		return ((double)yDPI / (double)xDPI);
+		return (yDPI / (double)xDPI);
 	}
 
 	//We need to call DrawBegin to prepare informations to draw a figure.
@@ -660,7 +660,7 @@ internal unsafe partial class Module1 {
 			trc->ps.hOldPen = 0;
 		}
 
-		var NewPen = (HPEN__*)CreatePen(PS_SOLID, nPenWidth, lColor);
+		var NewPen = CreatePen(PS_SOLID, nPenWidth, lColor);
 
 		//Save the previously selected pen.
 		trc->ps.hOldPen = SelectObject(trc->ps.hdc, NewPen);

@@ -705,7 +705,7 @@ namespace ZenriVio
 			mLoadMutuallyExlusiveVarSets("mutual_exclusion_sets.xml");
 			mLoadTestOrderSuggestionGroups("testorderhints.xml");
 			mCreateNewDeviceDescription();
-			((TestStepLib.CustomAppControl)mCustomDeviceDescription).SetObjects(mEvaluator, mConfigs, mTestList, mComplianceReport); // give the custom panel some params to manipulate and some info to expose in the device descriptions as needed.
+			mCustomDeviceDescription.SetObjects(mEvaluator, mConfigs, mTestList, mComplianceReport); // give the custom panel some params to manipulate and some info to expose in the device descriptions as needed.
 			mComplianceReport.SetDeviceDescription(mCustomDeviceDescription); // pass along this object to include descriptions in the reports
 
 			try

@@ -516,7 +516,7 @@ namespace ZenriVio
                     TestLimits limits = mMakeLimitSpec(reportedTest.TestDescription.TestID);
                     retval = new MeasurementResult(reportedTest.TestDescription.TestID,
                         reportedTest.TestDescription.TestName,
-                        ((TestStepLib.ReportedTestTrialItem)extTrial.ReportedTestTrialComplianceItems[0]).ActualDescriptor,
+                        extTrial.ReportedTestTrialComplianceItems[0].ActualDescriptor,
                         extTrial.TrialNum + 1,
                         extTrial.SummaryActualText,
                         extTrial.SummaryDoubleActualValue,
@@ -568,7 +568,7 @@ namespace ZenriVio
                         TestLimits limits = mMakeLimitSpec(reportedTest.TestDescription.TestID);
                         MeasurementResult result = new MeasurementResult(reportedTest.TestDescription.TestID,
                             reportedTest.TestDescription.TestName,
-                            ((TestStepLib.ReportedTestTrialItem)extTrial.ReportedTestTrialComplianceItems[0]).ActualDescriptor,
+                            extTrial.ReportedTestTrialComplianceItems[0].ActualDescriptor,
                             extTrial.TrialNum + 1,
                             extTrial.SummaryActualText,
                             extTrial.SummaryDoubleActualValue,

@@ -457,7 +457,7 @@ namespace ZenriVio {
 			for(I = FirstVar; I <= LastVar; I++)
 			{
 				// Every symbol must be a DoubleVal, or this cast throws InvalidCastException.
-				MathExpr.SymbolTable.DoubleVal aVar = (MathExpr.SymbolTable.DoubleVal)Evaluator.SymbolTable.AllSymbols[I];
+				MathExpr.SymbolTable.DoubleVal aVar = Evaluator.SymbolTable.AllSymbols[I];
 				this.AddWatchItem(aVar.Name, Convert.ToString(aVar.Value));
 			}
 

@@ -268,11 +268,11 @@ namespace ZenriVio
                 // Each stored value falls back to the control's current value, so a missing
                 // setting leaves the control unchanged; a stored string that is not a valid
                 // decimal or bool throws from Parse.
-                ctlWarnAtPercent.Value = (decimal)Decimal.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.WarnAtSetting, ctlWarnAtPercent.Value.ToString()));
+                ctlWarnAtPercent.Value = Decimal.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.WarnAtSetting, ctlWarnAtPercent.Value.ToString()));
                 // Assigning the warn value first can trigger the clamp in
                 // ctlWarningPercentage_ValueChanged, so the pair may be adjusted as they load to
                 // keep critical no greater than warn.
-                ctlCriticalAtPercent.Value = (decimal)Decimal.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.CriticalAtSetting, ctlCriticalAtPercent.Value.ToString()));
+                ctlCriticalAtPercent.Value = Decimal.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.CriticalAtSetting, ctlCriticalAtPercent.Value.ToString()));
                 chkEnableMarginHighlighting.Checked = bool.Parse(setting.GetOrDefaultSetting(TestStepLib.Settings.MarginHighlightingSetting, chkEnableMarginHighlighting.Checked.ToString()));
 
                 this.chkHideMainWhileTesting.Checked = setting.HideMainWhileTesting;
@@ -287,7 +287,7 @@ namespace ZenriVio
                 ctlViewFilterExtremeNTrials.Maximum = TestStepLib.Settings.GetInstance().ReadOnly ? 9999 : TestStepLib.ComplianceReporter.NumExtremeTrialsToStore;
                 // Setting Value outside Minimum..Maximum throws, so this must follow the Maximum
                 // assignment above.
-                ctlViewFilterExtremeNTrials.Value = (decimal)TestStepLib.ComplianceReporter.ViewFilterExtremeNTrials;
+                ctlViewFilterExtremeNTrials.Value = ComplianceReporter.ViewFilterExtremeNTrials;
                 this.rbOrderResultsExtremeFirst.Text = RunMgr.I.StoreModeAccumulationString + " &first";
                 this.rbOrderResultsChronological.Checked = ComplianceReporter.TrialOrderingScheme == ReportedTestTrialContainer.ResultSortingScheme.CHRONOLOGICAL;
                 this.rbOrderResultsExtremeFirst.Checked = !rbOrderResultsChronological.Checked;

@@ -262,7 +262,7 @@ namespace TestStepLib
                 refS.ClearStat();
                 // OrderNum records the order in which tags were first seen, and ResultsStatList
                 // sorts by it.
-                refS.OrderNum = (int)mReferenceStats.Count;
+                refS.OrderNum = mReferenceStats.Count;
                 mReferenceStats.Add(refTag, refS);
             }
 

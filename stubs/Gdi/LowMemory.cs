@@ -34,7 +34,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			IntPtr p = new IntPtr(-1);
 			if (RuntimeInformation.ProcessArchitecture == Architecture.X64)
 				p = mmap(IntPtr.Zero, (UIntPtr)(ulong)ArenaSize, PROT_READ_WRITE, MAP_PRIVATE_ANONYMOUS | MAP_32BIT, -1, IntPtr.Zero);
-			if (p == new IntPtr(-1) || (ulong)p.ToInt64() + (ulong)ArenaSize > 0x80000000UL)
+			if (p == new IntPtr(-1) || (ulong)p.ToInt64() + ArenaSize > 0x80000000UL)
 			{
 				if (p != new IntPtr(-1))
 					munmap(p, (UIntPtr)(ulong)ArenaSize);
@@ -42,7 +42,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				for (long hint = 0x20000000L; hint < 0x78000000L; hint += 0x08000000L)
 				{
 					p = mmap(new IntPtr(hint), (UIntPtr)(ulong)ArenaSize, PROT_READ_WRITE, MAP_PRIVATE_ANONYMOUS, -1, IntPtr.Zero);
-					if (p != new IntPtr(-1) && (ulong)p.ToInt64() + (ulong)ArenaSize <= 0x80000000UL)
+					if (p != new IntPtr(-1) && (ulong)p.ToInt64() + ArenaSize <= 0x80000000UL)
 						break;
 					if (p != new IntPtr(-1))
 						munmap(p, (UIntPtr)(ulong)ArenaSize);

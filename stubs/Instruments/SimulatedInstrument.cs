@@ -366,7 +366,7 @@ namespace AgtAppUtilClass.Simulation
                         return;
                     }
                     number = Math.Max(setting.Min, Math.Min(setting.Max, number));
-                    setting.Value = setting.Kind == SettingKind.Number ? (object)number : (object)(long)Math.Round(number);
+                    setting.Value = setting.Kind == SettingKind.Number ? number : (object)(long)Math.Round(number);
                     return;
             }
         }

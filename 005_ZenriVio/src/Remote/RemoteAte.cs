@@ -3174,7 +3174,7 @@ namespace ZenriVio.Remote
             }
 
             bool foundVariable = false;
-            OneOfNCombo selectConfigCombo = UserConfigs.GetInstance().GetConfig(configVariable) as OneOfNCombo;
+            OneOfNCombo selectConfigCombo = UserConfigs.GetInstance().GetConfig(configVariable);
 
             if (selectConfigCombo == null)
             {

@@ -298,7 +298,7 @@ namespace TestStepLib.Steps
                                 // The filtered and raw writers always get one word per accepted
                                 // point, so both files hold the same count, ActualPoints.
                                 Writer.WriteDataWord(tsd[0], td[0], td[1]);
-                                ts[0] = (short)jitval;
+                                ts[0] = jitval;
                                 WriterRaw.WriteDataWord(ts[0], ptmp[0], ptmp[1]);
                                 mPrevJitter = retVal;
                                 mPrevInputData = jitval;
@@ -310,7 +310,7 @@ namespace TestStepLib.Steps
                                 mFirstPoint = false;
                                 mPrevJitter = retVal;
                                 Writer.WriteDataWord(0, 0, 0);
-                                ts[0] = (short)jitval;
+                                ts[0] = jitval;
                                 WriterRaw.WriteDataWord(ts[0], ptmp[0], ptmp[1]);
                             }
                             ptCounter++;
@@ -318,7 +318,7 @@ namespace TestStepLib.Steps
                     }
                    //Check for and consume end of transmission
                    if (!Done)
-                     input.Read(tbuff, 0, (int)1);
+                     input.Read(tbuff, 0, 1);
                   }
                 }
                }
@@ -454,7 +454,7 @@ namespace TestStepLib.Steps
                 // Now do some variable printing
                 Eval.SetVar(BaseVariable + "_TrendXRange", (double)xDispRange);
                 Eval.SetVar(BaseVariable + "_TrendXPosition", xDispOrg);
-                Eval.SetVar(BaseVariable + "_NumEdges", (double)actualPoints);
+                Eval.SetVar(BaseVariable + "_NumEdges", actualPoints);
                 AppDebug.Trace("MaxYValue " + maxYValue);
                 AppDebug.Trace("MinYValue " + minYValue);
                 AppDebug.Trace("YDispOrg " + yDispOrg);

@@ -47,7 +47,7 @@ namespace TestStepLib.Steps
 			// compute repeat count value
 			int RepVal = (int) float.Parse(Eval.SubstituteVars(RepCount));
 
-			double ping = ((double) Count  / (double) RepVal);
+			double ping = (Count / (double) RepVal);
 			// Progress is raised only once it gains more than ten percentage points, which limits
 			// updates.
 			if (ping > PercentComplete + 0.1)

@@ -463,7 +463,7 @@ namespace Agilent.SA.Graph.DrawEngine
 					DataTrace* trc = (DataTrace*)m_trc->m_dataTraces + m_inx;
 					if (trc->m_xFirst != (double)value)
 					{
-						trc->m_xFirst = (double)value;
+						trc->m_xFirst = value;
 						// X axis changes set m_dataUpdate rather than the gaps flag, so the data
 						// mapping is recomputed.
 						m_trc->m_dataUpdate = true;

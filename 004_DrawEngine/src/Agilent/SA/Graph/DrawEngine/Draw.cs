@@ -78,7 +78,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 // The native setter is given the temporary buffer and it is freed right after the
                 // call, so the native side has to copy the colours.
                 if (rgbColorArr != null)
-                    drawngen.delete ((void*) rgbColorArr);
+                    drawngen.delete (rgbColorArr);
                 
                 // bDataChged is set even when the colours are unchanged, so every assignment
                 // forces the data to be redrawn.
@@ -100,7 +100,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     uint x = (uint) rgbColorArr[iColor];
                     colors[iColor] = System.Drawing.Color.FromArgb ((int) (x & 0xFF), (int) ((x >> 8) & 0xFF), (int) ((x >> 16) & 0xFF));
                 }
-                drawngen.delete ((void*) rgbColorArr);
+                drawngen.delete (rgbColorArr);
                 return colors;
             }
         }
@@ -126,7 +126,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 drawngen.TraceSetSegColorArr (m_trc, rgbColorArr, numColors);
                 
                 if (rgbColorArr != null)
-                    drawngen.delete ((void*) rgbColorArr);
+                    drawngen.delete (rgbColorArr);
                 
                 m_trc->bDataChged = 1; //redraw using the new data
                 m_trcCtl.InvalidateControl();
@@ -148,7 +148,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     uint x = (uint) rgbColorArr[iColor];
                     colors[iColor] = System.Drawing.Color.FromArgb ((int) (x & 0xFF), (int) ((x >> 8) & 0xFF), (int) ((x >> 16) & 0xFF));
             	}
-                drawngen.delete ((void*) rgbColorArr);
+                drawngen.delete (rgbColorArr);
                 return colors;
             }
         }

@@ -153,7 +153,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			{
 				font = (Font)base.Font.Clone();
 			}
-			DrawTraceEventArgs e = new DrawTraceEventArgs(g, font, *(double*)((byte*)trc + 24), 0 != *(byte*)((byte*)trc + 866), index);
+			DrawTraceEventArgs e = new DrawTraceEventArgs(g, font, *(double*)((byte*)trc + 24), 0 != *((byte*)trc + 866), index);
 			// This flag stays true until FreeDrawTraceEventArgs runs, so every caller must pair
 			// the two calls.
 			m_bInTrcDraw = true;
@@ -790,7 +790,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		unsafe public int DebugMask
 		{
 			get
-			{ return (int)(*(short*)((byte*)m_trc + 96)); }
+			{ return *(short*)((byte*)m_trc + 96); }
 			set
 			{
 				// Bit 0 of the value also switches a module-wide debug flag, so it affects every
@@ -864,7 +864,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				bool* iChanged = (bool*)((byte*)m_trc + 865);
 				if ((*((byte*)iChanged) != 0) != value)
 				{
-					*((bool*)iChanged) = value;
+					*iChanged = value;
 				}
 			}
 		}
@@ -1223,7 +1223,7 @@ namespace Agilent.SA.Graph.DrawEngine
 					// A one-element array is built, so the graph type applies to the first trace
 					// only.
 					Array vGraphType = Array.CreateInstance(typeof(GraphDrawType), 1);
-					vGraphType.SetValue((GraphDrawType)value, 0);
+					vGraphType.SetValue(value, 0);
 					m_draw.GraphType = vGraphType as GraphDrawType[];
 				}
 			}
@@ -2067,7 +2067,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			// offset 0.
 			if (0 != *((byte*)m_trc + 1))
 			{
-				m_markers.KeyDown((Keys)e.KeyCode, e.Control);
+				m_markers.KeyDown(e.KeyCode, e.Control);
 			}
 			base.OnKeyDown(e);
 		}

@@ -282,7 +282,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			byte* info = (byte*)(uint)*(int*)((byte*)trc + 1096);
 			if (info == null)
 			{
-				info = (byte*)malloc((uint)(108 + 8 + 256 * 4));
+				info = (byte*)malloc(108 + 8 + 256 * 4);
 				*(int*)((byte*)trc + 1096) = (int)info;
 			}
 			// Palette entries are RGBQUADs (blue, green, red, reserved) after the header.
@@ -327,7 +327,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
 		internal static void TraceGetMapColorArr(TraceStruct* trc, void* pDst, int nCnt, short vtType)
 		{
-			int n = Math.Min(nCnt, (int)trc->mapColorCount);
+			int n = Math.Min(nCnt, trc->mapColorCount);
 			int* c = stackalloc int[Math.Max(1, n)];
 			for (int i = 0; i < n; i++)
 				c[i] = getMapColor(trc, i);

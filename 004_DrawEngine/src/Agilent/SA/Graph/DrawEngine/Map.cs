@@ -63,7 +63,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
                 // Packs the color as 0x00BBGGRR, red in the low byte, to compare against the
                 // native field; e.g. R=0x12, G=0x34, B=0x56 gives 0x00563412.
-                int clri = (int)((((uint)clr.B<<8) + (uint)clr.G) << 8) + (int)(uint)clr.R;
+                int clri = (int)((((uint)clr.B<<8) + clr.G) << 8) + (int)(uint)clr.R;
                 if (m_trc->mapScanColor != clri)
                 {
                     int r = (int)(uint)clr.R;
@@ -88,7 +88,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 Color clr = value;               
                 m_trcCtl.m_mapMkrColor = clr;
 
-                int clri = (int)((((uint)clr.B<<8) + (uint)clr.G) << 8) + (int)(uint)clr.R;
+                int clri = (int)((((uint)clr.B<<8) + clr.G) << 8) + (int)(uint)clr.R;
                 if (m_trc->mapMkrColor != clri)
                 {
                     int r = (int)(uint)clr.R;
@@ -119,7 +119,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 {
                     // The array is pinned for the native call so the garbage collector cannot move
                     // it while native code writes into it.
-                    Module1.TraceGetMapUserColorArr(m_trc, (void*)clri_arr_p, num_i, (short)3);
+                    Module1.TraceGetMapUserColorArr(m_trc, clri_arr_p, num_i, 3);
 
                     for (int i = 0; i < num_i; i++)
                     {
@@ -154,7 +154,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 // buffer with a count of zero to the native side.
                 fixed (int* clri_arr_p = clri_arr)
                 {
-                    Module1.TraceSetMapUserColorArr(m_trc, (void*)clri_arr_p, num_i, (short)3);
+                    Module1.TraceSetMapUserColorArr(m_trc, clri_arr_p, num_i, 3);
                 }
                 // Unlike the other setters this always redraws, since the new array is not
                 // compared with the old one.
@@ -176,7 +176,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 int[] clri_arr = new int[num_i];
                 fixed (int* clri_arr_p = &clri_arr[0])
                 {
-                    Module1.TraceGetMapColorArr(m_trc, (void*)clri_arr_p, num_i, (short)3);
+                    Module1.TraceGetMapColorArr(m_trc, clri_arr_p, num_i, 3);
 
                     for (int i = 0; i < num_i; i++)
                     {

@@ -127,7 +127,7 @@ namespace Agilent.SA.Graph.DrawEngine {
             double top = *(int*)((byte*)trc + 324);
             double height = *(int*)((byte*)trc + 336) - top;
             int divisions = trcYDiv(trc);
-            if (*(byte*)((byte*)trc + 189) != 0) {
+            if (*((byte*)trc + 189) != 0) {
                 height = height * 0.5;
                 top = height + top;
             }
@@ -176,7 +176,7 @@ namespace Agilent.SA.Graph.DrawEngine {
                 return;
             }
             double height = bottom - top;
-            if (*(byte*)((byte*)trc + 189) != 0) {
+            if (*((byte*)trc + 189) != 0) {
                 height = height * 0.5;
                 top = height + top;
             }
@@ -253,7 +253,7 @@ namespace Agilent.SA.Graph.DrawEngine {
             // flag is set.
             if (*(int*)((byte*)trc + 128) == 3) {
                 drawYLogGrid(trc, x, x2, false);
-                if (*(byte*)((byte*)trc + 189) != 0) {
+                if (*((byte*)trc + 189) != 0) {
                     drawYLogGrid(trc, x, x2, true);
                 }
                 if (isXDB(trc) && isYPercent(trc)) {
@@ -264,7 +264,7 @@ namespace Agilent.SA.Graph.DrawEngine {
                     aii(trc, x, x2);
                 } else {
                     drawYLinearGrid(trc, x, x2, false);
-                    if (*(byte*)((byte*)trc + 189) != 0) {
+                    if (*((byte*)trc + 189) != 0) {
                         drawYLinearGrid(trc, x, x2, true);
                     }
                 }
@@ -370,7 +370,7 @@ namespace Agilent.SA.Graph.DrawEngine {
         }
 
         internal static unsafe void clearGrid(TraceStruct* trc) {
-            if (*(byte*)((byte*)trc + 216) != 0 || *(byte*)((byte*)trc + 867) != 0) {
+            if (*((byte*)trc + 216) != 0 || *((byte*)trc + 867) != 0) {
                 aix(trc);
             }
         }
@@ -385,7 +385,7 @@ namespace Agilent.SA.Graph.DrawEngine {
             bool segmented = (coord == 8 || coord == 10) && hasSegments(trc) && isUnitless(trc);
             bool doSpecialGrid = polar || segmented;
             drawGridText(trc);
-            if (*(byte*)((byte*)trc + 216) == 0 || ahu(trc)) {
+            if (*((byte*)trc + 216) == 0 || ahu(trc)) {
                 return;
             }
             if (*(int*)((byte*)trc + 220) == 0 && *(int*)((byte*)trc + 236) == 0) {
@@ -539,7 +539,7 @@ namespace Agilent.SA.Graph.DrawEngine {
         }
 
         internal static unsafe bool isSegmentTableOn(TraceStruct* trc) {
-            return trc != null && hasSegments(trc) && !isSegmentView(trc) && *(byte*)((byte*)trc + 908) != 0;
+            return trc != null && hasSegments(trc) && !isSegmentView(trc) && *((byte*)trc + 908) != 0;
         }
 
         internal static unsafe int getSegmentDivisor(TraceStruct* trc) {

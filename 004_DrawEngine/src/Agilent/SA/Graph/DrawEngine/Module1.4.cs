@@ -8,13 +8,13 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             int result;
             short num = *(short*)((byte*)trc + 824);
-            if ((int)num < 1)
+            if (num < 1)
             {
                 result = 1;
             }
             else
             {
-                result = (int)num;
+                result = num;
             }
             return result;
         }
@@ -23,13 +23,13 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             int result;
             short num = *(short*)((byte*)trc + 826);
-            if ((int)num < 1)
+            if (num < 1)
             {
                 result = 1;
             }
             else
             {
-                result = (int)num;
+                result = num;
             }
             return result;
         }
@@ -47,13 +47,13 @@ namespace Agilent.SA.Graph.DrawEngine
                     int num2;
                     // A count below 1 counts as 1, as in clampedCount, so the product is never
                     // driven to zero by the count.
-                    if ((int)num < 1)
+                    if (num < 1)
                     {
                         num2 = 1;
                     }
                     else
                     {
-                        num2 = (int)num;
+                        num2 = num;
                     }
                     short num4;
                     // Same clamp as scaleFactorShort: factor 0 or below gives 0, factors between 0
@@ -72,7 +72,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     }
                     // Odd bit test: true only when scale factor times count is even. Example:
                     // count 3, factor 2.0 gives 6, so true. Count 3, factor 1.0 gives 3, so false.
-                    result = (~((int)num4 * num2) & 1) != 0;
+                    result = (~(num4 * num2) & 1) != 0;
                 }
                 else
                 {
@@ -116,8 +116,8 @@ namespace Agilent.SA.Graph.DrawEngine
             // the marker. Example: size 6 with width 3 gives 8.
             if (lineMarkerWidth > 1)
             {
-                *x = (short)(lineMarkerWidth + (int)(*x) - 1);
-                *y = (short)(lineMarkerWidth + (int)(*y) - 1);
+                *x = (short)(lineMarkerWidth + *x - 1);
+                *y = (short)(lineMarkerWidth + *y - 1);
             }
             *x = (short)(*x & -2);
             *y = (short)(*y & -2);
@@ -125,11 +125,11 @@ namespace Agilent.SA.Graph.DrawEngine
             // applies only when a marker was asked for; a zero request keeps size 0.
             if (num > 0)
             {
-                if ((int)(*x) < 2)
+                if (*x < 2)
                 {
                     *x = 2;
                 }
-                if ((int)(*y) < 2)
+                if (*y < 2)
                 {
                     *y = 2;
                 }
@@ -183,13 +183,13 @@ namespace Agilent.SA.Graph.DrawEngine
                 if (*(int*)((byte*)drw + 68) == 12)
                 {
                     HPEN__* ptr = CreatePen(0, *(int*)((byte*)drw + 4), (uint)lPenColor);
-                    HPEN__* ptr2 = (HPEN__*)SelectObject(*(int*)((byte*)trc + 56), (void*)ptr);
+                    HPEN__* ptr2 = (HPEN__*)SelectObject(*(int*)((byte*)trc + 56), ptr);
                     // The first pen swapped out is the DC's own pen and is kept in slot 72 so
                     // releasePens can put it back. Pens swapped out later were made here and are
                     // deleted.
                     if (*(int*)((byte*)drw + 72) != 0)
                     {
-                        DeleteObject((void*)ptr2);
+                        DeleteObject(ptr2);
                     }
                     else
                     {
@@ -223,8 +223,8 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             // Half sizes come from the even marker sizes, so the box is symmetric around the
             // point. Corners are clamped to the data range.
-            int num3 = (int)(*(short*)((byte*)drw + 38)) / 2;
-            int num4 = (int)(*(short*)((byte*)drw + 40)) / 2;
+            int num3 = *(short*)((byte*)drw + 38) / 2;
+            int num4 = *(short*)((byte*)drw + 40) / 2;
             int num5 = Module1.xRngData(trc, x - num3);
             int num6 = Module1.xRngData(trc, num3 + x);
             int num7 = Module1.yRngData(trc, y - num4);
@@ -334,10 +334,10 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             short result;
             short num = Module1.xbar_activeChan(trc, inx);
-            if ((int)num >= 0)
+            if (num >= 0)
             {
                 short num2 = *(short*)((byte*)trc + 856);
-                if ((int)num < (int)num2)
+                if (num < num2)
                 {
                     if (*(int*)((byte*)trc + 972) == 0)
                     {
@@ -350,25 +350,25 @@ namespace Agilent.SA.Graph.DrawEngine
                         // to 4 are written as constants, and larger counts use intPow rounded to a
                         // short.
                         short num3 = (short)(num2 - num);
-                        if ((int)num3 == 1)
+                        if (num3 == 1)
                         {
                             result = 2;
                         }
-                        else if ((int)num3 == 2)
+                        else if (num3 == 2)
                         {
                             result = 4;
                         }
-                        else if ((int)num3 == 3)
+                        else if (num3 == 3)
                         {
                             result = 8;
                         }
-                        else if ((int)num3 == 4)
+                        else if (num3 == 4)
                         {
                             result = 16;
                         }
                         else
                         {
-                            result = (short)(int)(Module1.intPow(2.0, (int)num3) + 0.5);
+                            result = (short)(int)(Module1.intPow(2.0, num3) + 0.5);
                         }
                     }
                     return result;
@@ -385,7 +385,7 @@ namespace Agilent.SA.Graph.DrawEngine
             // With one bin or none, every point starts a bin. Otherwise the point index is divided
             // by the stride in drw+24 before taking the modulus. Example: stride 2 with 4 bins
             // gives starts at indexes 0, 8, 16 and so on.
-            return (int)nBins <= 1 || inx / *(int*)((byte*)drw + 24) % (int)nBins == 0;
+            return nBins <= 1 || inx / *(int*)((byte*)drw + 24) % nBins == 0;
         }
 
         internal unsafe static void lineToPoint(TraceStruct* trc, int xPhy, int yPhy, DRAW_INFO* drw, int order)
@@ -574,13 +574,13 @@ namespace Agilent.SA.Graph.DrawEngine
             bool result = false;
             // True only for a positive scale factor whose short value is at least 1, and only when
             // the count is at least 1.
-            if ((int)num >= 1 && !((double)(*(float*)((byte*)trc + 184)) <= 0.0))
+            if (num >= 1 && !((double)(*(float*)((byte*)trc + 184)) <= 0.0))
             {
                 result = true;
                 if (!((double)(*(float*)((byte*)trc + 184)) < 1.0))
                 {
                     short num2 = Module1.double2Short((double)(*(float*)((byte*)trc + 184)));
-                    if ((int)num2 < 1)
+                    if (num2 < 1)
                     {
                         result = false;
                     }
@@ -597,13 +597,13 @@ namespace Agilent.SA.Graph.DrawEngine
         internal unsafe static bool isSubUnitGroupTrace(TraceStruct* trc)
         {
             bool subUnit = false;
-            if ((int)(*(short*)((byte*)trc + 824)) >= 1 && !((double)(*(float*)((byte*)trc + 184)) <= 0.0))
+            if (*(short*)((byte*)trc + 824) >= 1 && !((double)(*(float*)((byte*)trc + 184)) <= 0.0))
             {
                 subUnit = true;
                 if (!((double)(*(float*)((byte*)trc + 184)) < 1.0))
                 {
                     short num = Module1.double2Short((double)(*(float*)((byte*)trc + 184)));
-                    if ((int)num < 1)
+                    if (num < 1)
                     {
                         subUnit = false;
                     }
@@ -655,13 +655,13 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             int result;
             short num = *(short*)((byte*)trc + 824);
-            if ((int)num < 1)
+            if (num < 1)
             {
                 result = 1;
             }
             else
             {
-                result = (int)num;
+                result = num;
             }
             return result;
         }
@@ -784,7 +784,7 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             // Plot width over height in pixels, times the device pixel ratio. A zero-height plot
             // gives a division by zero, which yields an infinite or NaN result.
-            double aspect = Math.Abs((double)(*(int*)((byte*)trc + 308) - *(int*)((byte*)trc + 296)) / (double)(*(int*)((byte*)trc + 336) - *(int*)((byte*)trc + 324)));
+            double aspect = Math.Abs((*(int*)((byte*)trc + 308) - *(int*)((byte*)trc + 296)) / (double)(*(int*)((byte*)trc + 336) - *(int*)((byte*)trc + 324)));
             return Module1.getPixelRatio(trc) * aspect;
         }
 
@@ -1069,7 +1069,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
         internal unsafe static void scalePolarData(TraceStruct* trc)
         {
-            double num = Math.Abs((double)(*(int*)((byte*)trc + 308) - *(int*)((byte*)trc + 296)) / (double)(*(int*)((byte*)trc + 336) - *(int*)((byte*)trc + 324)));
+            double num = Math.Abs((*(int*)((byte*)trc + 308) - *(int*)((byte*)trc + 296)) / (double)(*(int*)((byte*)trc + 336) - *(int*)((byte*)trc + 324)));
             double pixelRatio = Module1.getPixelRatio(trc);
             double aspect = pixelRatio * num;
             double num2;

@@ -157,7 +157,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     returnval = 1;
                 }
             }
-            return (bool)(returnval > 0);
+            return returnval > 0;
         }
         
         internal unsafe static char** abp(_bstr_t* b)
@@ -420,7 +420,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 }
                 returnval = returnval_tmp;
             }
-            return (int)(returnval);
+            return returnval;
         }
         
         internal unsafe static void* aca(uint sz)
@@ -472,12 +472,12 @@ namespace Agilent.SA.Graph.DrawEngine
         /// </summary>
         internal static uint ack(byte r, byte g, byte b)
         {
-            return (uint)(((int)b << 8 | (int)g) << 8 | (int)r);
+            return (uint)((b << 8 | g) << 8 | r);
         }
 
         internal static uint acl(Color color)
         {
-            return (uint)(((int)color.B << 8 | (int)color.G) << 8 | (int)color.R);
+            return (uint)((color.B << 8 | color.G) << 8 | color.R);
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace Agilent.SA.Graph.DrawEngine
             {
                 returnval = 0;
             }
-            return (bool)(returnval > 0);
+            return returnval > 0;
         }
 
         /// <summary>
@@ -622,10 +622,10 @@ namespace Agilent.SA.Graph.DrawEngine
             if (*(short*)((byte*)trc + 824) >= 1 && !(*(float*)((byte*)trc + 184) <= 0) && (*(float*)((byte*)trc + 184) < 1 || Module1.double2Short(*(float*)((byte*)trc + 184)) >= 1))
             {
                 returnval = true;
-                return (bool)(returnval);
+                return returnval;
             }
             returnval = false;
-            return (bool)(returnval);
+            return returnval;
         }
 
         internal static bool acz(int cord)
@@ -659,7 +659,7 @@ namespace Agilent.SA.Graph.DrawEngine
             {
                 returnval = 0;
             }
-            return (bool)(returnval > 0);
+            return returnval > 0;
         }
 
         internal unsafe static bool adc(TraceStruct* trc)
@@ -692,7 +692,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 }
             }
 
-            return (bool)(returnval > 0);
+            return returnval > 0;
         }
 
         /// <summary>
@@ -792,7 +792,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 return returnval > 0;
             }
             returnval = 0;
-            return (bool)(returnval > 0);
+            return returnval > 0;
         }
 
         internal static bool adh(int cord)
@@ -801,7 +801,7 @@ namespace Agilent.SA.Graph.DrawEngine
             if (cord == 2 || cord == 3 || cord == 4 || cord == 5 || cord == 16)
             {
                 returnval = 1;
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             returnval = 0;
             return returnval > 0;
@@ -814,7 +814,7 @@ namespace Agilent.SA.Graph.DrawEngine
             if (cord == 12 || cord == 13 || cord == 14)
             {
                 returnval = 1;
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             returnval = 0;
             return returnval > 0;
@@ -845,7 +845,7 @@ namespace Agilent.SA.Graph.DrawEngine
             if (trc->linecolorMut != 1)
             {
                 returnval = 0;
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
 
             int returnval_tmp;
@@ -876,7 +876,7 @@ namespace Agilent.SA.Graph.DrawEngine
                         returnval = 0;
                         break;
                 }
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             int num2 = trc->displayFormat;
             if (num2 != 8 && num2 != 9 && num2 != 10 && num2 != 11 && num2 != 12 && num2 != 13 && num2 != 14)
@@ -976,7 +976,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 return returnval > 0;
             }
             returnval = 0;
-            return (bool)(returnval > 0);
+            return returnval > 0;
         }
 
         internal static bool adt(int cord)
@@ -985,7 +985,7 @@ namespace Agilent.SA.Graph.DrawEngine
             if (cord == 2 || cord == 3 || cord == 4 || cord == 5 || cord == 16)
             {
                 returnval = 1;
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             returnval = 0;
             return returnval > 0;
@@ -998,7 +998,7 @@ namespace Agilent.SA.Graph.DrawEngine
             if (cord == 12 || cord == 13 || cord == 14)
             {
                 returnval = 1;
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             returnval = 0;
             return returnval > 0;
@@ -1025,7 +1025,7 @@ namespace Agilent.SA.Graph.DrawEngine
             if (trc->linecolorMut != 1)
             {
                 returnval = 0;
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             DataTrace* ptr = Module1.DataTraceAt(trc, -1);
             int returnval_tmp = 0;
@@ -1053,7 +1053,7 @@ namespace Agilent.SA.Graph.DrawEngine
                         returnval = 0;
                         break;
                 }
-                return (bool)(returnval > 0);
+                return returnval > 0;
             }
             int num2 = trc->displayFormat;
             if (num2 != 8 && num2 != 9 && num2 != 10 && num2 != 11 && num2 != 12 && num2 != 13 && num2 != 14)
@@ -1102,9 +1102,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 // The native handles are passed on as IntPtr; this call does not check whether
                 // they are null.
                 drawEngineCtl.CtlOnDrawBeforeBackground(trc2, hdc2, hdcQuery2);
@@ -1118,9 +1118,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawBackground(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1132,9 +1132,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawBeforeData(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1146,9 +1146,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawData(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1160,9 +1160,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawBeforeDataTrace(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1174,9 +1174,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawDataTrace(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1188,9 +1188,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawBeforeMarker(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1202,9 +1202,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawMarker(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1216,9 +1216,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlOnDrawCustomMarker(trc2, hdc2, hdcQuery2);
             }
             return;
@@ -1230,9 +1230,9 @@ namespace Agilent.SA.Graph.DrawEngine
             DrawEngineCtl drawEngineCtl = DrawEngineCtl.CtlFromThis(num);
             if (drawEngineCtl != null)
             {
-                IntPtr hdcQuery2 = new IntPtr((void*)hdcQuery);
-                IntPtr hdc2 = new IntPtr((void*)hdc);
-                IntPtr trc2 = new IntPtr((void*)trc);
+                IntPtr hdcQuery2 = new IntPtr(hdcQuery);
+                IntPtr hdc2 = new IntPtr(hdc);
+                IntPtr trc2 = new IntPtr(trc);
                 drawEngineCtl.CtlChainDrawData(trc2, hdc2, hdcQuery2);
             }
             return;

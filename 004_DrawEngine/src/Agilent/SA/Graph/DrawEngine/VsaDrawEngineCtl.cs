@@ -223,7 +223,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		/// </summary>
 		protected internal VsaAnnotation(VsaDrawEngineCtl trcCtl) : base(trcCtl)
 		{
-			_trcCtl = trcCtl as VsaDrawEngineCtl;
+			_trcCtl = trcCtl;
 			_xVisible = true;
 			_yVisible = true;
 			base.XVisible = false;
