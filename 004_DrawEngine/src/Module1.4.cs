@@ -95,12 +95,11 @@ internal static unsafe void yScaleInit(TraceStruct* trc) {
     double height;
     double margin;
     double span;
-    double top;
     // Screen y grows downward. 0x144 holds the pixel row of the lowest y value and 0x150 that of
     // the highest, so the height is negative and the scale runs upward from the lowest row.
-    int rectTop = *(int*)((int)trc + 0x144);
+    int lowestYRow = *(int*)((int)trc + 0x144);
 
-    height = *(int*)((int)trc + 0x150) - rectTop;
+    height = *(int*)((int)trc + 0x150) - lowestYRow;
     // This is the same degenerate-range widening as on the x axis. It is applied to the stored y
     // limits themselves.
     if (Math.Abs(*(double*)((int)trc + 0x218) - *(double*)((int)trc + 0x210)) < 1.0E-30) {
@@ -112,14 +111,13 @@ internal static unsafe void yScaleInit(TraceStruct* trc) {
         *(double*)((int)trc + 0x210) = *(double*)((int)trc + 0x210) - margin;
     }
     *(double*)((int)trc + 0x258) = 1.0;
-    top = rectTop;
-    *(double*)((int)trc + 0x268) = top;
+    *(double*)((int)trc + 0x268) = lowestYRow;
     // On a paired trace, each half gets half the height, and the origin moves to the middle line.
     // The top half then draws upward from the middle with that negative scale, and the bottom
     // half uses the negated scale.
     if (*(byte*)((int)trc + 0xBD) != 0) {
         height = height * 0.5;
-        *(double*)((int)trc + 0x268) = top + height;
+        *(double*)((int)trc + 0x268) = lowestYRow + height;
     }
     // Axis type 3 is treated as logarithmic here, as in every scaling routine below. The origin is
     // then stored as log10 of the lower limit.
