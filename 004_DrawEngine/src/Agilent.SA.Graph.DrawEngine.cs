@@ -799,7 +799,7 @@ internal partial class Module1
 				// the same pointer returns at once and leaves the string untouched.
 				if (*(int*)((byte*)existing + 4) == 0)
 				{
-					*(int*)((byte*)existing + 4) = (int)ase((char*)*(int*)existing);
+					*(int*)((byte*)existing + 4) = (int)ansiFromBstr((char*)*(int*)existing);
 				}
 				current = (sbyte*)(*(int*)((byte*)existing + 4));
 			}
@@ -817,7 +817,7 @@ internal partial class Module1
 		uint old = (uint)(*(int*)b);
 		if (old != 0)
 		{
-			abv((_bstr_t.Data_t*)old);
+			bstrDataRelease((_bstr_t.Data_t*)old);
 			*(int*)b = 0;
 		}
 		_bstr_t.Data_t* created = (_bstr_t.Data_t*)@new(12u);
@@ -829,7 +829,7 @@ internal partial class Module1
 			{
 				*(int*)((byte*)created + 4) = 0;
 				*(int*)((byte*)created + 8) = 1;
-				*(int*)created = (int)asf(s);
+				*(int*)created = (int)bstrFromAnsi(s);
 				assigned = created;
 				constructed = true;
 			}

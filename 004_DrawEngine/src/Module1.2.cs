@@ -27,13 +27,13 @@ internal partial class Module1
 		// Markers without a saved marker image are never treated as colliding.
 		if ((mkr1->imgMarker.valid != 0) && (mkr2->imgMarker.valid != 0))
 		{
-			if (ajn(trc, mkr1, mkr2))
+			if (markerImagesOverlap(trc, mkr1, mkr2))
 			{
 				return true;
 			}
-			// Falls back to a second test using each marker's own xLogWide/yLogHigh when ajn finds
+			// Falls back to a second test using each marker's own xLogWide/yLogHigh when markerImagesOverlap finds
 			// no collision.
-			return ajo(trc, mkr1, mkr1->xLogWide, mkr1->yLogHigh, mkr2, mkr2->xLogWide, mkr2->yLogHigh);
+			return markerSymbolsOverlap(trc, mkr1, mkr1->xLogWide, mkr1->yLogHigh, mkr2, mkr2->xLogWide, mkr2->yLogHigh);
 		}
 		return false;
 	}
@@ -75,12 +75,12 @@ internal partial class Module1
 
 	internal static unsafe int mkrTagHeight(TraceStruct* trc, int mkrNum)
 	{
-		return agu(trc, 2) * 3;
+		return getPenWidth(trc, 2) * 3;
 	}
 
 	internal static unsafe void drawVerticalTo(TraceStruct* trc, int x)
 	{
-		HPEN__* oldPen = (HPEN__*)SelectObject(trc->hdcPlot, CreatePen(0, 0, (uint)agp(trc, 0, 0x10)));
+		HPEN__* oldPen = (HPEN__*)SelectObject(trc->hdcPlot, CreatePen(0, 0, (uint)getPenColor(trc, 0, 0x10)));
 		drawMove(trc, x, trc->gridYMin);
 		// The end point is one past gridYMax so the line covers the last grid row.
 		drawLine(trc, x, trc->gridYMax + 1);
@@ -91,7 +91,7 @@ internal partial class Module1
 
 	internal static unsafe void drawHorizontalTo(TraceStruct* trc, int y)
 	{
-		HPEN__* oldPen = (HPEN__*)SelectObject(trc->hdcPlot, CreatePen(0, 0, (uint)agp(trc, 0, 0x10)));
+		HPEN__* oldPen = (HPEN__*)SelectObject(trc->hdcPlot, CreatePen(0, 0, (uint)getPenColor(trc, 0, 0x10)));
 		drawMove(trc, trc->gridXMin, y);
 		drawLine(trc, trc->gridXMax + 1, y);
 		DeleteObject(SelectObject(trc->hdcPlot, oldPen));
@@ -192,7 +192,7 @@ internal partial class Module1
 			shape = which->style - 2;
 			break;
 		}
-		if (ajh(trc)) {
+		if (hasMarkerLines(trc)) {
 			drawVerticalTo(trc, x);
 			// A horizontal line is drawn only for X/Y-positioned markers with a non-negative y.
 			if ((which->mkrPosDefault == 1) && (0 <= y)) {
@@ -201,22 +201,22 @@ internal partial class Module1
 		}
 		// A negative y skips the symbol unless displayMkr is set.
 		if ((0 <= y) || (which->displayMkr != 0)) {
-			drawMarkerTo(trc, which->displayMkr != 0, shape, x, y, xLogWide, yLogHigh, yOffset, agu(trc, 2), which);
+			drawMarkerTo(trc, which->displayMkr != 0, shape, x, y, xLogWide, yLogHigh, yOffset, getPenWidth(trc, 2), which);
 		}
 		return true;
 	}
 
 	internal static unsafe void setMarkerColor(TraceStruct* trc, int mkrNum)
 	{
-		if (ajh(trc)) {
-			ags(trc, mkrNum, 0x10);
+		if (hasMarkerLines(trc)) {
+			selectMarkerPen(trc, mkrNum, 0x10);
 			return;
 		}
 		if (mkrNum == trc->iActiveMkr) {
-			ags(trc, mkrNum, 2);
+			selectMarkerPen(trc, mkrNum, 2);
 			return;
 		}
-		ags(trc, mkrNum, 4);
+		selectMarkerPen(trc, mkrNum, 4);
 	}
 
 	internal static unsafe void eraseAMarker(TraceStruct* trc, MarkerProp* which)
@@ -224,7 +224,7 @@ internal partial class Module1
 		// Screen areas are put back only if the marker was drawn and marked visible, and never
 		// while plotting; bDrawn is cleared in every case.
 		if ((which->bDrawn != 0) && ((which->bits & 2) != 0) && !s_bPlotting) {
-			if (ajh(trc)) {
+			if (hasMarkerLines(trc)) {
 				restoreAnImage(trc, &which->imgVertical);
 				// The horizontal line image exists only for mkrPosDefault == 1 markers, matching
 				// when drawMarkerAt draws it.
@@ -345,9 +345,9 @@ internal partial class Module1
 		if (pos < 0) {
 			pos = 0;
 		}
-		// Snaps the index onto the dynamic-time grid only when aji reports it applies and
+		// Snaps the index onto the dynamic-time grid only when hasDynTimeGrid reports it applies and
 		// dynTimePts is positive, so a zero step never divides.
-		if (aji(trc)) {
+		if (hasDynTimeGrid(trc)) {
 			int step = trc->dynTimePts;
 			if (0 < step) {
 				// Rounds to the nearest multiple of step: step 4, pos 6 gives (2+6)/4*4 = 8; if
@@ -383,7 +383,7 @@ internal partial class Module1
 			if (isMarkerVisible(trc, which)) {
 				// Bit 2 records visibility; eraseAMarker restores images only when it is set.
 				which->bits = which->bits | 2;
-				akb(trc, mkrNum, which->xLogWide, which->yLogHigh);
+				drawMarkerAndReadout(trc, mkrNum, which->xLogWide, which->yLogHigh);
 			}
 			else {
 				which->bits = which->bits & ~2;
@@ -438,7 +438,7 @@ internal partial class Module1
 		markerNum = 0;
 		if (0 < trc->numMarkers) {
 			do {
-				akg(trc, markerNum);
+				trackPeakMarker(trc, markerNum);
 				markerNum = markerNum + 1;
 			} while (markerNum < trc->numMarkers);
 		}
@@ -586,8 +586,8 @@ internal partial class Module1
 	internal static unsafe void changedXMarkers(TraceStruct* trc)
 	{
 		if (trc != null) {
-			int markerNum = akp(trc, trc->iActiveMkr, 1);
-			// When akp finds no marker the active index falls back to 0 and nothing is refreshed.
+			int markerNum = findNextMarker(trc, trc->iActiveMkr, 1);
+			// When findNextMarker finds no marker the active index falls back to 0 and nothing is refreshed.
 			if (markerNum < 0) {
 				trc->iActiveMkr = 0;
 			}
@@ -602,7 +602,7 @@ internal partial class Module1
 	internal static unsafe void addXMarker(TraceStruct* trc)
 	{
 		if (trc != null) {
-			int markerNum = akp(trc, trc->iActiveMkr, 0);
+			int markerNum = findNextMarker(trc, trc->iActiveMkr, 0);
 			if (-1 < markerNum) {
 				initMarker(trc->mkr + markerNum, markerNum);
 				trc->iActiveMkr = (short)markerNum;

@@ -513,9 +513,9 @@ internal partial class Module1
 
 	internal static unsafe int disp_find_next_peak_down(TraceStruct* trc, int mkrBin, int iData)
 	{
-		// The per-segment search is used only when there is more than one segment; otherwise aly
+		// The per-segment search is used only when there is more than one segment; otherwise findNextPeakDown
 		// handles the search.
-		return (DataTraceAt(trc, iData)->YvalSize > 0 && DataTraceAt(trc, iData)->YvalSize < tracePoints(trc, iData)) ? FindNextSegmentPeakDown(trc, mkrBin, iData) : aly(trc, mkrBin, iData);
+		return (DataTraceAt(trc, iData)->YvalSize > 0 && DataTraceAt(trc, iData)->YvalSize < tracePoints(trc, iData)) ? FindNextSegmentPeakDown(trc, mkrBin, iData) : findNextPeakDown(trc, mkrBin, iData);
 	}
 
 	internal static unsafe int FindNextSegmentPeakUp(TraceStruct* trc, int mkrBin, int iData)
@@ -547,12 +547,12 @@ internal partial class Module1
 		{
 			return FindNextSegmentPeakUp(trc, mkrBin, iData);
 		}
-		int num = ama(trc, mkrBin, iData);
+		int num = findNextPeakUp(trc, mkrBin, iData);
 		if (num < 0)
 		{
-			// If no next peak is found, this falls back to alw. That result is discarded when it
+			// If no next peak is found, this falls back to findHighestBin. That result is discarded when it
 			// equals the marker bin, so the marker never moves onto itself.
-			num = alw(trc, iData);
+			num = findHighestBin(trc, iData);
 			if (num == mkrBin)
 			{
 				num = -1;
@@ -563,7 +563,7 @@ internal partial class Module1
 
 	internal static unsafe int disp_find_peak(TraceStruct* trc, int iData)
 	{
-		return alw(trc, iData);
+		return findHighestBin(trc, iData);
 	}
 
 	internal static unsafe void ChangeVariantType(_variant_t* b, ushort vartype, _variant_t* pSrc)
@@ -709,7 +709,7 @@ internal partial class Module1
 
 	internal static double pow(double _X, int _Y)
 	{
-		return ant(_X, _Y);
+		return intPowLoop(_X, _Y);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

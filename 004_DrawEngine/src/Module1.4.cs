@@ -9,8 +9,8 @@ internal static unsafe void xScaleInit(TraceStruct* trc, double* xMin, double* x
     double ratio = 1.0;
     int zones = 0;
 
-    *(bool*)((int)trc + 0x238) = aoc(trc);
-    *(int*)((int)trc + 0x36C) = afr(trc);
+    *(bool*)((int)trc + 0x238) = isXLogCoord(trc);
+    *(int*)((int)trc + 0x36C) = graphDrawMode(trc);
     // A zero or near-zero range would make the span zero and the scale factor meaningless. The
     // range is widened by 10% of xMax on each side, or by 1 when xMax is 0. For example, 5..5
     // becomes 4.5..5.5, and 0..0 becomes -1..1.
@@ -329,7 +329,7 @@ internal static unsafe void scalePointBlock(TraceStruct* trc, point* pt, tagPOIN
     if (trc != null) {
         xScalePointBlock(trc, pt, phy, nCnt, nIncr);
         // The x positions are converted first. The y pass then receives the same blocks.
-        aor(trc, pt, phy, nCnt, nIncr, ((int*) ((int)trc + 0x6C)));
+        yScalePointBlock(trc, pt, phy, nCnt, nIncr, ((int*) ((int)trc + 0x6C)));
     }
 }
 

@@ -326,7 +326,7 @@ internal unsafe partial class Module1 {
 
 		Boolean rtVal = (trc->yCord.cordTyp == 8 || trc->yCord.cordTyp == 10);
 
-		if (aga(trc)) {
+		if (isVectorOrPolar(trc)) {
 			rtVal = false;
 		}
 
@@ -380,8 +380,8 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static Boolean isCoordWatts(TraceStruct* trc) {
-		int cordSrc = afn(trc);
-		int horzUnitInx = afo(trc);
+		int cordSrc = yCordBaseType(trc);
+		int horzUnitInx = yCordUnit(trc);
 		if (!isVolt(trc)) {
 			return false;
 		}
@@ -470,7 +470,7 @@ internal unsafe partial class Module1 {
 		Boolean cordY;
 		int viewXinSymbol;
 
-		if (!afz(trc)) {
+		if (!hasHardXIncrement(trc)) {
 			return dRetVal;
 		}
 
@@ -637,7 +637,7 @@ internal unsafe partial class Module1 {
 	internal static int selectedTraceColor(TraceStruct* trc, int penType) {
 		int iTr = trc->lv.specItemSel;
 
-		return agp(trc, iTr, penType);
+		return getPenColor(trc, iTr, penType);
 	}
 
 	internal static void selectTracePen(TraceStruct* trc, int penType) {
@@ -645,8 +645,8 @@ internal unsafe partial class Module1 {
 		int penWidth;
 		int lColor;
 
-		lColor = agp(trc, iTr, penType);
-		penWidth = agt(trc, iTr, penType);
+		lColor = getPenColor(trc, iTr, penType);
+		penWidth = getPenWidth(trc, iTr, penType);
 		drawPenColorWidth(trc, lColor, penWidth);
 	}
 
@@ -675,14 +675,14 @@ internal unsafe partial class Module1 {
 		var lColor = default(int);
 		var nLineWidth = default(int);
 
-		lColor = agp(trc, iTrc, penType);
-		nLineWidth = agt(trc, iTrc, penType);
+		lColor = getPenColor(trc, iTrc, penType);
+		nLineWidth = getPenWidth(trc, iTrc, penType);
 		drawPenColorWidth(trc, lColor, nLineWidth);
 	}
 
 	internal static int selectedTracePenWidth(TraceStruct* trc, int penType) {
 		int penWidth;
-		penWidth = agt(trc, trc->lv.specItemSel, penType);
+		penWidth = getPenWidth(trc, trc->lv.specItemSel, penType);
 		return (penWidth);
 	}
 
@@ -712,7 +712,7 @@ internal unsafe partial class Module1 {
 
 	internal static void clearX_left(TraceStruct* trc, int x) {
 		var y = trc->ps.y;
-		agx(trc, 5, trc->ps.x, y, x, trc->ps.textHeight + y);
+		fillRectPenColor(trc, 5, trc->ps.x, y, x, trc->ps.textHeight + y);
 	}
 
 	// Text manipulation routines for detecting text selection.
@@ -886,7 +886,7 @@ internal unsafe partial class Module1 {
 		int cy = (short)(yHeight + y - 1);
 		ctlExt = (short)(xWidth + stExt - 1);
 
-		return ahb(trc, textType, stExt, ctlExt, (short)y, (short)cy);
+		return addTextBlock(trc, textType, stExt, ctlExt, (short)y, (short)cy);
 	}
 
 	/// <summary>
@@ -910,13 +910,13 @@ internal unsafe partial class Module1 {
 	internal static Boolean drawTextAt(TraceStruct* trc, int x, int y, sbyte* s, int textType) {
 		trc->ps.x = (short)x;
 		trc->ps.y = (short)y;
-		return ahe(trc, s, textType);
+		return drawTextAtPos(trc, s, textType);
 	}
 
 	internal static Boolean drawTextAtAlt(TraceStruct* trc, int x, int y, sbyte* s, int textType) {
 		trc->ps.x = (short)x;
 		trc->ps.y = (short)y;
-		return ahh(trc, s, textType);
+		return drawTextRightAtPos(trc, s, textType);
 	}
 
 	internal static int isinf(double x) {

@@ -183,7 +183,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
 		unsafe public void TextGroupBegin(TextType textType)
 		{
-			Module1.agy(m_trc, (int)textType);
+			Module1.startTextGroup(m_trc, (int)textType);
 		}
 		unsafe public void TextGroupEnd()
 		{
@@ -192,7 +192,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		unsafe public bool TextMark(TextType textType, Rectangle rect)
 		{
 			// Coordinates are narrowed to short, so values outside the short range wrap.
-			return Module1.ahb(m_trc, (int)textType, (short)rect.Left, (short)rect.Right, (short)rect.Top, (short)rect.Bottom);
+			return Module1.addTextBlock(m_trc, (int)textType, (short)rect.Left, (short)rect.Right, (short)rect.Top, (short)rect.Bottom);
 		}
 		unsafe public TextType TextAtPoint(Point pt)
 		{
@@ -202,14 +202,14 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 		unsafe public Point PointAtText(TextType textType)
 		{
-			TEXT_BLOCK* text = Module1.aha(m_trc, (int)textType);
+			TEXT_BLOCK* text = Module1.textBlockOfType(m_trc, (int)textType);
 			// Point.Empty is returned for both a hidden block and a block at the origin; use
 			// IsTextVisible to tell them apart.
 			return (text == null) ? Point.Empty : new Point(text->m_textX, text->m_textY);
 		}
 		unsafe public bool IsTextVisible(TextType textType)
 		{
-			return Module1.aha(m_trc, (int)textType) != null;
+			return Module1.textBlockOfType(m_trc, (int)textType) != null;
 		}
 	}
 }

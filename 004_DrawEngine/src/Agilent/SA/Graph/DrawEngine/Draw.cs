@@ -168,7 +168,7 @@ namespace Agilent.SA.Graph.DrawEngine
         public unsafe int LineWidthPix(int iTrc)
         {
             // Reads entry 9 of the native per-trace table for trace iTrc.
-            return drawngen.agt(m_trc, iTrc, 9);
+            return drawngen.getPenWidth(m_trc, iTrc, 9);
         }
         public unsafe float AvgLineWidth
         {

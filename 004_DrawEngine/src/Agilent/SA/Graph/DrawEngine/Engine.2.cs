@@ -29,7 +29,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				FillRectColor(hdc, 0, 0, client.Width, client.Height, *(int*)((byte*)trc + 1228));
 				layoutPlot(trc, client);
 				CtlOnDrawBeforeBackground(trc, h, h);
-				agx(trc, PenBack, trc->gridXMin, trc->gridYMax, trc->gridXMax + 1, trc->gridYMin + 1);
+				fillRectPenColor(trc, PenBack, trc->gridXMin, trc->gridYMax, trc->gridXMax + 1, trc->gridYMin + 1);
 				for (int i = 0; i < trc->m_dataTraceCount; i++)
 					convertTrace(trc, DataTraceAt(trc, i));
 				scaleSetup(trc);
@@ -159,11 +159,11 @@ namespace Agilent.SA.Graph.DrawEngine
 					trc->yScaleMax = trc->yMax;
 					break;
 				case YAxisType.AutoOnce:
-					if (aoo(trc))
+					if (autoOnceReady(trc))
 					{
 						yFullScale(trc, true);
 						if (trc->yCord.cordTyp != 3)
-							aol(trc);
+							roundLinearYScale(trc);
 						// Taken once: the scale becomes Fixed at these limits.
 						trc->yMin = trc->yScaleMin;
 						trc->yMax = trc->yScaleMax;
@@ -178,7 +178,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				default:
 					yFullScale(trc, trc->bDataChged == 0);
 					if (trc->yCord.cordTyp != 3)
-						aol(trc);
+						roundLinearYScale(trc);
 					break;
 			}
 			if (trc->yCord.cordTyp == 3 && trc->yScaleMin <= 0)
@@ -252,7 +252,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			if (trc->m_Xann.m_visible != 0)
 			{
 				beginTextGroup(trc, (int)TextType.XLeft);
-				SetTextColor(hdc, agp(trc, 0, PenAnnX));
+				SetTextColor(hdc, getPenColor(trc, 0, PenAnnX));
 				int divs = trcXDiv(trc);
 				double res = (trc->xScaleMax - trc->xScaleMin) / divs;
 				for (int i = 0; i <= divs; i += Math.Max(1, divs / 5))
@@ -275,7 +275,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			}
 			if (trc->m_Yann.m_visible != 0)
 			{
-				SetTextColor(hdc, agp(trc, 0, PenAnnY));
+				SetTextColor(hdc, getPenColor(trc, 0, PenAnnY));
 				int divs = trcYDiv(trc);
 				double res = (trc->yScaleMax - trc->yScaleMin) / divs;
 				for (int i = 0; i <= divs; i++)
@@ -295,7 +295,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			DrawEngineCtl ctl = CtlOf(trc);
 			if (ctl != null && !string.IsNullOrEmpty(ctl.Text))
 			{
-				SetTextColor(hdc, agp(trc, 0, PenFore));
+				SetTextColor(hdc, getPenColor(trc, 0, PenFore));
 				int w = TextExtent(hdc, ctl.Text).Width;
 				textAt(trc, (trc->gridXMin + trc->gridXMax - w) / 2, 2, ctl.Text, (int)TextType.Title, false);
 			}
@@ -349,7 +349,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Draws marker mkrNum at its point, then its readout in the line above the grid.</summary>
-		internal static void akb(TraceStruct* trc, int mkrNum, short xLogWide, short yLogHigh)
+		internal static void drawMarkerAndReadout(TraceStruct* trc, int mkrNum, short xLogWide, short yLogHigh)
 		{
 			MarkerProp* which = trc->mkr + mkrNum;
 			point* pts = cordTrace(trc, which->iTrace);
@@ -436,7 +436,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Keeps the peak-tracking markers on the peak.</summary>
-		internal static void akg(TraceStruct* trc, int mkrNum)
+		internal static void trackPeakMarker(TraceStruct* trc, int mkrNum)
 		{
 			MarkerProp* which = trc->mkr + mkrNum;
 			if ((which->mkrPeak & 1) != 0 && which->active != 0 && hasTraceData(trc, which->iTrace))
@@ -448,7 +448,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>From marker from: the next active marker (bActive 1) or the first free one (0); -1 if none.</summary>
-		internal static int akp(TraceStruct* trc, int from, int bActive)
+		internal static int findNextMarker(TraceStruct* trc, int from, int bActive)
 		{
 			int n = trc->numMarkers;
 			for (int i = 1; i <= n; i++)
@@ -463,11 +463,11 @@ namespace Agilent.SA.Graph.DrawEngine
 		internal static void akq(TraceStruct* trc) { }
 
 		/// <summary>Marker lines across the grid are drawn for markers at X/Y positions only.</summary>
-		internal static bool ajh(TraceStruct* trc) { return false; }
-		internal static bool aji(TraceStruct* trc) { return false; }
+		internal static bool hasMarkerLines(TraceStruct* trc) { return false; }
+		internal static bool hasDynTimeGrid(TraceStruct* trc) { return false; }
 
 		/// <summary>The saved areas of the two markers overlap.</summary>
-		internal static bool ajn(TraceStruct* trc, MarkerProp* a, MarkerProp* b)
+		internal static bool markerImagesOverlap(TraceStruct* trc, MarkerProp* a, MarkerProp* b)
 		{
 			if (a == b)
 				return false;
@@ -477,7 +477,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>The two markers' symbols (sizes wa/ha and wb/hb) around their points overlap.</summary>
-		internal static bool ajo(TraceStruct* trc, MarkerProp* a, short wa, short ha, MarkerProp* b, short wb, short hb)
+		internal static bool markerSymbolsOverlap(TraceStruct* trc, MarkerProp* a, short wa, short ha, MarkerProp* b, short wb, short hb)
 		{
 			if (a == b)
 				return false;
@@ -540,7 +540,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Moves marker mkrNum (MkrMoveType) and redraws it.</summary>
-		internal static void apr(TraceStruct* trc, int move, int mkrNum)
+		internal static void moveMarkerTo(TraceStruct* trc, int move, int mkrNum)
 		{
 			if (mkrNum < 0 || mkrNum >= trc->numMarkers)
 				return;
@@ -608,7 +608,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>The highest bin of the trace (the peak).</summary>
-		internal static int alw(TraceStruct* trc, int iData)
+		internal static int findHighestBin(TraceStruct* trc, int iData)
 		{
 			int s, e;
 			double v;
@@ -617,7 +617,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>The highest local peak lower than the value at mkrBin, or -1.</summary>
-		internal static int aly(TraceStruct* trc, int mkrBin, int iData)
+		internal static int findNextPeakDown(TraceStruct* trc, int mkrBin, int iData)
 		{
 			double cur = MarkerTraceValue(trc, mkrBin), best = double.MinValue;
 			int result = -1;
@@ -634,7 +634,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>The lowest local peak higher than the value at mkrBin, or -1.</summary>
-		internal static int ama(TraceStruct* trc, int mkrBin, int iData)
+		internal static int findNextPeakUp(TraceStruct* trc, int mkrBin, int iData)
 		{
 			double cur = MarkerTraceValue(trc, mkrBin), best = double.MaxValue;
 			int result = -1;
@@ -661,7 +661,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			MarkerProp* which = trc->mkr + mkrNum;
 			which->mkrPeak = bOn ? (which->mkrPeak | 1) : (which->mkrPeak & ~1);
 			if (bOn)
-				apr(trc, (int)MkrMoveType.Peak, mkrNum);
+				moveMarkerTo(trc, (int)MkrMoveType.Peak, mkrNum);
 		}
 
 		internal static void TraceSetMkrPosition(TraceStruct* trc, int pos, int mkrNum)
@@ -782,7 +782,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		internal static void shortSwap(short* a, short* b) { short t = *a; *a = *b; *b = t; }
 
 		/// <summary>x to the integer power n.</summary>
-		internal static double ant(double x, int n)
+		internal static double intPowLoop(double x, int n)
 		{
 			double r = 1.0;
 			bool inv = n < 0;
@@ -825,10 +825,10 @@ namespace Agilent.SA.Graph.DrawEngine
 			return s;
 		}
 
-		internal static sbyte* ase(char* bstr) { return ConvertBstrToAnsi(bstr); }
+		internal static sbyte* ansiFromBstr(char* bstr) { return ConvertBstrToAnsi(bstr); }
 
 		/// <summary>A BSTR from an ANSI string.</summary>
-		internal static char* asf(sbyte* s)
+		internal static char* bstrFromAnsi(sbyte* s)
 		{
 			return s == null ? null : BstrFromString(new string(s));
 		}

@@ -18,7 +18,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		internal static bool s_bPlotting;
 		internal static bool debugFlag;
 
-		// Pen types of agp/agt/agu.
+		// Pen types of getPenColor/getPenWidth.
 		private const int PenGrid = 0, PenBorder = 1, PenMarker = 2, PenAnnX = 3, PenAnnY = 4, PenBack = 5, PenCtlBack = 6,
 			PenFore = 7, PenAvg = 8, PenData = 9, PenMarkerLine = 0x10;
 
@@ -461,7 +461,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Pixel y of each of nCnt points; flags[0] counts the points clipped.</summary>
-		internal static void aor(TraceStruct* trc, point* pt, tagPOINT* phy, int nCnt, int nIncr, int* flags)
+		internal static void yScalePointBlock(TraceStruct* trc, point* pt, tagPOINT* phy, int nCnt, int nIncr, int* flags)
 		{
 			int clipped = 0;
 			for (int i = 0; i < nCnt; i++)
@@ -509,7 +509,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Rounds the linear Y scale outward to whole divisions of a 1-2-5 step.</summary>
-		internal static void aol(TraceStruct* trc)
+		internal static void roundLinearYScale(TraceStruct* trc)
 		{
 			double lo = trc->yScaleMin, hi = trc->yScaleMax;
 			int divs = trcYDiv(trc);
@@ -531,23 +531,23 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>True when there is data to take an AutoOnce scale from.</summary>
-		internal static bool aoo(TraceStruct* trc) { return anyTracesData(trc); }
+		internal static bool autoOnceReady(TraceStruct* trc) { return anyTracesData(trc); }
 
 		/// <summary>X axis logarithmic.</summary>
-		internal static bool aoc(TraceStruct* trc) { return trc->tType == (int)XCoordType.Log; }
+		internal static bool isXLogCoord(TraceStruct* trc) { return trc->tType == (int)XCoordType.Log; }
 
 		/// <summary>Drawing mode from the first trace's graph type (GraphDrawType, Auto = Lines).</summary>
-		internal static int afr(TraceStruct* trc)
+		internal static int graphDrawMode(TraceStruct* trc)
 		{
 			int g = trc->graphType;
 			return g == 0 ? (int)GraphDrawType.Lines : g;
 		}
 
-		internal static int afn(TraceStruct* trc) { return trc->yCord.baseType; }
-		internal static int afo(TraceStruct* trc) { return trc->yCord.unit; }
-		internal static bool afz(TraceStruct* trc) { return trc->hardXincrement > 0; }
-		internal static bool aga(TraceStruct* trc) { return trc->yCord.cordTyp == 8 || trc->yCord.cordTyp == 10; }
-		internal static bool amo(TraceStruct* trc) { return trc->xStyle == (int)XAxisType.AutoDelta; }
+		internal static int yCordBaseType(TraceStruct* trc) { return trc->yCord.baseType; }
+		internal static int yCordUnit(TraceStruct* trc) { return trc->yCord.unit; }
+		internal static bool hasHardXIncrement(TraceStruct* trc) { return trc->hardXincrement > 0; }
+		internal static bool isVectorOrPolar(TraceStruct* trc) { return trc->yCord.cordTyp == 8 || trc->yCord.cordTyp == 10; }
+		internal static bool isXAutoDelta(TraceStruct* trc) { return trc->xStyle == (int)XAxisType.AutoDelta; }
 
 		internal static short xbar_activeChan(TraceStruct* trc, int inx) { return TraceBarPnt(trc, inx); }
 
@@ -569,7 +569,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		{
 			int n = trc->nSegColors;
 			if (n <= 0)
-				return agp(trc, 0, PenData);
+				return getPenColor(trc, 0, PenData);
 			return ((int*)(uint)trc->pSegColors)[((inx % n) + n) % n];
 		}
 
@@ -681,7 +681,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Colour (COLORREF) of a pen type; data pens take the trace's colour.</summary>
-		internal static int agp(TraceStruct* trc, int iTrc, int penType)
+		internal static int getPenColor(TraceStruct* trc, int iTrc, int penType)
 		{
 			DrawEngineCtl ctl = CtlOf(trc);
 			switch (penType)
@@ -707,7 +707,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Width in pixels of a pen type (widths are kept in tenths).</summary>
-		internal static int agt(TraceStruct* trc, int iTrc, int penType)
+		internal static int getPenWidth(TraceStruct* trc, int iTrc, int penType)
 		{
 			switch (penType)
 			{
@@ -728,50 +728,50 @@ namespace Agilent.SA.Graph.DrawEngine
 			}
 		}
 
-		internal static int agu(TraceStruct* trc, int penType) { return agt(trc, 0, penType); }
+		internal static int getPenWidth(TraceStruct* trc, int penType) { return getPenWidth(trc, 0, penType); }
 
 		/// <summary>Selects the pen of marker mkr for a pen type.</summary>
-		internal static void ags(TraceStruct* trc, int mkr, int penType)
+		internal static void selectMarkerPen(TraceStruct* trc, int mkr, int penType)
 		{
-			drawPenColorWidth(trc, agp(trc, mkr, penType), agt(trc, mkr, penType));
+			drawPenColorWidth(trc, getPenColor(trc, mkr, penType), getPenWidth(trc, mkr, penType));
 		}
 
 		/// <summary>Selects the grid pen (0) or the border pen (1); dotted grid lines for GridDrawType.Dot.</summary>
-		internal static void agr(TraceStruct* trc, int which)
+		internal static void selectGridPen(TraceStruct* trc, int which)
 		{
 			int pen = which == 0 ? PenGrid : PenBorder;
-			drawPenColorWidth(trc, agp(trc, 0, pen), agt(trc, 0, pen));
+			drawPenColorWidth(trc, getPenColor(trc, 0, pen), getPenWidth(trc, 0, pen));
 		}
 
 		/// <summary>Fills (l, t)-(r, b) with the colour of a pen type.</summary>
-		internal static void agx(TraceStruct* trc, int penType, int l, int t, int r, int b)
+		internal static void fillRectPenColor(TraceStruct* trc, int penType, int l, int t, int r, int b)
 		{
-			FillRectColor(trc->ps.hdc, l, t, r, b, agp(trc, 0, penType));
+			FillRectColor(trc->ps.hdc, l, t, r, b, getPenColor(trc, 0, penType));
 		}
 
 		/// <summary>Selects the step pen of a DRAW_INFO.</summary>
-		internal static void amx(TraceStruct* trc, DRAW_INFO* drw, int lPenColor)
+		internal static void selectDrawPen(TraceStruct* trc, DRAW_INFO* drw, int lPenColor)
 		{
 			drawPenColorWidth(trc, lPenColor, drw->penWidth);
 		}
 
 		/// <summary>Draws one step segment to x: horizontal at the last level, then vertical.</summary>
-		internal static void anl(TraceStruct* trc, int x, DRAW_INFO* drw, int order)
+		internal static void drawStepTo(TraceStruct* trc, int x, DRAW_INFO* drw, int order)
 		{
 			drawLine(trc, x, trc->ps.y);
 			drw->lastX = x;
 		}
 
 		internal static bool aht(TraceStruct* trc) { return false; }
-		internal static bool ahu(TraceStruct* trc) { return false; }
-		internal static bool ahv(TraceStruct* trc) { return trc->tType == (int)XCoordType.Log; }
-		internal static void aic(TraceStruct* trc, int y, int y2) { drawXLinearGrid(trc, y, y2); }
+		internal static bool isGridSuppressed(TraceStruct* trc) { return false; }
+		internal static bool useXLogGrid(TraceStruct* trc) { return trc->tType == (int)XCoordType.Log; }
+		internal static void drawXPerDivGrid(TraceStruct* trc, int y, int y2) { drawXLinearGrid(trc, y, y2); }
 		internal static void aie(TraceStruct* trc, int y, int y2) { drawXLinearGrid(trc, y, y2); }
-		internal static void aii(TraceStruct* trc, int x, int x2) { drawYLinearGrid(trc, x, x2, false); }
+		internal static void drawYPerDivGrid(TraceStruct* trc, int x, int x2) { drawYLinearGrid(trc, x, x2, false); }
 		internal static void ain(TraceStruct* trc) { }
 
 		/// <summary>Circle of radius r around (x, y) in data units (polar grid).</summary>
-		internal static void aip(TraceStruct* trc, double x, double y, double r, bool dashed, bool fill)
+		internal static void drawCircle(TraceStruct* trc, double x, double y, double r, bool dashed, bool fill)
 		{
 			const int steps = 72;
 			for (int i = 0; i <= steps; i++)
@@ -784,7 +784,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Radial lines every step degrees from (x, y).</summary>
-		internal static void aiq(TraceStruct* trc, double x, double y, double step)
+		internal static void drawRadialLines(TraceStruct* trc, double x, double y, double step)
 		{
 			if (step <= 0)
 				return;
@@ -801,7 +801,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>State/pilot symbols: a cross or circle of the given size at each (x, y) float pair.</summary>
-		internal static void aiv(TraceStruct* trc, float size, int shape, int ptr, int count)
+		internal static void drawSymbols(TraceStruct* trc, float size, int shape, int ptr, int count)
 		{
 			float* p = (float*)(uint)ptr;
 			if (p == null || shape == 0)
@@ -814,7 +814,7 @@ namespace Agilent.SA.Graph.DrawEngine
 				if (shape == 1)
 					drawCross(trc, xs, ys, s, false);
 				else
-					aip(trc, p[2 * i], p[2 * i + 1], size * Math.Abs(trc->yScaleMax - trc->yScaleMin) / 100.0, false, false);
+					drawCircle(trc, p[2 * i], p[2 * i + 1], size * Math.Abs(trc->yScaleMax - trc->yScaleMin) / 100.0, false, false);
 			}
 		}
 
@@ -826,7 +826,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			DrawEngineCtl ctl = CtlOf(trc);
 			if (ctl == null || ctl.m_gridText.Length == 0)
 				return;
-			SetTextColor(trc->ps.hdc, agp(trc, 0, PenFore));
+			SetTextColor(trc->ps.hdc, getPenColor(trc, 0, PenFore));
 			int y = trc->gridYMax + 2;
 			foreach (string line in ctl.m_gridText)
 			{
@@ -836,12 +836,12 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Begins a group of texts of one type (earlier blocks of the type are freed).</summary>
-		internal static void agy(TraceStruct* trc, int textType) { beginTextGroup(trc, textType); }
+		internal static void startTextGroup(TraceStruct* trc, int textType) { beginTextGroup(trc, textType); }
 
-		internal static TEXT_BLOCK* aha(TraceStruct* trc, int textType) { return findTextType(trc, textType); }
+		internal static TEXT_BLOCK* textBlockOfType(TraceStruct* trc, int textType) { return findTextType(trc, textType); }
 
 		/// <summary>Registers a drawn text's rectangle for hit tests (reusing a freed block).</summary>
-		internal static bool ahb(TraceStruct* trc, int textType, short l, short r, short t, short b)
+		internal static bool addTextBlock(TraceStruct* trc, int textType, short l, short r, short t, short b)
 		{
 			TEXT_BLOCK* blk = findTextType(trc, -1);
 			if (blk == null)
@@ -863,7 +863,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		}
 
 		/// <summary>Draws s at the text position (ps.x, ps.y) and registers it; advances ps.x.</summary>
-		internal static bool ahe(TraceStruct* trc, sbyte* s, int textType)
+		internal static bool drawTextAtPos(TraceStruct* trc, sbyte* s, int textType)
 		{
 			string text = new string(s);
 			Size sz = TextExtent(trc->ps.hdc, text);
@@ -874,16 +874,16 @@ namespace Agilent.SA.Graph.DrawEngine
 			return ok;
 		}
 
-		/// <summary>Like ahe, but the text ends at ps.x (right aligned).</summary>
-		internal static bool ahh(TraceStruct* trc, sbyte* s, int textType)
+		/// <summary>Like drawTextAtPos, but the text ends at ps.x (right aligned).</summary>
+		internal static bool drawTextRightAtPos(TraceStruct* trc, sbyte* s, int textType)
 		{
 			string text = new string(s);
 			Size sz = TextExtent(trc->ps.hdc, text);
 			trc->ps.x = (short)(trc->ps.x - sz.Width);
-			return ahe(trc, s, textType);
+			return drawTextAtPos(trc, s, textType);
 		}
 
-		/// <summary>Draws a managed string through ahe/ahh.</summary>
+		/// <summary>Draws a managed string through drawTextAtPos/drawTextRightAtPos.</summary>
 		private static void textAt(TraceStruct* trc, int x, int y, string s, int textType, bool right)
 		{
 			IntPtr p = Marshal.StringToHGlobalAnsi(s);
@@ -1006,7 +1006,7 @@ namespace Agilent.SA.Graph.DrawEngine
 	{
 		internal static void* @new(uint size) { return Module1.@new(size); }
 		internal static void delete(void* p) { Module1.delete(p); }
-		internal static int agt(TraceStruct* trc, int iTrc, int penType) { return Module1.agt(trc, iTrc, penType); }
+		internal static int getPenWidth(TraceStruct* trc, int iTrc, int penType) { return Module1.getPenWidth(trc, iTrc, penType); }
 		internal static int TraceSegColor(TraceStruct* trc, int inx) { return Module1.TraceSegColor(trc, inx); }
 		internal static void TraceSetBarColorArr(TraceStruct* trc, int* c, int n) { Module1.TraceSetBarColorArr(trc, c, n); }
 		internal static void TraceGetBarColorArr(TraceStruct* trc, int* c, int n) { Module1.TraceGetBarColorArr(trc, c, n); }

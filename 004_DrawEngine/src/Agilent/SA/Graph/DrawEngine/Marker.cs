@@ -33,7 +33,7 @@ namespace Agilent.SA.Graph.DrawEngine
             // The channel count is read again on every call, so a marker made for a channel that
             // no longer exists is skipped rather than passed to native code.
             if (inx < trc->numMarkerChannels)
-                Module1.apr(trc, (int)value, inx);
+                Module1.moveMarkerTo(trc, (int)value, inx);
         }
 
 

@@ -100,13 +100,13 @@ namespace Agilent.SA.Graph.DrawEngine {
         /// grids are drawn only when no special grid is in use.
         /// </summary>
         internal static unsafe void drawXGrid(TraceStruct* trc, bool doSpecialGrid, int y, int y2) {
-            if (ahv(trc)) {
+            if (useXLogGrid(trc)) {
                 drawXLogGrid(trc, y, y2);
             } else if (!doSpecialGrid) {
                 if (aht(trc)) {
                     aie(trc, y, y2);
                 } else if (*(int*)((byte*)trc + 224) == 1) {
-                    aic(trc, y, y2);
+                    drawXPerDivGrid(trc, y, y2);
                 } else {
                     drawXLinearGrid(trc, y, y2);
                 }
@@ -261,7 +261,7 @@ namespace Agilent.SA.Graph.DrawEngine {
                 }
             } else if (!doSpecialGrid) {
                 if (*(int*)((byte*)trc + 240) == 1) {
-                    aii(trc, x, x2);
+                    drawYPerDivGrid(trc, x, x2);
                 } else {
                     drawYLinearGrid(trc, x, x2, false);
                     if (*((byte*)trc + 189) != 0) {
@@ -322,10 +322,10 @@ namespace Agilent.SA.Graph.DrawEngine {
                 return;
             }
             drawLineType(trc, 0);
-            aiq(trc, xCenter, yCenter, step);
+            drawRadialLines(trc, xCenter, yCenter, step);
             while (radius < maxRadius) {
                 bool dashed = *(int*)((byte*)trc + 236) == 2;
-                aip(trc, xCenter, yCenter, radius, dashed, false);
+                drawCircle(trc, xCenter, yCenter, radius, dashed, false);
                 radius = radius + step;
             }
         }
@@ -364,8 +364,8 @@ namespace Agilent.SA.Graph.DrawEngine {
             if (count != 0) {
                 // The first call draws the first segment set. The second uses the count at 720,
                 // but both run only when the count at 712 is nonzero.
-                aiv(trc, *(float*)((byte*)trc + 716), count, *(int*)((byte*)trc + 732), *(int*)((byte*)trc + 736));
-                aiv(trc, *(float*)((byte*)trc + 724), *(int*)((byte*)trc + 720), *(int*)((byte*)trc + 740), *(int*)((byte*)trc + 744));
+                drawSymbols(trc, *(float*)((byte*)trc + 716), count, *(int*)((byte*)trc + 732), *(int*)((byte*)trc + 736));
+                drawSymbols(trc, *(float*)((byte*)trc + 724), *(int*)((byte*)trc + 720), *(int*)((byte*)trc + 740), *(int*)((byte*)trc + 744));
             }
         }
 
@@ -385,7 +385,7 @@ namespace Agilent.SA.Graph.DrawEngine {
             bool segmented = (coord == 8 || coord == 10) && hasSegments(trc) && isUnitless(trc);
             bool doSpecialGrid = polar || segmented;
             drawGridText(trc);
-            if (*((byte*)trc + 216) == 0 || ahu(trc)) {
+            if (*((byte*)trc + 216) == 0 || isGridSuppressed(trc)) {
                 return;
             }
             if (*(int*)((byte*)trc + 220) == 0 && *(int*)((byte*)trc + 236) == 0) {
@@ -396,7 +396,7 @@ namespace Agilent.SA.Graph.DrawEngine {
             if (*(int*)((byte*)trc + 296) >= *(int*)((byte*)trc + 308) || *(int*)((byte*)trc + 336) >= *(int*)((byte*)trc + 324)) {
                 return;
             }
-            agr(trc, 0);
+            selectGridPen(trc, 0);
             if (*(int*)((byte*)trc + 220) != 0 && *(int*)((byte*)trc + 236) != 0) {
                 int topLeft = *(int*)((byte*)trc + 300);
                 // Closes the corner joins only where the inner and outer corner points differ.
@@ -459,27 +459,27 @@ namespace Agilent.SA.Graph.DrawEngine {
                     drawSegmentGrid(trc);
                 }
             }
-            agr(trc, 1);
+            selectGridPen(trc, 1);
             if (*(int*)((byte*)trc + 220) != 0) {
-                int width = agu(trc, 1);
+                int width = getPenWidth(trc, 1);
                 // A width below 1 is raised to 1 so the edge bars are always visible.
                 if (width < 1) {
                     width = 1;
                 }
                 int leftEdge = *(int*)((byte*)trc + 296);
-                agx(trc, 1, leftEdge, *(int*)((byte*)trc + 340), leftEdge + width, *(int*)((byte*)trc + 328));
+                fillRectPenColor(trc, 1, leftEdge, *(int*)((byte*)trc + 340), leftEdge + width, *(int*)((byte*)trc + 328));
                 int rightEdge = *(int*)((byte*)trc + 308);
-                agx(trc, 1, rightEdge - width + 1, *(int*)((byte*)trc + 344), rightEdge + 1, *(int*)((byte*)trc + 332) + 1);
+                fillRectPenColor(trc, 1, rightEdge - width + 1, *(int*)((byte*)trc + 344), rightEdge + 1, *(int*)((byte*)trc + 332) + 1);
             }
             if (*(int*)((byte*)trc + 236) != 0) {
-                int width = agu(trc, 1);
+                int width = getPenWidth(trc, 1);
                 if (width < 1) {
                     width = 1;
                 }
                 int topEdge = *(int*)((byte*)trc + 324);
-                agx(trc, 1, *(int*)((byte*)trc + 300), topEdge - width + 1, *(int*)((byte*)trc + 312) + 1, topEdge + 1);
+                fillRectPenColor(trc, 1, *(int*)((byte*)trc + 300), topEdge - width + 1, *(int*)((byte*)trc + 312) + 1, topEdge + 1);
                 int bottomEdge = *(int*)((byte*)trc + 336);
-                agx(trc, 1, *(int*)((byte*)trc + 304), bottomEdge, *(int*)((byte*)trc + 316), bottomEdge + width);
+                fillRectPenColor(trc, 1, *(int*)((byte*)trc + 304), bottomEdge, *(int*)((byte*)trc + 316), bottomEdge + width);
             }
             drawLineType(trc, 0);
         }

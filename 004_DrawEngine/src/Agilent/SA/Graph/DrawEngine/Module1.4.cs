@@ -37,7 +37,7 @@ namespace Agilent.SA.Graph.DrawEngine
         internal static unsafe bool isEvenScaledCount(TraceStruct* trc)
         {
             bool result;
-            if (Module1.amo(trc))
+            if (Module1.isXAutoDelta(trc))
             {
                 int coord = *(int*)((byte*)trc + 128);
                 bool flag = coord == 12 || coord == 13;
@@ -94,7 +94,7 @@ namespace Agilent.SA.Graph.DrawEngine
         internal unsafe static void getMarkerSize(TraceStruct* trc, short* x, short* y)
         {
             int num = *(int*)((byte*)trc + 892);
-            int lineMarkerWidth = Module1.agu(trc, 9);
+            int lineMarkerWidth = Module1.getPenWidth(trc, 9);
             // A negative marker setting is treated as no marker.
             if (num < 0)
             {
@@ -195,7 +195,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     {
                         *(int*)((byte*)drw + 72) = (int)ptr2;
                     }
-                    Module1.amx(trc, drw, lPenColor);
+                    Module1.selectDrawPen(trc, drw, lPenColor);
                     *(int*)((byte*)drw + 84) = lPenColor;
                 }
             }
@@ -405,7 +405,7 @@ namespace Agilent.SA.Graph.DrawEngine
                         // a gap.
                         int num3 = (num2 + xPhy) / 2;
                         *(int*)((byte*)drw + 28) = xPhy - num2;
-                        Module1.anl(trc, num3, drw, order);
+                        Module1.drawStepTo(trc, num3, drw, order);
                         *(int*)((byte*)trc + 932) = num3;
                         break;
                     }
@@ -432,7 +432,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     num = num3;
                 }
             }
-            Module1.anl(trc, num, drw, 2);
+            Module1.drawStepTo(trc, num, drw, 2);
         }
 
         /// <summary>
@@ -915,7 +915,7 @@ namespace Agilent.SA.Graph.DrawEngine
             }
             if (*(int*)((byte*)trc + 128) != 3)
             {
-                Module1.aol(trc);
+                Module1.roundLinearYScale(trc);
             }
             else
             {
@@ -927,12 +927,12 @@ namespace Agilent.SA.Graph.DrawEngine
         {
             int i = 0;
             // The loop condition does not depend on i, so the body only repeats the same mode-4
-            // check; it clears mode 4 once aoo reports true.
+            // check; it clears mode 4 once autoOnceReady reports true.
             if (i < *(int*)((byte*)trc + 764))
             {
                 do
                 {
-                    if (*(int*)((byte*)trc + 464) == 4 && Module1.aoo(trc))
+                    if (*(int*)((byte*)trc + 464) == 4 && Module1.autoOnceReady(trc))
                     {
                         *(int*)((byte*)trc + 464) = 0;
                     }
@@ -1013,7 +1013,7 @@ namespace Agilent.SA.Graph.DrawEngine
                                             *(double*)((byte*)trc + 528) = *(double*)((byte*)trc + 560);
                                             if (*(int*)((byte*)trc + 128) != 3)
                                             {
-                                                Module1.aol(trc);
+                                                Module1.roundLinearYScale(trc);
                                             }
                                             else
                                             {
@@ -1037,7 +1037,7 @@ namespace Agilent.SA.Graph.DrawEngine
                                         Module1.yFullScale(trc, bFirst);
                                         if (*(int*)((byte*)trc + 128) != 3)
                                         {
-                                            Module1.aol(trc);
+                                            Module1.roundLinearYScale(trc);
                                         }
                                         else
                                         {

@@ -9,7 +9,7 @@ namespace Agilent.SA.Graph.DrawEngine
     {
         private const int OutOfMemoryHResult = -2147024882;
 
-        internal static void abj(int hr)
+        internal static void checkHResult(int hr)
         {
             if (hr < 0)
             {
@@ -17,7 +17,7 @@ namespace Agilent.SA.Graph.DrawEngine
             }
         }
 
-        internal unsafe static _bstr_t* abk(_bstr_t* b, _bstr_t* s)
+        internal unsafe static _bstr_t* bstrInit(_bstr_t* b, _bstr_t* s)
         {
             // Copying shares the one Data_t between both holders; the count rises so that
             // releasing either holder leaves the other's buffer alive.
@@ -31,11 +31,11 @@ namespace Agilent.SA.Graph.DrawEngine
             return b;
         }
         
-        internal unsafe static _bstr_t* abk(_bstr_t* b, char* s)
+        internal unsafe static _bstr_t* bstrInit(_bstr_t* b, char* s)
         {
             // The Data_t is allocated before anything can throw, so the finally block below can
             // release it if setup fails partway.
-            _bstr_t.Data_t* _Data = (_bstr_t.Data_t*)aca((uint)sizeof(_bstr_t.Data_t));
+            _bstr_t.Data_t* _Data = (_bstr_t.Data_t*)bstrDataAlloc((uint)sizeof(_bstr_t.Data_t));
             bool constructed = false;
             _bstr_t.Data_t* data_pointer;
             try
@@ -49,7 +49,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     // null source is allowed and leaves an empty bstr.
                     if (_Data->bstr == null && s != null)
                     {
-                       Module1.abj(OutOfMemoryHResult);
+                       Module1.checkHResult(OutOfMemoryHResult);
                     }
 
                     data_pointer = _Data;
@@ -75,23 +75,23 @@ namespace Agilent.SA.Graph.DrawEngine
             // so the holder never keeps a stale pointer.
             if (data_pointer == null)
             {
-                Module1.abj(OutOfMemoryHResult);
+                Module1.checkHResult(OutOfMemoryHResult);
             }
             return b;
         }
 
-        internal unsafe static void abl(_bstr_t* b)
+        internal unsafe static void bstrDestroy(_bstr_t* b)
         {
             _bstr_t.Data_t* num = *(_bstr_t.Data_t**)b;
             if (num != null)
             {
-                abv(num);
+                bstrDataRelease(num);
                 *(_bstr_t.Data_t**)b = null;
             }
             return;
         }
         
-        internal unsafe static _bstr_t* abm(_bstr_t* b, _bstr_t* s)
+        internal unsafe static _bstr_t* bstrAssignShared(_bstr_t* b, _bstr_t* s)
         {
             // Self-assignment is skipped because releasing first could free the shared buffer when
             // this holder owns the last reference, and the copy below would then read freed
@@ -103,7 +103,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 {
                     // The old buffer is released before the new one is attached, so a holder never
                     // owns two buffers at once.
-                    abv(num);
+                    bstrDataRelease(num);
                     *(_bstr_t.Data_t**)b = null;
                 }
                 _bstr_t.Data_t* num2 = *(_bstr_t.Data_t**)s;
@@ -122,7 +122,7 @@ namespace Agilent.SA.Graph.DrawEngine
         /// The narrow copy is built on first request and cached in m_str; later calls return the
         /// same pointer until the buffer is freed.
         /// </summary>
-        internal unsafe static sbyte* abn(_bstr_t* b)
+        internal unsafe static sbyte* bstrAnsiString(_bstr_t* b)
         {
             _bstr_t.Data_t* pointer_Data;
             pointer_Data = *(_bstr_t.Data_t**)b;
@@ -132,12 +132,12 @@ namespace Agilent.SA.Graph.DrawEngine
             }
             if (pointer_Data->m_str == null)
             {
-                pointer_Data->m_str = ase(pointer_Data->bstr);
+                pointer_Data->m_str = ansiFromBstr(pointer_Data->bstr);
             }
             return pointer_Data->m_str;
         }
 
-        internal unsafe static bool abo(_bstr_t* b, _bstr_t* str)
+        internal unsafe static bool bstrEquals(_bstr_t* b, _bstr_t* str)
         {
             _bstr_t.Data_t* num;
             _bstr_t.Data_t* num2;
@@ -152,7 +152,7 @@ namespace Agilent.SA.Graph.DrawEngine
             }
             else if (num != null && num2 != null)
             {
-                if (Module1.abz(num, num2) == 0)
+                if (Module1.bstrDataCompare(num, num2) == 0)
                 {
                     returnval = 1;
                 }
@@ -160,14 +160,14 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
         
-        internal unsafe static char** abp(_bstr_t* b)
+        internal unsafe static char** bstrGetAddress(_bstr_t* b)
         {
             // An empty holder gets a fresh block with a null bstr, so callers always receive a
             // writable slot to fill in.
             if (*(_bstr_t.Data_t**)b == null)
             {
                 _bstr_t.Data_t* pointer_Data;
-                pointer_Data = (_bstr_t.Data_t*)aca((uint)sizeof(_bstr_t.Data_t));
+                pointer_Data = (_bstr_t.Data_t*)bstrDataAlloc((uint)sizeof(_bstr_t.Data_t));
                 bool constructed = false;
                 _bstr_t.Data_t* data_pointer;
                 try
@@ -196,7 +196,7 @@ namespace Agilent.SA.Graph.DrawEngine
                 *(_bstr_t.Data_t**)b = data_pointer;
                 if (data_pointer == null)
                 {
-                    Module1.abj(OutOfMemoryHResult);
+                    Module1.checkHResult(OutOfMemoryHResult);
                 }
             }
             // The returned address points at the block's first field, which relies on bstr being
@@ -204,7 +204,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return *(char***)b;
         }
 
-        internal unsafe static void abq(_bstr_t* b)
+        internal unsafe static void bstrAddRef(_bstr_t* b)
         {
             _bstr_t.Data_t* num = *(_bstr_t.Data_t**)b;
             if (num != null)
@@ -214,18 +214,18 @@ namespace Agilent.SA.Graph.DrawEngine
             return;
         }
 
-        internal unsafe static void abr(_bstr_t* b)
+        internal unsafe static void bstrFree(_bstr_t* b)
         {
             _bstr_t.Data_t* num = *(_bstr_t.Data_t**)b;
             if (num != null)
             {
-                abv(num);
+                bstrDataRelease(num);
                 *(_bstr_t.Data_t**)b = null;
             }
             return;
         }
         
-        internal unsafe static int abs(_bstr_t* b, _bstr_t* str)
+        internal unsafe static int bstrCompare(_bstr_t* b, _bstr_t* str)
         {
             _bstr_t.Data_t* num;
             _bstr_t.Data_t* num2;
@@ -246,10 +246,10 @@ namespace Agilent.SA.Graph.DrawEngine
             {
                 return 1;
             }
-            return Module1.abz(num, num2);
+            return Module1.bstrDataCompare(num, num2);
         }
         
-        internal unsafe static _bstr_t.Data_t* abt(_bstr_t.Data_t* b, char* s)
+        internal unsafe static _bstr_t.Data_t* bstrDataInit(_bstr_t.Data_t* b, char* s)
         {
             b->m_str = null;
             b->RefCount = 1;
@@ -257,13 +257,13 @@ namespace Agilent.SA.Graph.DrawEngine
 
             if (b->bstr == null && s != null)
             {
-                Module1.abj(OutOfMemoryHResult);
+                Module1.checkHResult(OutOfMemoryHResult);
             }
 
             return b;
         }
 
-        internal unsafe static  _bstr_t.Data_t* abt(_bstr_t.Data_t* b, char* bstr, bool fCopy)
+        internal unsafe static  _bstr_t.Data_t* bstrDataInit(_bstr_t.Data_t* b, char* bstr, bool fCopy)
         {
             b->m_str = null;
             b->RefCount = 1;
@@ -278,7 +278,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
                 if (b->bstr == null)
                 {
-                    Module1.abj(OutOfMemoryHResult);
+                    Module1.checkHResult(OutOfMemoryHResult);
                 }
             }
             else
@@ -293,14 +293,14 @@ namespace Agilent.SA.Graph.DrawEngine
         /// The count is read again after the increment, so another thread could change it in
         /// between; the result is only a snapshot.
         /// </summary>
-        internal unsafe static uint abu(_bstr_t.Data_t* b)
+        internal unsafe static uint bstrDataAddRef(_bstr_t.Data_t* b)
         {
             int* data = &b->RefCount;
             InterlockedIncrement(data);
             return (uint)*data;
         }
 
-        internal unsafe static uint abv(_bstr_t.Data_t* b)
+        internal unsafe static uint bstrDataRelease(_bstr_t.Data_t* b)
         {
             uint result;
             // Once the count reaches zero, both strings and then the block itself are freed; any
@@ -322,7 +322,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return result;
         }
 
-        internal unsafe static void* abw(_bstr_t.Data_t* b, uint c)
+        internal unsafe static void* bstrDataDelete(_bstr_t.Data_t* b, uint c)
         {
             if (b->bstr != null)
             {
@@ -344,16 +344,16 @@ namespace Agilent.SA.Graph.DrawEngine
         /// <summary>
         /// This cast is valid only while bstr is the first field of Data_t.
         /// </summary>
-        internal unsafe static char** abx(_bstr_t.Data_t* b)
+        internal unsafe static char** bstrDataAddress(_bstr_t.Data_t* b)
         {
             return (char**)b;
         }
 
-        internal unsafe static sbyte* aby(_bstr_t.Data_t* b)
+        internal unsafe static sbyte* bstrDataAnsiString(_bstr_t.Data_t* b)
         {
             if (b->m_str == null)
             {
-                b->m_str = ase(b->bstr);
+                b->m_str = ansiFromBstr(b->bstr);
             }
             return b->m_str;
         }
@@ -363,7 +363,7 @@ namespace Agilent.SA.Graph.DrawEngine
         /// "ac" the result is 'b' - 'c' = -1. When one string is a prefix of the other, the shorter
         /// sorts first.
         /// </summary>
-        internal unsafe static int abz(_bstr_t.Data_t* b, _bstr_t.Data_t* str)
+        internal unsafe static int bstrDataCompare(_bstr_t.Data_t* b, _bstr_t.Data_t* str)
         {
             uint num5;
             char* ptr;
@@ -423,12 +423,12 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval;
         }
         
-        internal unsafe static void* aca(uint sz)
+        internal unsafe static void* bstrDataAlloc(uint sz)
         {
             return @new(sz);
         }
 
-        internal unsafe static void acb(_bstr_t.Data_t* b)
+        internal unsafe static void bstrDataDestroy(_bstr_t.Data_t* b)
         {
             if (b->bstr != null)
             {
@@ -440,7 +440,7 @@ namespace Agilent.SA.Graph.DrawEngine
             }
         }
 
-        internal unsafe static void acc(_bstr_t.Data_t* b)
+        internal unsafe static void bstrDataFree(_bstr_t.Data_t* b)
         {
             if (b->bstr != null)
             {
@@ -453,7 +453,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return;
         }
 
-        internal unsafe static  _variant_t* acd(_variant_t* b, _variant_t* varSrc)
+        internal unsafe static  _variant_t* variantInitCopy(_variant_t* b, _variant_t* varSrc)
         {
             // The target is initialised first so VariantCopy does not try to clear leftover
             // contents in b.
@@ -461,7 +461,7 @@ namespace Agilent.SA.Graph.DrawEngine
             int num = VariantCopy((tagVARIANT*)b, (tagVARIANT*)varSrc);
             if (num < 0)
             {
-                Module1.abj(num);
+                Module1.checkHResult(num);
             }
             return b;
         }
@@ -470,21 +470,21 @@ namespace Agilent.SA.Graph.DrawEngine
         /// This packs the bytes as 0x00BBGGRR (the COLORREF layout), with red in the low byte. For
         /// example, r=0x12, g=0x34, b=0x56 gives 0x00563412.
         /// </summary>
-        internal static uint ack(byte r, byte g, byte b)
+        internal static uint rgbToColorRef(byte r, byte g, byte b)
         {
             return (uint)((b << 8 | g) << 8 | r);
         }
 
-        internal static uint acl(Color color)
+        internal static uint colorToColorRef(Color color)
         {
             return (uint)((color.B << 8 | color.G) << 8 | color.R);
         }
 
         /// <summary>
         /// The wait is infinite, so this call blocks until the mutex is acquired; a null handle
-        /// takes no lock. The handle is stored first so that aco or acp can release it.
+        /// takes no lock. The handle is stored first so that simpleLockDispose or simpleLockRelease can release it.
         /// </summary>
-        internal unsafe static  CSimpleLock* acn(CSimpleLock* b, void* hMutex)
+        internal unsafe static  CSimpleLock* simpleLockAcquire(CSimpleLock* b, void* hMutex)
         {
             *(void**)b = hMutex;
 
@@ -499,7 +499,7 @@ namespace Agilent.SA.Graph.DrawEngine
         /// The handle is cleared after release so a second call does not release a mutex this lock
         /// no longer owns.
         /// </summary>
-        internal unsafe static void aco(CSimpleLock* b)
+        internal unsafe static void simpleLockDispose(CSimpleLock* b)
         {
             void* num = *(void**)b;
             if (num != null)
@@ -509,7 +509,7 @@ namespace Agilent.SA.Graph.DrawEngine
             *(void**)b = null;
         }
 
-        internal unsafe static void acp(CSimpleLock* b)
+        internal unsafe static void simpleLockRelease(CSimpleLock* b)
         {
             void* num = *(void**)b;
             if (num != null)
@@ -519,7 +519,7 @@ namespace Agilent.SA.Graph.DrawEngine
             *(void**)b = null;
         }
         
-        internal unsafe static bool acq(TraceStruct* trc)
+        internal unsafe static bool isBoxEmpty(TraceStruct* trc)
         {
             int returnval;
             byte* raw = (byte*)trc;
@@ -537,17 +537,17 @@ namespace Agilent.SA.Graph.DrawEngine
         }
 
         /// <summary>
-        /// This is the inverse of acl: 0x00563412 becomes R=0x12, G=0x34, B=0x56. Any high byte is
+        /// This is the inverse of colorToColorRef: 0x00563412 becomes R=0x12, G=0x34, B=0x56. Any high byte is
         /// dropped and alpha is left at 255.
         /// </summary>
-        internal static Color acr(uint lColor)
+        internal static Color colorRefToColor(uint lColor)
         {
             return Color.FromArgb((int)(lColor & 255u), (int)(lColor >> 8 & 255u), (int)(lColor >> 16 & 255u));
         }
 
-        internal unsafe static _bstr_t* abk(_bstr_t* b, char* bstr, bool fCopy)
+        internal unsafe static _bstr_t* bstrInit(_bstr_t* b, char* bstr, bool fCopy)
         {
-            _bstr_t.Data_t* _Data = (_bstr_t.Data_t*)aca((uint)sizeof(_bstr_t.Data_t));
+            _bstr_t.Data_t* _Data = (_bstr_t.Data_t*)bstrDataAlloc((uint)sizeof(_bstr_t.Data_t));
             bool constructed = false;
             _bstr_t.Data_t* data_pointer;
             try
@@ -562,7 +562,7 @@ namespace Agilent.SA.Graph.DrawEngine
                         _Data->bstr = pointer_char;
                         if (_Data->bstr == null)
                         {
-                            Module1.abj(OutOfMemoryHResult);
+                            Module1.checkHResult(OutOfMemoryHResult);
                         }
                     }
                     else
@@ -588,17 +588,17 @@ namespace Agilent.SA.Graph.DrawEngine
             *(_bstr_t.Data_t**)b = data_pointer;
             if (data_pointer == null)
             {
-                Module1.abj(OutOfMemoryHResult);
+                Module1.checkHResult(OutOfMemoryHResult);
             }
             return b;
         }
 
-        internal unsafe static uint acw(_bstr_t.Data_t* b)
+        internal unsafe static uint bstrDataRefCount(_bstr_t.Data_t* b)
         {
             return (uint)b->RefCount;
         }
 
-        internal unsafe static short acx(TraceStruct* trc)
+        internal unsafe static short hardXincrementSteps(TraceStruct* trc)
         {
             // The float at offset 184 is clamped: anything at or below 0 gives 0, and any positive
             // value under 1 is raised to 1, so a small positive value never rounds down to zero.
@@ -613,12 +613,12 @@ namespace Agilent.SA.Graph.DrawEngine
             return Module1.double2Short(*(float*)((byte*)trc + 184));
         }
 
-        internal unsafe static bool acy(TraceStruct* trc)
+        internal unsafe static bool hasSymbolView(TraceStruct* trc)
         {
             bool returnval;
 
             // This is true only when the short at 824 is at least 1 and the float at 184 maps to a
-            // count of at least 1, using the same rule as acx.
+            // count of at least 1, using the same rule as hardXincrementSteps.
             if (*(short*)((byte*)trc + 824) >= 1 && !(*(float*)((byte*)trc + 184) <= 0) && (*(float*)((byte*)trc + 184) < 1 || Module1.double2Short(*(float*)((byte*)trc + 184)) >= 1))
             {
                 returnval = true;
@@ -628,7 +628,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval;
         }
 
-        internal static bool acz(int cord)
+        internal static bool isEyeDiagramCord(int cord)
         {
             int returnval;
             if (cord == 12 || cord == 13 || cord == 14)
@@ -640,18 +640,18 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal unsafe static bool ada(TraceStruct* trc, int iData)
+        internal unsafe static bool traceHasProcInx(TraceStruct* trc, int iData)
         {
             return (Module1.DataTraceAt(trc, iData)->markerIndminus1000 > 0);
         }
 
-        internal unsafe static bool adb(TraceStruct* trc)
+        internal unsafe static bool isEyeDiagramView(TraceStruct* trc)
         {
             int num;
             int returnval;
-            // This adds two conditions to acy: the active data trace's markerIndminus1000 must not
+            // This adds two conditions to hasSymbolView: the active data trace's markerIndminus1000 must not
             // be above 0, and the display format must be 12, 13 or 14.
-            if (*(short*)((byte*)trc + 824) >= 1 && !(*(float*)((byte*)trc + 184) <= 0) && (*(float*)((byte*)trc + 184) < 1 || Module1.double2Short(*(float*)((byte*)trc + 184)) >= 1) && !Module1.ada(trc, -1) && ((num = trc->displayFormat) == 12 || num == 13 || num == 14))
+            if (*(short*)((byte*)trc + 824) >= 1 && !(*(float*)((byte*)trc + 184) <= 0) && (*(float*)((byte*)trc + 184) < 1 || Module1.double2Short(*(float*)((byte*)trc + 184)) >= 1) && !Module1.traceHasProcInx(trc, -1) && ((num = trc->displayFormat) == 12 || num == 13 || num == 14))
             {
                 returnval = 1;
             }
@@ -662,7 +662,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal unsafe static bool adc(TraceStruct* trc)
+        internal unsafe static bool isSymbolFocusActive(TraceStruct* trc)
         {
             int returnval;
             returnval = 0;
@@ -684,9 +684,9 @@ namespace Agilent.SA.Graph.DrawEngine
                         returnval_tmp = 1;
                     }
                 }
-                // Byte 908 must be nonzero, and the adb case is excluded, so adb and adc are never
+                // Byte 908 must be nonzero, and the isEyeDiagramView case is excluded, so isEyeDiagramView and isSymbolFocusActive are never
                 // both true.
-                if (returnval_tmp > 0 && !Module1.adb(trc) && *((byte*)trc + 908) != 0)
+                if (returnval_tmp > 0 && !Module1.isEyeDiagramView(trc) && *((byte*)trc + 908) != 0)
                 {
                     returnval = 1;
                 }
@@ -699,7 +699,7 @@ namespace Agilent.SA.Graph.DrawEngine
         /// A value under 1 is clamped to 1, so callers always get a count they can divide or loop
         /// by.
         /// </summary>
-        internal unsafe static int ade(TraceStruct* trc)
+        internal unsafe static int symbolViewStep(TraceStruct* trc)
         {
             int result;
             short val = *(short*)((byte*)trc + 824);
@@ -714,10 +714,10 @@ namespace Agilent.SA.Graph.DrawEngine
             return result;
         }
 
-        internal unsafe static int adf(TraceStruct* trc)
+        internal unsafe static int activeSymbolViewStep(TraceStruct* trc)
         {
-            // When adc fails this falls back to 1 without reading the count.
-            if (!Module1.adc(trc))
+            // When isSymbolFocusActive fails this falls back to 1 without reading the count.
+            if (!Module1.isSymbolFocusActive(trc))
             {
                 return 1;
             }
@@ -734,9 +734,9 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval;
         }
 
-        internal unsafe static _bstr_t* abk(_bstr_t* b, sbyte* s)
+        internal unsafe static _bstr_t* bstrInit(_bstr_t* b, sbyte* s)
         {
-            _bstr_t.Data_t* _Data = (_bstr_t.Data_t*)Module1.aca((uint)sizeof(_bstr_t.Data_t));
+            _bstr_t.Data_t* _Data = (_bstr_t.Data_t*)Module1.bstrDataAlloc((uint)sizeof(_bstr_t.Data_t));
             bool constructed = false;
             _bstr_t.Data_t* data_pointer;
             try
@@ -747,7 +747,7 @@ namespace Agilent.SA.Graph.DrawEngine
                     _Data->RefCount = 1;
                     // Unlike the wide overloads, this does not check the converted result for
                     // null, so a failed conversion leaves the block with a null bstr.
-                    _Data->bstr = Module1.asf(s);
+                    _Data->bstr = Module1.bstrFromAnsi(s);
 
                     data_pointer = _Data;
                 }
@@ -768,21 +768,21 @@ namespace Agilent.SA.Graph.DrawEngine
             *(_bstr_t.Data_t**)b = data_pointer;
             if (data_pointer == null)
             {
-                Module1.abj(OutOfMemoryHResult);
+                Module1.checkHResult(OutOfMemoryHResult);
             }
             return b;
         }
 
-        internal unsafe static _bstr_t.Data_t* abt(_bstr_t.Data_t* b, sbyte* s)
+        internal unsafe static _bstr_t.Data_t* bstrDataInit(_bstr_t.Data_t* b, sbyte* s)
         {
             b->m_str = null;
             b->RefCount = 1;
-            b->bstr = Module1.asf(s);
+            b->bstr = Module1.bstrFromAnsi(s);
 
             return b;
         }
 
-        internal static bool adg(int cord)
+        internal static bool isVectorCord(int cord)
         {
             int returnval;
             if (cord == 8 || cord == 9 || cord == 10 || cord == 11)
@@ -795,7 +795,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal static bool adh(int cord)
+        internal static bool isAmplitudeCord(int cord)
         {
             int returnval;
             if (cord == 2 || cord == 3 || cord == 4 || cord == 5 || cord == 16)
@@ -808,7 +808,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
         }
 
-        internal static bool adi(int cord)
+        internal static bool isEyeOrTrellisCord(int cord)
         {
             int returnval;
             if (cord == 12 || cord == 13 || cord == 14)
@@ -820,7 +820,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal unsafe static bool adj(TraceStruct* trc, int iData)
+        internal unsafe static bool hasPartialProcInx(TraceStruct* trc, int iData)
         {
             int returnval;
             DataTrace* ptr = Module1.DataTraceAt(trc, iData);
@@ -837,7 +837,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal unsafe static bool adk(TraceStruct* trc)
+        internal unsafe static bool isWaveformTraceView(TraceStruct* trc)
         {
             int returnval;
             // Only mode 1 can return true; with a marker in range the format must be 2 to 5 or 16,
@@ -890,7 +890,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal static int adl(Size szChar, int rows)
+        internal static int textRowsHeight(Size szChar, int rows)
         {
             // The height is one text row more than the rows asked for. For example, Height 16 and
             // 3 rows give 64.
@@ -898,7 +898,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return szChar.Height + x;
         }
 
-        internal static int adm(Rectangle rc, Size szChar, int row)
+        internal static int textRowY(Rectangle rc, Size szChar, int row)
         {
             // A third of a character height is added as a top margin. For example, Top 10, Height
             // 15 and row 2 give 10 + 30 + 5 = 45.
@@ -906,7 +906,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return rc.Top + num;
         }
 
-        internal static int adn(Rectangle rc, Size szChar, int y)
+        internal static int textRowAtY(Rectangle rc, Size szChar, int y)
         {
             int result;
             if (szChar.Height == 0)
@@ -916,7 +916,7 @@ namespace Agilent.SA.Graph.DrawEngine
             else
             {
                 // This takes back half a character height before dividing, so it is not an exact
-                // inverse of adm, which adds a third. For example, Top 10, Height 15 and y 45 give
+                // inverse of textRowY, which adds a third. For example, Top 10, Height 15 and y 45 give
                 // (45 - 7 - 10) / 15 = 1. Integer division rounds toward zero, so a y just above
                 // the area can still give row 0.
                 int num = szChar.Height / 2;
@@ -927,7 +927,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return result;
         }
 
-        internal static int ado(Size szChar, int cols)
+        internal static int textColumnsWidth(Size szChar, int cols)
         {
             int x = szChar.Width * cols;
             // This adds the character height, not the width, as the margin. For example, a 8x16
@@ -935,14 +935,14 @@ namespace Agilent.SA.Graph.DrawEngine
             return szChar.Height + x;
         }
 
-        internal static int adp(Rectangle rc, Size szChar, int col)
+        internal static int textColumnX(Rectangle rc, Size szChar, int col)
         {
             // The left margin is half the character height, not the width.
             int num = szChar.Width * col + szChar.Height / 2;
             return rc.Left + num;
         }
 
-        internal static int adq(Rectangle rc, Size szChar, int x)
+        internal static int textColumnAtX(Rectangle rc, Size szChar, int x)
         {
             int result;
             if (szChar.Width == 0)
@@ -951,7 +951,7 @@ namespace Agilent.SA.Graph.DrawEngine
             }
             else
             {
-                // This subtracts the same half-height margin that adp adds. A zero width returns
+                // This subtracts the same half-height margin that textColumnX adds. A zero width returns
                 // -1 instead of dividing by zero.
                 int num = szChar.Height / 2;
                 int num2 = rc.Left;
@@ -966,7 +966,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return GetTextMetricsA(hdc, lptm);
         }
 
-        internal static bool ads(int cord)
+        internal static bool isComplexPlaneCord(int cord)
         {
             int returnval;
             if (cord == 8 || cord == 9 || cord == 10 || cord == 11)
@@ -979,7 +979,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal static bool adt(int cord)
+        internal static bool isMagOrDbCord(int cord)
         {
             int returnval;
             if (cord == 2 || cord == 3 || cord == 4 || cord == 5 || cord == 16)
@@ -992,7 +992,7 @@ namespace Agilent.SA.Graph.DrawEngine
 
         }
 
-        internal static bool adu(int cord)
+        internal static bool isEyeCordType(int cord)
         {
             int returnval;
             if (cord == 12 || cord == 13 || cord == 14)
@@ -1004,7 +1004,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal unsafe static bool adv(TraceStruct* trc, int iData)
+        internal unsafe static bool isProcInxPartial(TraceStruct* trc, int iData)
         {
             int returnval;
             DataTrace* ptr = Module1.DataTraceAt(trc, iData);
@@ -1019,7 +1019,7 @@ namespace Agilent.SA.Graph.DrawEngine
             return returnval > 0;
         }
 
-        internal unsafe static bool adw(TraceStruct* trc)
+        internal unsafe static bool isWaveformPlot(TraceStruct* trc)
         {
             int returnval;
             if (trc->linecolorMut != 1)
@@ -1070,7 +1070,7 @@ namespace Agilent.SA.Graph.DrawEngine
         /// <summary>
         /// Any nonzero value maps to true, not just 1.
         /// </summary>
-        internal static bool adx(int bVal)
+        internal static bool intToBool(int bVal)
         {
             int returnval;
             if (bVal == 0)
