@@ -536,7 +536,7 @@ namespace Agilent.SA.Graph.DrawEngine
 		/// <summary>X axis logarithmic.</summary>
 		internal static bool isXLogCoord(TraceStruct* trc) { return trc->tType == (int)XCoordType.Log; }
 
-		/// <summary>Drawing mode from the first trace's graph type (GraphDrawType, Auto = Lines).</summary>
+		/// <summary>Drawing mode from the graph type (GraphDrawType, Auto = Lines).</summary>
 		internal static int graphDrawMode(TraceStruct* trc)
 		{
 			int g = trc->graphType;
@@ -736,7 +736,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			drawPenColorWidth(trc, getPenColor(trc, mkr, penType), getPenWidth(trc, mkr, penType));
 		}
 
-		/// <summary>Selects the grid pen (0) or the border pen (1); dotted grid lines for GridDrawType.Dot.</summary>
+		/// <summary>Selects the grid pen (0) or the border pen (1).</summary>
 		internal static void selectGridPen(TraceStruct* trc, int which)
 		{
 			int pen = which == 0 ? PenGrid : PenBorder;
@@ -755,7 +755,7 @@ namespace Agilent.SA.Graph.DrawEngine
 			drawPenColorWidth(trc, lPenColor, drw->penWidth);
 		}
 
-		/// <summary>Draws one step segment to x: horizontal at the last level, then vertical.</summary>
+		/// <summary>Draws one step segment to x, horizontal at the current level.</summary>
 		internal static void drawStepTo(TraceStruct* trc, int x, DRAW_INFO* drw, int order)
 		{
 			drawLine(trc, x, trc->ps.y);
