@@ -1,5 +1,5 @@
 // Stand-in for the MATLAB Compiler Runtime's array types (MathWorks.MATLAB.NET.Arrays, MWArray.dll),
-// which can't be had here: only the members that 007 SATA6GMATLAB.cs and 002
+// which can't be had here: only the members that AgilentSATA6GMatlab/SATA6GMATLAB.cs and AgilentVelmevioAppsSATA6G
 // Cust_TxDifferentialSkewTest.cs call. A numeric array is held as a plain double[].
 
 namespace MathWorks.MATLAB.NET.Arrays

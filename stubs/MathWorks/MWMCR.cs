@@ -1,5 +1,5 @@
 // Stand-in for the MATLAB Compiler Runtime (MathWorks.MATLAB.NET.Utility.MWMCR, MWArray.dll and the
-// runtime behind it), which can't be had here: only the members that 007 SATA6GMATLAB.cs calls. It
+// runtime behind it), which can't be had here: only the members that AgilentSATA6GMatlab/SATA6GMATLAB.cs calls. It
 // runs a component's function by name; the functions are C# code in this folder (SkewTest.cs)
 // instead of the component's encrypted CTF archive, so the key data handed in is not used.
 

@@ -1,5 +1,5 @@
 // Stand-in for the M-function SkewTest.m of the compiled MATLAB component "SATA6GMatlab" (its CTF
-// archive can't be had here), written from its only caller, 002 Cust_TxDifferentialSkewTest.cs:116-128,
+// archive can't be had here), written from its only caller, AgilentVelmevioAppsSATA6G Cust_TxDifferentialSkewTest.cs:116-128,
 // and the same formula as that step's scope-measured path (:301-305, :364): the deltas from each
 // positive-leg mid-level edge to the opposite negative-leg edge within half a period, averaged.
 

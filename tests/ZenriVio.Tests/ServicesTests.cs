@@ -10,7 +10,7 @@ using ZenriVio.Events;
 
 namespace ZenriVio.Tests
 {
-    /// <summary>The test executive, the limit sets and the scope-option check of 005.</summary>
+    /// <summary>The test executive, the limit sets and the scope-option check of the program.</summary>
     public class ServicesTests
     {
         const string TESTS_XML = @"<?xml version=""1.0""?>
