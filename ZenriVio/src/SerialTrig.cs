@@ -207,8 +207,7 @@ namespace ZenriVio
 
             foreach (double time in times)
             {
-                double t = (double)time;
-                prediod += t;
+                prediod += time;
             }
             // Centres the display on the match: with expected times 1E-6 and 2E-6 the window moves
             // back by 1.5E-6.
