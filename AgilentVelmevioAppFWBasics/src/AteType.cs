@@ -345,7 +345,7 @@ public class InternalSettingsMgr : IInternalSettings
 	}
 
 	/// <summary>
-	/// int and bool are parsed; other types use Convert.ChangeType. Conversion failures become a BAD_TYPE
+	/// The text is converted to the property's type. Conversion failures become a BAD_TYPE
 	/// message in errorMessage instead of an exception.
 	/// </summary>
 	private bool mSetProperty(PropertyInfo propertyInfo, Object propertyOwner, string propertyValue, ref string errorMessage)
@@ -354,39 +354,14 @@ public class InternalSettingsMgr : IInternalSettings
 		Object convertedValue = new Object();
 		Type desiredType = propertyInfo.PropertyType;
 
-		// ints and booleans are parsed directly; other types are converted from the string.
-		if (desiredType == typeof(int))
+		// Convert.ChangeType parses an int or a bool as int.Parse and bool.Parse do.
+		try
 		{
-			try
-			{
-				convertedValue = int.Parse(propertyValue);
-			}
-			catch (Exception)
-			{
-				success = false;
-			}
+			convertedValue = Convert.ChangeType(propertyValue, desiredType);
 		}
-		else if (desiredType == typeof(bool))
+		catch (Exception)
 		{
-			try
-			{
-				convertedValue = bool.Parse(propertyValue);
-			}
-			catch (Exception)
-			{
-				success = false;
-			}
-		}
-		else
-		{
-			try
-			{
-				convertedValue = Convert.ChangeType(propertyValue, desiredType);
-			}
-			catch (Exception)
-			{
-				success = false;
-			}
+			success = false;
 		}
 
 		// Value could not be converted to the right type.
