@@ -412,20 +412,20 @@ namespace ZenriVio
                         {
                             using (System.IO.StreamReader sr = new System.IO.StreamReader(indexFilePath))
                             {
-                            while (!sr.EndOfStream)
-                            {
-                                string sourcefilePathFileName = System.IO.Path.Combine(projectSourcePath,sr.ReadLine());
-                                // Index entries that resolve outside the project directory are
-                                // skipped. For example, "..\\x.dat" is not copied.
-                                if (!IsPathInsideDirectory(sourcefilePathFileName, projectSourcePath))
+                                while (!sr.EndOfStream)
                                 {
-                                    continue;
+                                    string sourcefilePathFileName = System.IO.Path.Combine(projectSourcePath,sr.ReadLine());
+                                    // Index entries that resolve outside the project directory are
+                                    // skipped. For example, "..\\x.dat" is not copied.
+                                    if (!IsPathInsideDirectory(sourcefilePathFileName, projectSourcePath))
+                                    {
+                                        continue;
+                                    }
+                                    // Only the file name is kept, so every listed file lands flat in
+                                    // the project directory. File.Copy throws if the name already
+                                    // exists there.
+                                    System.IO.File.Copy(sourcefilePathFileName, System.IO.Path.Combine(Settings.GetInstance().ProjectDir, System.IO.Path.GetFileName(sourcefilePathFileName)));
                                 }
-                                // Only the file name is kept, so every listed file lands flat in
-                                // the project directory. File.Copy throws if the name already
-                                // exists there.
-                                System.IO.File.Copy(sourcefilePathFileName, System.IO.Path.Combine(Settings.GetInstance().ProjectDir, System.IO.Path.GetFileName(sourcefilePathFileName)));
-                            }
                             }
 
                             string reportDirProjFilePathFileName = System.IO.Path.Combine(Settings.GetInstance().ReportDir, System.IO.Path.GetFileName(projectFile));
