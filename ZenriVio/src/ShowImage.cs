@@ -327,10 +327,7 @@ namespace ZenriVio
 		{
 		    try 
 			{
-				if (picImage.Image != null) 
-				{
-					picImage.Image = null;
-				}
+				picImage.Image = null;
 				if (Image2 != null)
 				{
 					Image2.Dispose();
