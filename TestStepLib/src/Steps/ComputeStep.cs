@@ -8,11 +8,17 @@ namespace TestStepLib.Steps
 {
     public class ComputeStep : TestStep
     {
+        /// <summary>
+        /// One function argument: it may hold bracketed sub-expressions with their own commas, and
+        /// it ends at a comma or closing bracket outside them.
+        /// </summary>
+        private const string ARGUMENT = @"((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))";
+
         private static System.Text.RegularExpressions.Regex reMin =
-        new System.Text.RegularExpressions.Regex(@"^(.*)min\(((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))\)(.*)$",
+        new System.Text.RegularExpressions.Regex(@"^(.*)min\(" + ARGUMENT + "," + ARGUMENT + @"\)(.*)$",
                                                     System.Text.RegularExpressions.RegexOptions.Compiled);
         private static System.Text.RegularExpressions.Regex reMax =
-            new System.Text.RegularExpressions.Regex(@"^(.*)max\(((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))\)(.*)$",
+            new System.Text.RegularExpressions.Regex(@"^(.*)max\(" + ARGUMENT + "," + ARGUMENT + @"\)(.*)$",
                                                         System.Text.RegularExpressions.RegexOptions.Compiled);
         private static System.Text.RegularExpressions.Regex reAssignment =
                     new System.Text.RegularExpressions.Regex(@"^\s*([0-9A-Za-z_]+)\s*=\s*(.*)$",
@@ -47,7 +53,7 @@ namespace TestStepLib.Steps
             }
 
             // The margin pattern is built on every call, unlike the static min and max patterns.
-            Regex reMargin = new Regex(@"^(.*)margin\(((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!)),((?:[^(),]|\((?<d>)|\)(?<-d>)|(?(d),|(?!)))*)(?(d)(?!))\)(.*)$",
+            Regex reMargin = new Regex(@"^(.*)margin\(" + ARGUMENT + "," + ARGUMENT + "," + ARGUMENT + @"\)(.*)$",
                                                           System.Text.RegularExpressions.RegexOptions.None);            
             Match MarginMatch = reMargin.Match(input);
             if (MarginMatch.Success)
