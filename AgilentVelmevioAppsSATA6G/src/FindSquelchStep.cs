@@ -76,9 +76,8 @@ namespace Agilent.Velmevio.Apps.SATA6G
 
             // NOTE: create all your interface connections such as this:
             var ScopeIO = FW.IO.Scope;
-            // The pulse generator connection is looked up by the same DeviceName checked above, so
-            // the device named here is the one driven as the pulse source.
-            AgtAppUtilClass.SiclDevice pulseDevice = TestStepLib.SiclDevices.GetDevice(DeviceName);
+            // The pulse generator is the device named "pulsegen", as in the other OOB steps.
+            AgtAppUtilClass.SiclDevice pulseDevice = TestStepLib.SiclDevices.GetDevice("pulsegen");
             var PulseIO = FW.IO.GetConnection(pulseDevice.DeviceName);
             try
             {

@@ -52,7 +52,7 @@ namespace Agilent.Velmevio.Apps.SATA6G
                     string sNotation;
                     sNotation = GetScientificNotation(sNumber);
                     // Scales by the selected prefix. For example, 2.5E-9 has exponent -9, so it
-                    // gets "p" and becomes 2500.00p.
+                    // gets "n" and becomes 2.50n.
                     sNumber = sNumber / SNToMultiplier(sNotation);
                     direString = sNumber.ToString("0.00");
                     direString = direString + sNotation;
@@ -104,19 +104,19 @@ namespace Agilent.Velmevio.Apps.SATA6G
             }
             else if (intPower < 3)
             {
-                return "K";
+                return "";
             }
             else if (intPower < 6)
             {
-                return "M";
+                return "K";
             }
             else if (intPower < 9)
             {
-                return "G";
+                return "M";
             }
             else
             {
-                return "";
+                return "G";
             }
         }
 

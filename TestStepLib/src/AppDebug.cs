@@ -225,20 +225,20 @@ namespace TestStepLib
 				return;
 			}
             string exceptionDetails = GetExceptionDetails( e,  msg);
-            string exceptionFile = Path.Combine( Settings.GetInstance().ReportDir, "exception.log");
-
-            // Only the latest exception is kept, because each call deletes the previous log before
-            // writing.
-            if (File.Exists( exceptionFile))
-            {
-                File.Delete( exceptionFile);
-            }
             FileStream fs = null;
             StreamWriter sw = null;
             // Any failure while writing the log is swallowed, so a bad report directory or a null
             // settings array never hides the user message below.
             try
             {
+                string exceptionFile = Path.Combine( Settings.GetInstance().ReportDir, "exception.log");
+
+                // Only the latest exception is kept, because each call deletes the previous log
+                // before writing.
+                if (File.Exists( exceptionFile))
+                {
+                    File.Delete( exceptionFile);
+                }
                 fs = File.Create( exceptionFile);
                 sw = new StreamWriter( fs);
 

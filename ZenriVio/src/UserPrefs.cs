@@ -157,15 +157,15 @@ namespace ZenriVio
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.XmlResolver = null;
 			xmlDoc.PreserveWhitespace = true;
-			xmlDoc.Load(PersistencePathFileName);
-
-			// get file version
-			XmlAttributeCollection attributes = xmlDoc.GetElementsByTagName(ELEMENT_USERPREFS).Item(0).Attributes;
-
-			string string_version = attributes.GetNamedItem(FILE_VERSION).Value;
-
 			try
 			{
+				xmlDoc.Load(PersistencePathFileName);
+
+				// get file version
+				XmlAttributeCollection attributes = xmlDoc.GetElementsByTagName(ELEMENT_USERPREFS).Item(0).Attributes;
+
+				string string_version = attributes.GetNamedItem(FILE_VERSION).Value;
+
 				int version = int.Parse(string_version);
 				// A file from a later format version is ignored as a whole, and Initialize then
 				// overwrites it at the current version.

@@ -431,10 +431,16 @@ namespace ZenriVio.Tests
         static void OpenPreferences()
         {
             UserMsg.ShowInformationDialogs = UserMsg.ShowWarningDialogs = UserMsg.ShowErrorDialogs = false;
-            TestHarness window = new TestHarness(new SplashScreen(), AppLayout(Dir));
+            string[] args = AppLayout(Dir);
+            // A preferences file cut short by a save that failed partway: the start warns and
+            // writes the file anew.
+            string prefs = Path.Combine(Dir, "distrib_CSIDL_COMMON_APPDATA", "userprefs.xml");
+            File.WriteAllText(prefs, "<?xml version=\"1.0\"?><UserPrefs FileVersion=\"4\"><ShowInformat");
+            TestHarness window = new TestHarness(new SplashScreen(), args);
             try
             {
                 window.Show();
+                Assert.Equal("4", new System.Xml.XmlDocument { InnerXml = File.ReadAllText(prefs) }.DocumentElement.GetAttribute("FileVersion"));
                 // The dialog is modal: a timer closes it once it is shown.
                 bool shown = false;
                 Timer close = new Timer { Interval = 200 };

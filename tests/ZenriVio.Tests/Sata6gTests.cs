@@ -137,6 +137,54 @@ namespace ZenriVio.Tests
         }
 
         [Fact]
+        public void TextFormatingScalesAValueToItsEngineeringPrefix()
+        {
+            Func<string, string> format = value =>
+            {
+                new TextFormating { Eval = Evaluator.Instance, BaseVariable = "tfText", ActualValue = value, Unit = "Hz" }.ImplementPerformStep();
+                return Config.GetInstance().GetVariable("tfText");
+            };
+            Assert.Equal("2.50Hz", format("2.5"));
+            Assert.Equal("1.50KHz", format("1500"));
+            Assert.Equal("2.50GHz", format("2.5E9"));
+        }
+
+        [Fact]
+        public void FindSquelchStepSearchesTheAmplitudeOnThePulseGenerator()
+        {
+            TestDirs.Fresh("sata6g-squelch");
+            SiclDevices.ReadFromFile(Path.Combine(sAppData, "app", "devices.xml"));
+            AgtAppUtilClass.Sicl pulse = AgtAppUtilClass.Sicl.Create(SiclDevices.GetDevice("pulsegen"));
+            pulse.Connect();
+            pulse.Output(":SOUR:VOLT1:AMPL 0.25");
+            // The step ends in the fine-tuning dialog: a timer closes it once it is shown.
+            bool shown = false;
+            Timer close = new Timer { Interval = 200 };
+            close.Tick += delegate
+            {
+                Form form = Application.OpenForms.OfType<frmFineTunePulseGenAmpl>().FirstOrDefault();
+                if (form != null && form.Visible)
+                {
+                    shown = true;
+                    form.Close();
+                }
+            };
+            close.Start();
+            try
+            {
+                new FindSquelchStep { Eval = Evaluator.Instance }.ImplementPerformStep();
+            }
+            finally
+            {
+                close.Stop();
+            }
+            Assert.True(shown);
+            // The simulated scope's FUNC4 swing stays under 350 mV: the search raises the amplitude to
+            // the top of its 20 mV window.
+            Assert.InRange(pulse.QueryDouble(":SOUR:VOLT1:AMPL?"), 0.26, 0.27);
+        }
+
+        [Fact]
         public void ShippedTestsLoadWithThePluginSteps()
         {
             XmlTestCache.Instance.AddStepAssembly(typeof(SATA6GDeviceDescription).Assembly);
