@@ -92,6 +92,35 @@ namespace ZenriVio.Tests
             return m.Invoke(target is Type ? null : target, args);
         }
 
+        /// <summary>
+        /// Runs open, which shows a modal dialog: a timer closes the form of that name once it is
+        /// shown. True when it was shown.
+        /// </summary>
+        internal static bool ClosesWhenShown(string formName, Action open)
+        {
+            bool shown = false;
+            Timer close = new Timer { Interval = 200 };
+            close.Tick += delegate
+            {
+                Form form = Application.OpenForms[formName];
+                if (form != null && form.Visible)
+                {
+                    shown = true;
+                    form.Close();
+                }
+            };
+            close.Start();
+            try
+            {
+                open();
+            }
+            finally
+            {
+                close.Stop();
+            }
+            return shown;
+        }
+
         static object Field(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
@@ -441,22 +470,7 @@ namespace ZenriVio.Tests
             {
                 window.Show();
                 Assert.Equal("4", new System.Xml.XmlDocument { InnerXml = File.ReadAllText(prefs) }.DocumentElement.GetAttribute("FileVersion"));
-                // The dialog is modal: a timer closes it once it is shown.
-                bool shown = false;
-                Timer close = new Timer { Interval = 200 };
-                close.Tick += delegate
-                {
-                    Form form = Application.OpenForms["frmPreferences"];
-                    if (form != null && form.Visible)
-                    {
-                        shown = true;
-                        form.Close();
-                    }
-                };
-                close.Start();
-                Call(window, "mnuViewPreferences_Click", window, EventArgs.Empty);
-                close.Stop();
-                Assert.True(shown);
+                Assert.True(ClosesWhenShown("frmPreferences", () => Call(window, "mnuViewPreferences_Click", window, EventArgs.Empty)));
             }
             finally
             {

@@ -157,28 +157,8 @@ namespace ZenriVio.Tests
             AgtAppUtilClass.Sicl pulse = AgtAppUtilClass.Sicl.Create(SiclDevices.GetDevice("pulsegen"));
             pulse.Connect();
             pulse.Output(":SOUR:VOLT1:AMPL 0.25");
-            // The step ends in the fine-tuning dialog: a timer closes it once it is shown.
-            bool shown = false;
-            Timer close = new Timer { Interval = 200 };
-            close.Tick += delegate
-            {
-                Form form = Application.OpenForms.OfType<frmFineTunePulseGenAmpl>().FirstOrDefault();
-                if (form != null && form.Visible)
-                {
-                    shown = true;
-                    form.Close();
-                }
-            };
-            close.Start();
-            try
-            {
-                new FindSquelchStep { Eval = Evaluator.Instance }.ImplementPerformStep();
-            }
-            finally
-            {
-                close.Stop();
-            }
-            Assert.True(shown);
+            // The step ends in the fine-tuning dialog.
+            Assert.True(HarnessTests.ClosesWhenShown("frmFineTunePulseGenAmpl", () => new FindSquelchStep { Eval = Evaluator.Instance }.ImplementPerformStep()));
             // The simulated scope's FUNC4 swing stays under 350 mV: the search raises the amplitude to
             // the top of its 20 mV window.
             Assert.InRange(pulse.QueryDouble(":SOUR:VOLT1:AMPL?"), 0.26, 0.27);
